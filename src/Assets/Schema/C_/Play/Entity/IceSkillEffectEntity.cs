@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SolneDex.Bubble.Play
+{
+    public class IceSkillEffectEntity : SkillEffectEntity
+    {
+    }
+}

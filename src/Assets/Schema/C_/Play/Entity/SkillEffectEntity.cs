@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace SolneDex.Bubble.Play
+{
+    public abstract class SkillEffectEntity : EntityBase
+    {
+        [SerializeField] protected Animator _animator = null;
+
+        public override void OnSpawn()
+        {
+            base.OnSpawn();
+
+            _animator.enabled = false;
+        }
+        public void PlayAnimation()
+        {
+            _animator.enabled = true;
+        }
+
+        public void Update()
+        {
+            var pro = _animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+
+            if (pro > 1)
+            {
+                this.Despawn();
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using TMPro;
+using SolneDex.Advertisement;
+using SolneDex.UI;
+
+namespace SolneDex.Bubble.GameUI
+{
+    public class HintRewardCoinPopup : MonoBehaviour
+    {
+        [SerializeField]
+        private TextMeshProUGUI m_rewardCoinsTxt;
+
+        void Start()
+        {
+            UIPopup mPopup = this.GetComponent<UIPopup>();
+            mPopup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutCompoletedAnimationComplete);
+        }
+
+        public void UpdateUI(int coins)
+        {
+            if (MenuScene.Instance)
+            {
+                AdvertisementManager.Instance.HideDevIconAd();
+            }
+
+            m_rewardCoinsTxt.SetText(coins.ToString());
+        }
+
+        private void OnOutCompoletedAnimationComplete(UI.InOut.UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
+        {
+            if(MenuScene.Instance)
+            {
+                MenuScene.Instance.UpdateDevIconAdsVisible(true);
+            }
+        }
+    }
+}

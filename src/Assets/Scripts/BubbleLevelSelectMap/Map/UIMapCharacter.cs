@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SolneDex.Bubble.LevelSelect {
+    public class UIMapCharacter : MonoBehaviour {
+        public SpriteRenderer m_renderer;
+        public Animator m_animator;
+    }
+
+}

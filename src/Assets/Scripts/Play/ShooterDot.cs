@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SolneDex.Bubble
+{
+    public class ShooterDot : RecyclableGameObject
+    {
+        public float distance;
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolneDex.Bubble.Play
+{
+    public class BubbleLavaAction : LevelModifyAction
+    {
+        public override string ActionName => GetType().Name;
+    }
+}

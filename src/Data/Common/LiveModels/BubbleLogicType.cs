@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BubbleLogicType : MonoBehaviour
+{
+	void Start () {
+	
+	}
+	
+	void Update () {
+		
+	}
+}

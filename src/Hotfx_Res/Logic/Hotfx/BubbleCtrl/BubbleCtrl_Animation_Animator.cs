@@ -1,0 +1,28 @@
+using UnityEngine;
+using SolneDex.Bubble.GameDef;
+using SolneDex.Bubble.GameUI;
+using SolneDex.Bubble.Factory;
+
+namespace SolneDex.Bubble.Play.BubbleCtrl
+{
+	public class BubbleCtrl_Animation_Animator : MonoBehaviour {
+		BubbleController m_bubbleCtrl;
+		public float m_speed = 1.0f;
+		
+		void Start () {
+			m_bubbleCtrl = GetComponent<BubbleController>();
+			m_bubbleCtrl.m_ctlPlayIdleAnimationEvent += PlayIdelAnimation;
+			m_bubbleCtrl.m_ctlStopIdleAnimationEvent += StopIdleAnimation;
+		}
+
+		void PlayIdelAnimation ( BubbleEntity bubble ) {
+			bubble.m_bubbleGraphic.m_animator.speed = m_speed;
+			bubble.m_bubbleGraphic.m_animator.enabled = true;
+		}
+
+		void StopIdleAnimation ( BubbleEntity bubble ) {
+			bubble.m_bubbleGraphic.m_animator.enabled = false;
+
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace SolneDex.Bubble.Play
+{
+    public class CollectionEntity : EntityBase
+    {
+        private GamePlayScene gamePlay;
+        private CollectionGameTarget gameTarget;
+
+        internal HexPoint hexPoint { get; set; }
+
+        public void Init(CollectionGameTarget target, GamePlayScene gamePlay)
+        {
+            this.gameTarget = target;
+            this.gamePlay = gamePlay;
+            GameUtil.SetGameObjectLayer(gameObject, LayerMask.NameToLayer("Default"));
+        }
+
+        public void ShowCollectionAnim()
+        {
+            GameUtil.SetGameObjectLayer(gameObject, LayerMask.NameToLayer("UI"));
+            Vector3 targetPositon = gamePlay.m_guiManager.m_targetPosition;
+
+            var startPos = transform.position;
+            startPos.z = targetPositon.z;
+
+            float startScale = 2f;
+
+            transform.position = startPos;
+            transform.localScale = new Vector3(startScale, startScale, 1f);     //等于2时的效果
+
+            var controlPos = startPos;
+            controlPos.y -= gamePlay.m_gameLevel.m_cellRadius * 2;
+            controlPos.x = (targetPositon.x - startPos.x) / 2 + startPos.x;
+
+            float duration = 1.5f;
+            Vector3[] IceOutRoad = new Vector3[]{
+            startPos,
+             controlPos,
+            targetPositon
+            };
+            var animate = transform.DOPath(IceOutRoad, duration, PathType.CatmullRom).SetEase(Ease.OutQuad);
+
+            var scaleToTarget = transform.DOScale(gameTarget.TargetDefaultScale, duration);
+
+            var sequence = DOTween.Sequence().Append(animate).Join(scaleToTarget)
+                .OnComplete(OnCollectionAnimComplete);
+        }
+
+        private void OnCollectionAnimComplete()
+        {
+            gameTarget.OnCollectTarget();
+            this.Despawn();
+        }
+    }
+}

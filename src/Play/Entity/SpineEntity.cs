@@ -1,0 +1,9 @@
+using Spine.Unity;
+
+namespace SolneDex.Bubble
+{
+	public class SpineEntity : EntityBase
+	{
+		public SkeletonAnimation m_spineAnimation;
+	}
+}

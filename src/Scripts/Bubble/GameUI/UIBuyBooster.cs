@@ -1,0 +1,89 @@
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+using SolneDex.Bubble.Data;
+
+namespace SolneDex.Bubble.GameUI
+{
+    public class UIBuyBooster : MonoBehaviour
+    {
+        [SerializeField]
+        private Image m_descPropImg;
+
+        [SerializeField]
+        private Image m_propImg;
+
+        [SerializeField]
+        private Button m_buyButton;
+
+        [SerializeField]
+        private TextMeshProUGUI m_descText;
+
+        [SerializeField]
+        private TextMeshProUGUI m_titleText;
+
+        [SerializeField]
+        private TextMeshProUGUI m_coinText;
+
+        [SerializeField]
+        private TextMeshProUGUI m_propCount;
+
+        private int _coinCount;
+        private int _buyCount;
+
+        // event
+        public event Action<int> m_onBuyBoosterEvent;
+
+        void Awake()
+        {
+            _buyCount = 0;
+            _coinCount = 0;
+            m_onBuyBoosterEvent = null;
+
+            m_buyButton.onClick.AddListener(OnBuyPropClick);
+        }
+
+        void OnDisable()
+        {
+            m_onBuyBoosterEvent = null;
+            _buyCount = 0;
+            _coinCount = 0;
+        }
+
+        public void UpdateUI(GameItem.Type type)
+        {
+            var infoObj = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(type, Data.SaleItemInfo.SaleAt.InGame);
+            if (infoObj == null)
+            {
+                Debug.LogError("UIMoreBubbles: Can't found Game Item type info ! type is " + GameItem.ToName(type));
+                return;
+            }
+
+            m_descPropImg.overrideSprite = infoObj.m_icon;
+            m_propImg.overrideSprite     = infoObj.m_icon;
+            m_titleText.text             = infoObj.m_title;
+            m_descText.text              = infoObj.m_desc;
+            m_coinText.text              = infoObj.m_coin.ToString();
+            m_propCount.text             = string.Format("X{0}", infoObj.m_count);
+            m_propCount.gameObject.SetActive(infoObj.m_count > 1);
+
+            _coinCount = infoObj.m_coin * infoObj.m_count;
+            _buyCount = infoObj.m_count;
+
+            var coinCount = Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin);
+            m_buyButton.interactable = coinCount >= _coinCount;
+        }
+
+        private void OnBuyPropClick()
+        {
+            Player.Instance.m_inventory.ConsumeItem(GameItem.Type.Coin, _coinCount);
+
+            if (m_onBuyBoosterEvent != null)
+            {
+                m_onBuyBoosterEvent(_buyCount);
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class UILevelItemStarCtrl : MonoBehaviour
+{
+    [SerializeField]
+    private Image[]  m_images;
+
+    [SerializeField]
+    private Sprite  m_starOffSprite;
+
+    [SerializeField]
+    private Sprite  m_starOnSprite;
+
+    public void SetOn(int index, bool onStatus)
+    {
+        m_images[index].sprite = onStatus ? m_starOnSprite : m_starOffSprite;
+    }
+}

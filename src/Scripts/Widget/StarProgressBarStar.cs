@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SolneDex.Bubble.Widget
+{
+	public class StarProgressBarStar : MonoBehaviour
+	{
+		[SerializeField] int _index;
+		[SerializeField] Toggle imageToggle;
+		[SerializeField] private GameObject _starGameObject;
+
+		public float position { get; set; }
+		public float value { get; set; }
+		public int index{get { return _index; }}
+
+		public GameObject m_starGameObject
+		{
+			get { return _starGameObject; }
+		}
+
+		public bool m_isReached { get; protected set; }
+
+		public void SetStarImageOn(bool isOn)
+		{
+			imageToggle.isOn = isOn;
+		}
+
+		public void SetReached(bool r)
+		{
+			m_isReached = r;
+		}
+
+		public bool IsImageOn
+		{
+			get
+			{
+				bool ON = true;
+				return imageToggle.isOn == ON;
+			}
+		}
+	}
+}

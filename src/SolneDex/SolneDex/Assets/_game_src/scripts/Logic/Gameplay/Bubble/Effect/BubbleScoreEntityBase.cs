@@ -1,0 +1,31 @@
+using TMPro;
+using UnityEngine;
+
+namespace SolneDex.Bubble
+{
+    public abstract class BubbleScoreEntityBase : EntityBase
+    {
+        [SerializeField]
+        protected TextMeshPro textMesh;
+
+        public override void OnSpawn()
+        {
+            base.OnSpawn();
+            textMesh.transform.localPosition = Vector3.zero;
+            var temp = textMesh.color;
+            textMesh.color = new Color(temp.r, temp.g, temp.b, 1);
+        }
+
+        public int Score
+        {
+            get
+            {
+                return int.Parse(textMesh.text);
+            }
+            set
+            {
+                textMesh.text = value.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Fabric;
+using UnityEngine;
+
+public class BubbleDatabaseManager : MonoBehaviour
+{
+
+}

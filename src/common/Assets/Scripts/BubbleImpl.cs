@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BubbleImpl {
+    void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
