@@ -1,17 +1,24 @@
-// Stand-in for Unity's Object, GameObject, Component, Transform and MonoBehaviour (UnityEngine):
-// own code, written from the game's calls. Hierarchy, names, tags, layers, active state, components.
+// Stand-in for Unity's Object, GameObject, Component, Behaviour and MonoBehaviour (UnityEngine):
+// own code, written from the game's calls. Hierarchy, names, tags, layers, active state, components,
+// and the lifecycle messages that Unity sends by name (the engine loop is in Engine.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
+
     public class Object
     {
         internal bool m_destroyed;
-        string m_name;
+        /// <summary>A prefab template or loaded asset: outside every scene, sent no messages.</summary>
+        internal bool m_isAsset;
+        string m_name = "";
 
         public virtual string name { get => m_name; set => m_name = value; }
+        public HideFlags hideFlags;
         public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
@@ -28,20 +35,35 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
-        {
-            if (IsNull(obj)) return;
-            obj.OnDestroyRequested();
-        }
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
+        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, t); }
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
+        public static void DontDestroyOnLoad(Object target) => Engine.DontDestroyOnLoad(target);
 
-        internal virtual void OnDestroyRequested() { m_destroyed = true; }
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+            => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+            => (T)Cloner.Instantiate(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+            => (T)Cloner.Instantiate(original, parent, true, position, rotation);
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (var o in Engine.FindObjects(type, false)) return o;
+            return null;
+        }
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).ConvertAll(o => (T)o).ToArray();
+        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
     }
 
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_components = new List<Component>();
-        bool m_activeSelf = true;
+        internal bool m_activeSelf = true;
+        internal Scene m_scene;
 
         public string tag = "Untagged";
         public int layer;
@@ -50,25 +72,61 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            AddComponent(typeof(Transform));
-            foreach (var t in components) AddComponent(t);
+            m_isAsset = Engine.BuildingAsset;
+            bool rect = Array.IndexOf(components, typeof(RectTransform)) >= 0;
+            AddComponent(rect ? typeof(RectTransform) : typeof(Transform));
+            m_scene = Engine.TargetScene;
+            Engine.Register(this);
+            foreach (var t in components) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
 
         public GameObject gameObject => this;
         public Transform transform => (Transform)m_components[0];
+        public Scene scene => m_scene;
         public bool activeSelf => m_activeSelf;
-        public bool activeInHierarchy => m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public void SetActive(bool value) { m_activeSelf = value; }
+        public bool activeInHierarchy => !m_destroyed && m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
+
+        public void SetActive(bool value)
+        {
+            if (m_activeSelf == value) return;
+            bool was = activeInHierarchy;
+            m_activeSelf = value;
+            if (was != activeInHierarchy) Engine.OnActiveChanged(this, !was);
+        }
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                if (m_components.Count > 0)
+                {
+                    if (type == typeof(RectTransform) && !(m_components[0] is RectTransform)) return ReplaceTransform();
+                    return m_components[0];
+                }
+            }
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
+            c.m_isAsset = m_isAsset;
             m_components.Add(c);
+            Cloner.FillSerializedDefaults(c);
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+            Engine.OnComponentAdded(c);
             return c;
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        Component ReplaceTransform()
+        {
+            var old = (Transform)m_components[0];
+            var rt = new RectTransform();
+            rt.m_gameObject = this;
+            rt.m_isAsset = m_isAsset;
+            rt.CopyFrom(old);
+            m_components[0] = rt;
+            return rt;
+        }
 
         public Component GetComponent(Type type)
         {
@@ -76,24 +134,77 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(string typeName)
+        {
+            foreach (var c in m_components) if (!c.m_destroyed && c.GetType().Name == typeName) return c;
+            return null;
+        }
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in m_components) if (!c.m_destroyed && c is T t) list.Add(t);
             return list.ToArray();
         }
+        public Component[] GetComponents(Type type) => m_components.FindAll(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => transform.GetComponentsInParent<T>(includeInactive);
 
-        internal override void OnDestroyRequested()
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            foreach (Transform child in transform.m_children.ToArray()) child.gameObject.OnDestroyRequested();
-            foreach (var c in m_components) c.m_destroyed = true;
-            transform.SetParent(null);
-            m_destroyed = true;
+            bool got = Engine.SendMessageTo(this, methodName, value);
+            if (!got && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
+        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            bool got = Broadcast(transform, methodName, parameter);
+            if (!got && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+        static bool Broadcast(Transform t, string methodName, object parameter)
+        {
+            if (!t.gameObject.activeInHierarchy) return false;
+            bool got = Engine.SendMessageTo(t.gameObject, methodName, parameter);
+            foreach (var child in t.m_children.ToArray()) got |= Broadcast(child, methodName, parameter);
+            return got;
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+                foreach (var go in Engine.LiveObjects())
+                    if (go.transform.parent == null && go.name == parts[0] && go.activeInHierarchy)
+                    {
+                        var t = go.transform.Find(parts[1]);
+                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                    }
+                return null;
+            }
+            foreach (var go in Engine.LiveObjects()) if (go.name == name && go.activeInHierarchy) return go;
+            return null;
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (var go in Engine.LiveObjects()) if (go.tag == tag && go.activeInHierarchy) return go;
+            return null;
+        }
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+            => Engine.LiveObjects().FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray();
     }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -107,7 +218,10 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
+        public Component GetComponent(string typeName) => m_gameObject.GetComponent(typeName);
+        public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
+        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             foreach (var t in GetComponentsInChildren<T>(includeInactive)) return t;
@@ -121,138 +235,75 @@ namespace UnityEngine
         }
         static void CollectInChildren<T>(Transform t, bool includeInactive, List<T> list)
         {
-            if (!includeInactive && !t.gameObject.activeSelf) return;
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
             list.AddRange(t.gameObject.GetComponents<T>());
             foreach (var child in t.m_children) CollectInChildren(child, includeInactive, list);
         }
         public T GetComponentInParent<T>()
         {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
+            foreach (var c in GetComponentsInParent<T>()) return c;
             return default(T);
         }
-
-        internal override void OnDestroyRequested()
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
-            if (this is Transform) return;
-            m_destroyed = true;
+            var list = new List<T>();
+            for (var t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
         }
+
+        public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
+        public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessage(methodName, value, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, options);
+        public void BroadcastMessage(string methodName) => m_gameObject.BroadcastMessage(methodName);
+        public void BroadcastMessage(string methodName, object parameter) => m_gameObject.BroadcastMessage(methodName, parameter);
+        public void BroadcastMessage(string methodName, SendMessageOptions options) => m_gameObject.BroadcastMessage(methodName, options);
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_gameObject.BroadcastMessage(methodName, parameter, options);
     }
 
     public class Behaviour : Component
     {
         bool m_enabled = true;
-        public bool enabled { get => m_enabled; set => m_enabled = value; }
+        public bool enabled
+        {
+            get => m_enabled;
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                if (this is MonoBehaviour mb) Engine.OnEnabledChanged(mb);
+            }
+        }
         public bool isActiveAndEnabled => m_enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
-    }
+        internal bool m_awoken, m_started, m_onEnableCalled;
+        internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-    public enum Space { World, Self }
+        public bool useGUILayout = true;
 
-    public class Transform : Component, IEnumerable
-    {
-        internal readonly List<Transform> m_children = new List<Transform>();
-        Transform m_parent;
-        Vector3 m_localPosition;
-        Quaternion m_localRotation = Quaternion.identity;
-        Vector3 m_localScale = Vector3.one;
-
-        public Transform parent { get => m_parent; set => SetParent(value); }
-        public Transform root => m_parent == null ? this : m_parent.root;
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-        public void SetSiblingIndex(int index)
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+        public Coroutine StartCoroutine(string methodName, object value)
         {
-            if (m_parent == null) return;
-            m_parent.m_children.Remove(this);
-            m_parent.m_children.Insert(Math.Max(0, Math.Min(index, m_parent.m_children.Count)), this);
+            var m = Engine.FindMessage(GetType(), methodName, value == null ? 0 : 1);
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
+        public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);
+        public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
 
-        public void SetParent(Transform p) => SetParent(p, true);
-        public void SetParent(Transform p, bool worldPositionStays)
-        {
-            Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
-            m_parent?.m_children.Remove(this);
-            m_parent = p;
-            p?.m_children.Add(this);
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-                m_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            }
-        }
-        static float Div(float a, float b) => b == 0f ? 0f : a / b;
+        public void Invoke(string methodName, float time) => StartCoroutine(Engine.InvokeLater(this, methodName, time, -1f));
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => StartCoroutine(Engine.InvokeLater(this, methodName, time, repeatRate));
+        public void CancelInvoke() => Engine.StopCoroutine(this, "Invoke:");
+        public void CancelInvoke(string methodName) => Engine.StopCoroutine(this, "Invoke:" + methodName);
+        public bool IsInvoking(string methodName) => m_coroutines.Exists(c => !c.m_done && c.m_name == "Invoke:" + methodName);
 
-        public Transform Find(string path)
-        {
-            Transform cur = this;
-            foreach (var part in path.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in cur.m_children) if (c.name == part) { next = c; break; }
-                if (next == null) return null;
-                cur = next;
-            }
-            return cur;
-        }
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.m_parent) if (t == p) return true;
-            return false;
-        }
-
-        public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
-        public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value; }
-        public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
-
-        public Vector3 position
-        {
-            get => m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition);
-            set => m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value);
-        }
-        public Quaternion rotation
-        {
-            get => m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation;
-            set => m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
-        }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
-
-        public Vector3 TransformPoint(Vector3 p)
-        {
-            Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
-            return m_parent == null ? local : m_parent.TransformPoint(local);
-        }
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            if (m_parent != null) p = m_parent.InverseTransformPoint(p);
-            Vector3 v = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
-            return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
-        }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
-
-        public void Translate(Vector3 d) => Translate(d, Space.Self);
-        public void Translate(Vector3 d, Space space) => position += space == Space.World ? d : TransformDirection(d);
-        public void Rotate(Vector3 euler) => m_localRotation = m_localRotation * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public static void print(object message) => Debug.Log(message);
     }
 }

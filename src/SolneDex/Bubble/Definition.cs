@@ -1,0 +1,7 @@
+namespace SolneDex.Bubble
+{
+    public static class Definition
+    {
+        public static string KernelSceneName = "KernelScene";
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolneDex.Bubble.Event
+{
+    public struct OnSystemServiceLoadedEvent
+    {
+        public SystemService service;
+    }
+}

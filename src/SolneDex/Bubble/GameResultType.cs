@@ -1,0 +1,9 @@
+namespace SolneDex.Bubble
+{
+    public enum GameResultType
+    {
+        None,
+        Win,
+        Lost,
+    }
+}

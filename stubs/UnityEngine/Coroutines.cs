@@ -1,0 +1,101 @@
+// Stand-in for Unity's coroutine and yield types (UnityEngine): own code, run by Engine.cs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float m_seconds;
+        public WaitForSeconds(float seconds) { m_seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public void Reset() { }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        internal readonly float m_seconds;
+        readonly float m_until;
+        public WaitForSecondsRealtime(float time) { m_seconds = time; m_until = Time.unscaledTime + time; }
+        public override bool keepWaiting => Time.unscaledTime < m_until - 1e-5f;
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> m_predicate;
+        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
+        public override bool keepWaiting => !m_predicate();
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> m_predicate;
+        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
+        public override bool keepWaiting => m_predicate();
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour m_owner;
+        internal readonly IEnumerator m_root;
+        internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+        internal string m_name;
+        internal bool m_done;
+        internal object m_wait;
+        internal float m_until;
+        internal int m_yieldFrame;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            m_owner = owner;
+            m_root = routine;
+            m_stack.Push(routine);
+            string typeName = routine.GetType().Name;
+            int lt = typeName.IndexOf('<'), gt = typeName.IndexOf('>');
+            if (lt >= 0 && gt > lt) m_name = typeName.Substring(lt + 1, gt - lt - 1);
+            if (m_name == "InvokeLater") m_name = "Invoke:" + InvokedName(routine);
+        }
+
+        static string InvokedName(IEnumerator routine)
+        {
+            foreach (var f in routine.GetType().GetFields())
+                if (f.Name == "methodName") return (string)f.GetValue(routine);
+            return "";
+        }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        bool m_isDone;
+        public bool isDone => m_isDone;
+        public float progress => m_isDone ? 1f : 0f;
+        public bool allowSceneActivation = true;
+        public int priority;
+        public event Action<AsyncOperation> completed;
+
+        internal void Complete()
+        {
+            m_isDone = true;
+            completed?.Invoke(this);
+        }
+
+        internal static AsyncOperation Done()
+        {
+            var op = new AsyncOperation();
+            op.m_isDone = true;
+            return op;
+        }
+    }
+}
