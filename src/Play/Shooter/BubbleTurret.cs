@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using System;
 using DG.Tweening;
-using SolneDex.Dandelion.Shared;
 using SolneDex.Bubble.Play.Event;
 using SolneDex.Bubble.Play;
 using SolneDex.Bubble.Play.Logic;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dest.Math;
 using DG.Tweening;
-using SolneDex.Bubble.GameDef;
 using SolneDex.Bubble.Play.Logic;
 using UnityEngine;
 

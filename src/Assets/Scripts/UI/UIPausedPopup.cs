@@ -6,7 +6,6 @@ using SolneDex.UI.InOut;
 using SolneDex.UI;
 using SolneDex.Bubble;
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.GameDisplay;
 using SolneDex.Advertisement;
 
 namespace SolneDex.Bubble.GameUI

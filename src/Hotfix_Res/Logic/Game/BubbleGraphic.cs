@@ -1,4 +1,3 @@
-using SolneDex.Bubble.GameDef;
 using UnityEngine;
 using SolneDex.Bubble.Play.Movement;
 using System;

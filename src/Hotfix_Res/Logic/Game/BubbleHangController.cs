@@ -1,5 +1,4 @@
 using UnityEngine;
-using SolneDex.Bubble.GameDef;
 
 namespace SolneDex.Bubble.Play {
 	public class BubbleHangController : MonoBehaviour {

@@ -1,7 +1,5 @@
-using SolneDex.Bubble.GameDef;
 using SolneDex.Bubble.GameUI;
 using SolneDex.Bubble.Play.Logic;
-using SolneDex.Bubble.Play.Animation;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play

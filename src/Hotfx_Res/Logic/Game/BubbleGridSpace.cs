@@ -1,12 +1,7 @@
 using UnityEngine;
-using com.dalrelia.common.datastruct.vector;
-using SolneDex.Bubble.CommonDef;
-using SolneDex.Bubble.GameDef;
 using SolneDex.Bubble.GameUI;
 using SolneDex.Bubble.Play.Logic;
-using SolneDex.Bubble.GameUI.UI;
 using DG.Tweening;
-using SolneDex.Bubble.Game.Level;
 
 namespace SolneDex.Bubble.Play {
 	public static class BubbleGridSpaceExtension {

@@ -8,7 +8,6 @@ using SolneDex.Bubble.Level;
 using SolneDex.Bubble.GameUI;
 using UnityEngine.UI;
 using SolneDex.Advertisement;
-using SolneDex.Bubble.LevelMap;
 using SolneDex.Bubble.DB;
 using SolneDex.Analytics;
 

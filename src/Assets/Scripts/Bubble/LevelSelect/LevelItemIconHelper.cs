@@ -1,6 +1,5 @@
 using UnityEngine;
 using SolneDex.Bubble.Level;
-using SolneDex.Bubble.LevelMap;
 
 namespace SolneDex.Bubble.LevelSelect.Map
 {

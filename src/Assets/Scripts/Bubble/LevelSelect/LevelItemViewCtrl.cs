@@ -1,9 +1,7 @@
 using DG.Tweening;
 using SolneDex.Bubble.DB;
-using SolneDex.Bubble.Achievemnts;
 
 using SolneDex.Bubble.Level;
-using SolneDex.Bubble.LevelMap;
 using SolneDex.Bubble.LevelSelect.Map;
 using System;
 using System.Linq;

@@ -5,10 +5,7 @@ using DG.Tweening;
 using UnityEngine;
 using SolneDex.Bubble.Play.Event;
 using UnityEngine.UI;
-using SolneDex.EventSystem;
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.Play.ShootPath;
-using SolneDex.Bubble.Play.StatValue;
 
 namespace SolneDex.Bubble.Play
 {

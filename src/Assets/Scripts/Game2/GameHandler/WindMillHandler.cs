@@ -1,6 +1,4 @@
 using SolneDex.Bubble.Play.Event;
-using TalraLia.Data;
-using SolneDex.Utils;
 
 namespace SolneDex.Bubble.Play.Handler
 {

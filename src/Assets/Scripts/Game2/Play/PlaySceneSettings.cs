@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SolneDex.Bubble.Data;
-using SolneDex.Bubble.GameTutorial;
-using SolneDex.Bubble.GameTutorial.Impl;
 using UnityEngine;
-using SolneDex.Bubble.Play.StatValue;
 
 namespace SolneDex.Bubble
 {

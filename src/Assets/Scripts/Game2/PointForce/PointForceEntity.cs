@@ -1,9 +1,6 @@
 using System;
-using TalraLia.Common;
-using TalraLia.Data;
 using UnityEngine;
 using System.Collections;
-using TalraLia.Pool;
 
 namespace SolneDex.Bubble.Play
 {

@@ -1,5 +1,4 @@
 using System;
-using SolneDex.EventSystem;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dest.Math;
 using DG.Tweening;
-using HighlightingSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using SolneDex.Bubble.DB;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SolneDex.Bubble.GameDef;
 using SolneDex.Bubble.GameUI;
 using SolneDex.Bubble.Play;
 

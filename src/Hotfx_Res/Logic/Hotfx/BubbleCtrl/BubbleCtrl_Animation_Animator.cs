@@ -1,7 +1,5 @@
 using UnityEngine;
-using SolneDex.Bubble.GameDef;
 using SolneDex.Bubble.GameUI;
-using SolneDex.Bubble.Factory;
 
 namespace SolneDex.Bubble.Play.BubbleCtrl
 {

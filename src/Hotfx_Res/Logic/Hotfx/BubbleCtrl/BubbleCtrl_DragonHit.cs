@@ -1,14 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SolneDex.Bubble.Factory;
-using SolneDex.Bubble.GameDef;
-using SolneDex.Bubble.GameUI.GameItem;
-using com.dalrelia.common.datastruct.vector;
 using SolneDex.Bubble.GameUI;
 using UnityEngine.UI;
-using SolneDex.Bubble.GameUI.UI;
 using System;
-using SolneDex.Bubble.Play.Animation;
 using SolneDex.Bubble.Play.Logic;
 using Dest.Math;
 using SolneDex.Bubble.Play.UI;

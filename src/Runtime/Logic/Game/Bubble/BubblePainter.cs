@@ -1,11 +1,6 @@
 using System;
-using SolneDex.Bubble.GameDef;
 using UnityEngine;
-using com.dalrelia.common.datastruct.vector;
-using SolneDex.Bubble.CommonDef;
 using SolneDex.Bubble.Play;
-using SolneDex.Bubble.Factory;
-using SolneDex.Bubble.Sound;
 
 namespace SolneDex.Bubble.Play.UI {
     public static class BubblePainter {

@@ -1,7 +1,6 @@
 namespace SolneDex.Bubble
 {
 	using UnityEngine;
-	using Entry;
 
 	public class BalloonEntity : EntityBase
 	{

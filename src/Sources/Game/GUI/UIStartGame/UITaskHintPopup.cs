@@ -1,6 +1,5 @@
 using SolneDex.Bubble.Audio;
 using SolneDex.Bubble.Data;
-using SolneDex.NGS;
 using SolneDex.UI;
 using SolneDex.UI.InOut;
 using TMPro;

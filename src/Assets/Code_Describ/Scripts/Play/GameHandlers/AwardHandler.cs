@@ -3,8 +3,6 @@ using UnityEngine;
 using Dest.Math;
 using Dest.Pool;
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.Play.Feature.Lava;
-using SolneDex.Bubble.Utilities;
 
 namespace SolneDex.Bubble.Play.Handler
 {

@@ -1,4 +1,3 @@
-using SolneDex.Bubble.Utilities;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play.Handler

@@ -1,6 +1,4 @@
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.UI.Dialogs;
-using SolneDex.Bubble.Utilities;
 
 namespace SolneDex.Bubble.Play.Handler
 {

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Dest.Pool;
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.Play.Feature.Lava;
-using SolneDex.Bubble.Utilities;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play.Handler

@@ -1,5 +1,4 @@
 using Dest.Pool;
-using SolneDex.Bubble.Utilities;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play.Handler

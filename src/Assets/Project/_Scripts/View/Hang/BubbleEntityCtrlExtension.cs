@@ -1,8 +1,6 @@
 using System;
 using SolneDex.Bubble.Play;
-using SolneDex.Bubble.Click;
 using DG.Tweening;
-using SolneDex.Bubble.Config;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SolneDex.Bubble.UI;
 using SolneDex.Bubble.Level;
 using System.Linq;
 using SolneDex.UI;

@@ -1,5 +1,4 @@
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.Page;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play

@@ -11,12 +11,9 @@ using SolneDex.Advertisement;
 using SolneDex.Bubble.Play.Event;
 using SolneDex.Bubble.Audio;
 using SolneDex.Bubble.GameUI;
-using SolneDex.Bubble.Config;
-using SolneDex.Bubble.Net;
 
 using SolneDex.UI;
 using SolneDex.Analytics;
-using SolneDex.NP;
 
 namespace SolneDex.Bubble.Play.Logic
 {

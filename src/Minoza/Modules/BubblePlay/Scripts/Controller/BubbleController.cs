@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.Misc;
-using SolneDex.Bubble.Play.Misc;
 using SolneDex.Bubble.Play.Movement;
 using UnityEngine;
 using Random = UnityEngine.Random;

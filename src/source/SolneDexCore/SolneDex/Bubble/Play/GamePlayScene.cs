@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using SolneDex.Bubble.Menu;
 using SolneDex.Leaderboard;
 using SolneDex.Analytics;
 using SolneDex.Bubble.Level;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SolneDex.Bubble.Config;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play

@@ -4,14 +4,10 @@ using System.Collections.Generic;
 using DG.Tweening;
 using SolneDex.Advertisement;
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.AysncManager;
-using SolneDex.Bubble.Dialog.Event;
 using SolneDex.Bubble.Level;
-using SolneDex.Bubble.Logic;
 using SolneDex.Bubble.Play.Event;
 using SolneDex.Bubble.Play.Handler;
 using SolneDex.Bubble.Play.Logic;
-using SolneDex.Soldevo;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play {

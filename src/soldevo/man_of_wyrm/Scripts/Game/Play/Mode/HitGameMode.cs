@@ -1,5 +1,4 @@
 using SolneDex.Bubble.Audio;
-using SolneDex.Bubble.Logic;
 using SolneDex.Bubble.Play.Event;
 using DG.Tweening;
 using UnityEngine;

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System;
 using SolneDex.Bubble.Audio;
 using Fabric;
-using DTT.AwesomeShoot;
 using EasyEditor;
-using SolneDex.Bubble.Common.Type;
-using SolneDex.Bubble.Play.Matching;
 using SolneDex.Bubble.Play.Event;
-using SolneDex.Bubble.Analytic;
-using SolneDex.Bubble.Play.Layout;
 
 namespace SolneDex.Bubble.Play
 {
