@@ -1,7 +1,8 @@
-// The start program: it plays the engine's part. It takes the options, then reads typed commands,
-// one a line, until `quit` or the end of input.
+// The start program: it plays the engine's part. It takes the options, builds the kernel scene, then
+// reads typed commands, one a line, until `quit` or the end of input.
 using System;
 using System.IO;
+using UnityEngine;
 
 namespace Host
 {
@@ -41,33 +42,25 @@ namespace Host
                 Console.Error.WriteLine("usage: Host [--data DIR] [--level-select grid|map]");
                 return 2;
             }
+            Run(options, Console.In, Console.Out);
+            return 0;
+        }
+
+        /// <summary>Starts the game and runs the commands read from input.</summary>
+        public static void Run(Options options, TextReader input, TextWriter output)
+        {
+            Debug.Sink = (kind, message) => output.WriteLine("[" + kind + "] " + message);
             Directory.CreateDirectory(options.DataDir);
-            var commands = new Commands(Console.Out);
+            Application.persistentDataPath = options.DataDir;
+            Scenes.Register(options);
+            Scenes.Start();
+            var commands = new Commands(output);
             string line;
-            while ((line = Console.In.ReadLine()) != null)
+            while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
             {
                 if (!commands.Run(line)) break;
             }
-            return 0;
-        }
-    }
-
-    /// <summary>Runs the typed commands; false at `quit`.</summary>
-    public class Commands
-    {
-        readonly TextWriter m_out;
-
-        public Commands(TextWriter output) { m_out = output; }
-
-        public bool Run(string line)
-        {
-            string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 0) return true;
-            switch (parts[0])
-            {
-                case "quit": return false;
-                default: m_out.WriteLine("unknown command: " + parts[0]); return true;
-            }
+            output.Flush();
         }
     }
 }

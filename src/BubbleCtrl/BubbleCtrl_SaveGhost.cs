@@ -20,8 +20,8 @@ namespace SolneDex.Bubble.Play.BubbleCtrl
 
         private void OnRemoveNeighborBubble(BubbleEntity bubble, BubbleEntity nbBubble)
         {
-            bool flag = this.FindObjectOfTypeInCache<BubbleFinder>().HasNeighborItem(bubble, checkShooting: false,
-                onlyFindLinkedBubble: true);
+            bool flag = this.FindObjectOfTypeInCache<BubbleFinder>().HasNeighborItem(bubble, needRender: false,
+                needAlive: true);
 
             if (!flag && !bubble.m_isPendingDestroy)
             {

@@ -135,7 +135,7 @@ namespace SolneDex.Bubble.Play
             return m_blockHangDelayTime;
         }
 
-        public float BlockScroll(float delay)
+        public float BlockScroll(float delay = 0.5f)
         {
             m_blockScrollDelayTime = Mathf.Max(m_blockScrollDelayTime, delay);
             return m_blockScrollDelayTime;

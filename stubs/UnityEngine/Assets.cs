@@ -338,7 +338,11 @@ namespace UnityEngine
     {
         public static int vSyncCount;
         public static int antiAliasing;
-        public static void SetQualityLevel(int index) { }
+        static int s_level;
+        public static string[] names => new[] { "Low", "Medium", "High" };
+        public static int GetQualityLevel() => s_level;
+        public static void SetQualityLevel(int index) => s_level = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_level = index;
     }
 
     /// <summary>Reads local files (file:// URLs and paths) at once; no network.</summary>

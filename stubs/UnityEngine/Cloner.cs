@@ -102,7 +102,7 @@ namespace UnityEngine
             var map = new Dictionary<object, object>();
             bool wasBuilding = srcGo.m_activeSelf;
             var clone = Engine.BuildAsset(() => CloneTree(srcGo, map));
-            foreach (var pair in map)
+            foreach (var pair in new List<KeyValuePair<object, object>>(map))
                 if (pair.Key is Component sc) CopyFields(sc, (Component)pair.Value, map);
             clone.name = srcGo.name + "(Clone)";
 

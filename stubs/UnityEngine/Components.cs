@@ -106,6 +106,7 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
 
         public void SetFloat(string name, float value) => m_props[name] = value;
+        public void SetFloat(int nameID, float value) => m_props[nameID.ToString()] = value;
         public float GetFloat(string name) => m_props.TryGetValue(name, out var v) ? (float)v : 0f;
         public void SetColor(string name, Color value) { m_props[name] = value; if (name == "_Color") color = value; }
         public Color GetColor(string name) => m_props.TryGetValue(name, out var v) ? (Color)v : color;
@@ -179,6 +180,7 @@ namespace UnityEngine
         public float length = 1f;
         public WrapMode wrapMode;
         public bool legacy = true;
+        public void SampleAnimation(GameObject go, float time) { }
     }
 
     public class AnimationState

@@ -32,6 +32,8 @@ namespace UnityEngine
         internal static readonly Scene DontDestroyScene = new Scene(-1, "DontDestroyOnLoad");
         static int s_nextSceneHandle = 1;
         static int s_assetDepth;
+        static int s_deferDepth;
+        static readonly List<MonoBehaviour> s_deferred = new List<MonoBehaviour>();
         static float s_fixedAccumulator;
         static bool s_inEndOfFrame;
 
@@ -68,7 +70,7 @@ namespace UnityEngine
         internal static Scene TargetScene => s_buildingScene.IsValid() ? s_buildingScene : s_activeScene;
 
         internal static void Register(GameObject go) { if (!go.m_isAsset) s_objects.Add(go); }
-        internal static List<GameObject> LiveObjects() => s_objects.FindAll(go => !go.m_destroyed);
+        public static List<GameObject> LiveObjects() => s_objects.FindAll(go => !go.m_destroyed);
 
         internal static List<Object> FindObjects(Type type, bool includeInactive)
         {
@@ -169,7 +171,8 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour mb) || c.m_isAsset) return;
             s_behaviours.Add(mb);
-            if (mb.gameObject.activeInHierarchy) Activate(mb);
+            if (s_deferDepth > 0) s_deferred.Add(mb);
+            else if (mb.gameObject.activeInHierarchy) Activate(mb);
         }
 
         /// <summary>Awake once, then OnEnable when enabled.</summary>
@@ -200,7 +203,7 @@ namespace UnityEngine
 
         internal static void OnActiveChanged(GameObject go, bool nowActive)
         {
-            if (go.m_isAsset) return;
+            if (go.m_isAsset || s_deferDepth > 0) return;
             var list = new List<MonoBehaviour>();
             Collect(go.transform, list);
             foreach (var mb in list)
@@ -393,10 +396,22 @@ namespace UnityEngine
             s_scenes.Add(scene);
             if (mode == LoadSceneMode.Single || !s_activeScene.IsValid()) s_activeScene = scene;
             s_buildingScene = scene;
-            try { builder(); }
+            try { Deserialize(builder); }
             finally { s_buildingScene = default(Scene); }
             Time.timeSinceLevelLoad = 0f;
             SceneManager.RaiseLoaded(scene, mode);
+        }
+
+        /// <summary>As Unity loads a scene: every object is made and its fields set, then each is woken in order.</summary>
+        public static void Deserialize(Action build)
+        {
+            s_deferDepth++;
+            try { build(); }
+            finally { s_deferDepth--; }
+            if (s_deferDepth > 0) return;
+            var woken = s_deferred.ToArray();
+            s_deferred.Clear();
+            foreach (var mb in woken) if (!mb.m_destroyed && mb.gameObject.activeInHierarchy) Activate(mb);
         }
 
         internal static bool UnloadScene(string name)

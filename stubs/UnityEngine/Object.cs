@@ -123,7 +123,7 @@ namespace UnityEngine
             var rt = new RectTransform();
             rt.m_gameObject = this;
             rt.m_isAsset = m_isAsset;
-            rt.CopyFrom(old);
+            rt.Replace(old);
             m_components[0] = rt;
             return rt;
         }

@@ -15,6 +15,16 @@ namespace UnityEngine
         Quaternion m_localRotation = Quaternion.identity;
         Vector3 m_localScale = Vector3.one;
 
+        /// <summary>Takes the place of another transform of the same object, as when a RectTransform replaces it.</summary>
+        internal void Replace(Transform o)
+        {
+            CopyFrom(o);
+            m_parent = o.m_parent;
+            if (m_parent != null) m_parent.m_children[m_parent.m_children.IndexOf(o)] = this;
+            foreach (var c in o.m_children) { c.m_parent = this; m_children.Add(c); }
+            o.m_children.Clear();
+        }
+
         internal void CopyFrom(Transform o)
         {
             m_localPosition = o.m_localPosition;
@@ -179,5 +189,22 @@ namespace UnityEngine
             if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
             else sizeDelta = new Vector2(sizeDelta.x, size);
         }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class RectTransformUtility
+    {
+        /// <summary>A screen point in the rectangle's local space, through the camera that sees it (null: overlay).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 world = cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+            => cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint;
     }
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
 using DG.Tweening;
+using SolneDex;
 
 public static class AdLayoutHelper
 {

@@ -31,7 +31,7 @@ namespace SolneDex.Bubble.Play
             transform.localScale = new Vector3(startScale, startScale, 1f);     //等于2时的效果
 
             var controlPos = startPos;
-            controlPos.y -= gamePlay.m_gameLevel.m_cellRadius * 2;
+            controlPos.y -= gamePlay.m_gameLevel.m_bubbleCellRadius * 2;
             controlPos.x = (targetPositon.x - startPos.x) / 2 + startPos.x;
 
             float duration = 1.5f;

@@ -267,7 +267,7 @@ namespace SolneDex.Bubble.Play
         {
             // 是否有泡泡正在射出
             // 正在发射的时候不允许再发射
-            if (m_logicManager.m_shootLogic.m_blockReason != BubbleShootLogic.BlockReason.Unlocked)
+            if (m_logicManager.m_shootLogic.m_blockReason != ShootLogic.BlockReasonType.None)
             {
                 return true;
             }
@@ -289,7 +289,7 @@ namespace SolneDex.Bubble.Play
             }
 
             var target = gameMode.m_gameTarget;
-            var surplus = target.m_maxCollectionCount - target.m_curCollectionCount;
+            var surplus = target is HitGameTarget ? target.m_curCollectionCount : target.m_maxCollectionCount - target.m_curCollectionCount;
             if (target.m_targetIsOnGoingNum >= surplus)
             {
                 return true;

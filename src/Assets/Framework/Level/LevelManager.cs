@@ -326,7 +326,7 @@ namespace SolneDex.Bubble.Level
 
 
 
-        public bool UnLockLevel(int levelName, int coinToUnlock)
+        public bool UnLockLevel(int levelName, int coinToUnlock = 0)
         {
             LevelItemInfo levelInfo = GetlevelInfo(levelName);
             if (levelInfo == null)
@@ -378,7 +378,7 @@ namespace SolneDex.Bubble.Level
             return true;
         }
 
-        public bool UnLockEpisode(int episodeName, float withTime, int withCoin)
+        public bool UnLockEpisode(int episodeName, float withTime, int withCoin = 0)
         {
             EpisodeInfo episodeInfo = GetEpisodeInfo(episodeName);
             if (episodeInfo == null)

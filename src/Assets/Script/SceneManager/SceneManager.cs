@@ -11,6 +11,7 @@ namespace SolneDex.Bubble
         public SceneManager()
         {
         }
+        public static SceneManager Instance { get { return CachedMonoBehavior<SceneManager>.Instance; } }
 
         Dictionary<SceneInfo.Type, SceneLoader> SceneLoader { get; set; }
 

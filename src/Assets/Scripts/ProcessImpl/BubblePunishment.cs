@@ -38,7 +38,7 @@ namespace SolneDex.Bubble.Play
             m_spawnPointList = new List<Vector2>(11);
             for (int i = 0; i < 11; i++)
             {
-                float x = i*gameLevel.m_cellRadius*2 + gameLevel.m_playArea.min.x+gameLevel.m_cellRadius;
+                float x = i*gameLevel.m_bubbleCellRadius*2 + gameLevel.m_playArea.min.x+gameLevel.m_bubbleCellRadius;
                 m_spawnPointList.Add(new Vector2(x,y));
             }
             
@@ -74,10 +74,11 @@ namespace SolneDex.Bubble.Play
                     yield return new WaitForSeconds ( 0.5f );  
                     curSpawnPoint.Shuffle();
                 }
-                if (gameState.m_resultType != GameState.ResultType.Normal)
+                if (gameState.m_resultType != GameResultType.None)
                 {
                     //游戏已经失败或者胜利
                     m_curPunishmentCount = 0;
+                    shootLogic.UnBlock( Logic.ShootLogic.BlockReasonType.BubblePunishment );
                     yield break;
                 }
                 if (gameState.m_state != GameState.State.Running)
@@ -106,7 +107,7 @@ namespace SolneDex.Bubble.Play
                     ammoBubble = bubble;
                 }
                 curShootCount++;
-                Vector3 position = curSpawnPoint[curShootCount];
+                Vector3 position = curSpawnPoint[curShootCount - 1];
                 position.z = 3f;
                 ammoBubble.SetSpawnReason(BubbleSpawnSourceType.Punishment);
                 shootManager.ShootBubble(ammoBubble, direction, 10, position,false);

@@ -52,7 +52,7 @@ namespace SolneDex.Bubble.Play
 
             m_rootTr.gameObject.SetActive(true);
 
-            string levelName = CachedMonoBehavior<PlaySceneSettings>.Instance.m_levelName;
+            int levelName = CachedMonoBehavior<PlaySceneSettings>.Instance.m_levelName;
             m_curTutorial.m_levelIndex = levelName;
             m_curTutorial.gameObject.SetActive(false);
 

@@ -5,6 +5,7 @@ namespace SolneDex.Bubble.Play
 {
     public class GameFactory : MonoBehaviour
     {
+        public static GameFactory Instance { get { return CachedMonoBehavior<GameFactory>.Instance; } }
         public GamePlayResource m_resource;
         BubbleController[] m_bubbleControllers;
 

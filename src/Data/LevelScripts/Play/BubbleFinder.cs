@@ -7,6 +7,7 @@ namespace SolneDex.Bubble.Play
 {
     public class BubbleFinder : MonoBehaviour
     {
+        public static BubbleFinder Instance { get { return CachedMonoBehavior<BubbleFinder>.Instance; } }
         internal int m_searchTopOffset { get; set; }
         
         // for findMatchBubble

@@ -65,7 +65,7 @@ namespace SolneDex.Bubble.GameUI
             m_propImg.overrideSprite     = infoObj.m_icon;
             m_titleText.text             = infoObj.m_title;
             m_descText.text              = infoObj.m_desc;
-            m_coinText.text              = infoObj.m_coin.ToString();
+            m_coinText.text              = (infoObj.m_coin * infoObj.m_count).ToString();
             m_propCount.text             = string.Format("X{0}", infoObj.m_count);
             m_propCount.gameObject.SetActive(infoObj.m_count > 1);
 

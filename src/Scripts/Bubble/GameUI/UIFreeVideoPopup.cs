@@ -111,6 +111,7 @@ namespace SolneDex.Bubble.GameUI
         void OnDisable()
         {
             m_onButtonFreeClickEvent = null;
+            m_onButtonCoinClickEvent = null;
         }
     }
 }

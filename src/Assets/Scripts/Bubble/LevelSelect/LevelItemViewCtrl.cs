@@ -55,6 +55,7 @@ namespace SolneDex.Bubble.LevelSelect
 
         public void Init()
         {
+            m_levelManager = LevelManager.Instance;
             gameObject.SetActive(false);
 
             m_pageScroll.m_onCurrentPageViewItemChangedEvent += OnCurrentLevelItemPageChanged;

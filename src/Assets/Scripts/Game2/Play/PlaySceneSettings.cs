@@ -15,6 +15,7 @@ namespace SolneDex.Bubble
 
     public class PlaySceneSettings : MonoBehaviour
     {
+        public static PlaySceneSettings Instance { get { return CachedMonoBehavior<PlaySceneSettings>.Instance; } }
         //控制是否是从关卡页面加载的场景
         public bool m_isFromLevelScene;
 

@@ -116,7 +116,7 @@ namespace SolneDex.Bubble.Play
 
             if (comboCount > 0 && comboCount < 10)
             {
-                comboNumSpriteRenders[0].sprite = m_numSprites[comboCount - 1];
+                comboNumSpriteRenders[0].sprite = m_numSprites[comboCount];
                 comboNumSpriteRenders[0].gameObject.SetActive(true);
             }
             else if (comboCount >= 10 && comboCount < 100)
@@ -193,7 +193,7 @@ namespace SolneDex.Bubble.Play
             }
 
             IsShowingCombo = false;
-            transform.DOKill();
+            m_uiRoot.DOKill();
             m_uiRoot.DOLocalMove(m_hideLocalPosition, hideSpeed).SetSpeedBased().OnComplete(
             delegate
             {

@@ -216,7 +216,7 @@ namespace SolneDex.Bubble.Play
             }
 
             IsShowingCombo = false;
-            transform.DOKill();
+            m_uiRoot.DOKill();
 
             m_uiRoot.DOLocalMove(m_hideLocalPosition, hideSpeed).SetSpeedBased().OnComplete(
             delegate

@@ -21,6 +21,8 @@ namespace SolneDex.Advertisement
 			FAIL = 9,
 			LOADING = 10
 		}
+		// interstitial order (position) of the pause page: one on opening, one 0.5 s later
+		public static class GameInterstitialAds { public const int Paused = 0; public const int PausedDelayed = 1; }
 		public event Action m_onBannerVisibleChanged;
 
 		private Action<int> m_onOfferAdRewardCompeted;

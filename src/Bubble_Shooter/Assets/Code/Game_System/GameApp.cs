@@ -153,6 +153,7 @@ namespace SolneDex.Bubble
             }
 
         }
+        void ShowDefaultScene() { CachedMonoBehavior<SceneManager>.Instance.LoadScene(SceneInfo.Type.MainMenu); }
 
 
 

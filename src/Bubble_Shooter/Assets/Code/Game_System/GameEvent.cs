@@ -107,7 +107,7 @@ namespace SolneDex.Bubble
 
 		//显示或者隐藏小动物
 		public static event System.Action<Vector3,bool> m_spawnGadgetEvent;
-		public static void SpawnGadget(Vector3 fromPos, bool fromRandomPos)
+		public static void SpawnGadget(Vector3 fromPos = default(Vector3), bool fromRandomPos = true)
 		{
 			if (m_spawnGadgetEvent != null)
 				m_spawnGadgetEvent (fromPos, fromRandomPos);

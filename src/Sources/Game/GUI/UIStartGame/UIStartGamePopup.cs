@@ -118,7 +118,7 @@ namespace SolneDex.Bubble.GameUI
                 }
                 
                 bool isPreBooster = true;
-                if (saleItemInfo.m_name != GameItemInfo.Name.None)
+                if (saleItemInfo.m_name != GameItem.Type.None)
                 {
                     var itemInfoMgr = ResourceManager.Instance.m_gameItemInfo;
                     GameItemInfo.Item itemInfo = itemInfoMgr.GetItemInfo(saleItemInfo.m_name);
@@ -151,7 +151,7 @@ namespace SolneDex.Bubble.GameUI
                 }
                 
                 bool isPreBooster = true;
-                if (saleItemInfo.m_name != GameItemInfo.Name.None)
+                if (saleItemInfo.m_name != GameItem.Type.None)
                 {
                     var itemInfoMgr = ResourceManager.Instance.m_gameItemInfo;
                     GameItemInfo.Item itemInfo = itemInfoMgr.GetItemInfo(saleItemInfo.m_name);

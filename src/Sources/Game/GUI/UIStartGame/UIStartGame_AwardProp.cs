@@ -136,7 +136,7 @@ namespace SolneDex.Bubble.GameUI
                 bool isBuyed = uiItem.m_selectedImg.gameObject.activeSelf;
                 bool isPreBooster = true;
                 
-                if (saleItem.m_name != GameItemInfo.Name.None)
+                if (saleItem.m_name != GameItem.Type.None)
                 {
                     var gameItemInfomgr = ResourceManager.Instance.m_gameItemInfo;
                     GameItemInfo.Item itemInfo = gameItemInfomgr.GetItemInfo(saleItem.m_name);

@@ -100,7 +100,7 @@ namespace SolneDex.Bubble.GameUI
 
         private void OnAnimationComplete(Spine.AnimationState state, int trackIndex, int loopCount)
         {
-            var nameAnimation = state.GetCurrent(trackIndex).animation.name;
+            var nameAnimation = state.GetCurrent(trackIndex).Animation.Name;
             if (nameAnimation == m_entryLuckAnimationName)
             {
                 m_animation.AnimationState.SetAnimation(0, m_luckedAnimationName, true);

@@ -108,7 +108,7 @@ namespace SolneDex.Bubble.Play
 
             var logicManager = this.FindObjectOfTypeInCache<LogicManager>();
             var blockReason = logicManager.m_shootLogic.m_blockReason;
-            if (blockReason != GameShootLogic.BlockReason.None)
+            if (blockReason != ShootLogic.BlockReasonType.None)
             {
                 return;
             }
@@ -224,6 +224,7 @@ namespace SolneDex.Bubble.Play
 
         void OnComsumeInventoryItem(OnComsumeInventoryItemEvent e)
         {
+            if (this.FindObjectOfTypeInCache<BoosterBarManager>() != null) { return; } // the booster bar manager consumes it
             var inventory = m_player.m_inventory;
             var itemType = e.itemType;
             if (e.itemType != GameItem.Type.None)
@@ -246,7 +247,7 @@ namespace SolneDex.Bubble.Play
             {
                 var info = ResourceManager.Instance.m_saleItemInfo;
                 var item = info.GetItemByGameItemType(itemType, SaleItemInfo.SaleAt.Shop | SaleItemInfo.SaleAt.PreGame | SaleItemInfo.SaleAt.InGame);
-                int price = item.m_coin / item.m_count;
+                int price = item.m_coin;
                 var analytics = CachedMonoBehavior<GameAnalyticsManager>.Instance;
                 analytics.UseProp(itemType.ToString(), 1, price);
             }

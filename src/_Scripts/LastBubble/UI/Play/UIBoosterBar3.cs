@@ -143,7 +143,7 @@ namespace SolneDex.Bubble.Play
         {
             var logicManager = this.FindObjectOfTypeInCache<LogicManager>();
             var blockReason = logicManager.m_shootLogic.m_blockReason;
-            if (blockReason != GameShootLogic.BlockReason.None)
+            if (blockReason != ShootLogic.BlockReasonType.None)
             {
                 return;
             }
@@ -155,7 +155,7 @@ namespace SolneDex.Bubble.Play
             {
                 return;
             }
-            BubbleType.Type bubbleType = BubbleUtility.ItemTypeToBubbleType(itemType);
+            BubbleType.Type bubbleType = UIBoosterBar.ItemTypeToBubbleType(itemType);
             
             GameEvent.OnPlayerClickBoosterItem(itemType, bubbleType,false);
         }

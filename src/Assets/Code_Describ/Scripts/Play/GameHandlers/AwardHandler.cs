@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Dest.Math;
-using Dest.Pool;
 using SolneDex.Bubble.Audio;
 
 namespace SolneDex.Bubble.Play.Handler

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Dest.Pool;
 using SolneDex.Bubble.Audio;
 using UnityEngine;
 
@@ -36,7 +35,7 @@ namespace SolneDex.Bubble.Play.Handler
                 default:
                     if(bubble.HasAttr(BubbleAttrFlagType.Ice))
                     {
-                        bubble.RemoveAttr(BubbleAttrFlagType.Ice);
+                        bubble.m_bubbleCtrl.UnFreeze(bubble, true);
                         return false;
                     }
 

@@ -1,6 +1,5 @@
 using System;
 using Dest.Math;
-using Dest.Pool;
 using SolneDex.Bubble.Audio;
 using UnityEngine;
 

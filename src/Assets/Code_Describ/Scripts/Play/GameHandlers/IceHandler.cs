@@ -1,4 +1,3 @@
-using Dest.Pool;
 using UnityEngine;
 
 namespace SolneDex.Bubble.Play.Handler

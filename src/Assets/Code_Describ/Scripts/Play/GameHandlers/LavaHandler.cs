@@ -1,5 +1,4 @@
 using System;
-using Dest.Pool;
 using SolneDex.Bubble.Audio;
 using UnityEngine;
 
@@ -34,7 +33,7 @@ namespace SolneDex.Bubble.Play.Handler
             var hitBubble = lavaBubble.m_fromBubbleAmmo.m_bubbleGraphic.m_movement.m_hitBubble;
 
             var foundList = ListPool<BubbleEntity>.Get();
-            m_bubbleFinder.FindBubbleCanbeLava(lavaBubble, hitBubble, foundList, lavaCount: 3);
+            m_bubbleFinder.FindBubbleCanbeLava(lavaBubble, hitBubble, foundList, maxCount: 3, requireActive: false);
 
             if(lavaBubble.m_isAttachingPlayerBubble)
             {

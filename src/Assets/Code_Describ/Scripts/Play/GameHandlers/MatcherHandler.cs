@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dest.Pool;
 using SolneDex.Bubble.Audio;
 using UnityEngine;
 

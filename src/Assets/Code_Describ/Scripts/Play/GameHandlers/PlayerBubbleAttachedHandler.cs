@@ -1,4 +1,3 @@
-using Dest.Pool;
 using SolneDex.Bubble.Audio;
 using UnityEngine;
 

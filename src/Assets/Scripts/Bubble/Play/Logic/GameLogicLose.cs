@@ -310,7 +310,7 @@ namespace SolneDex.Bubble.Play.Logic
 			}
 
 			// Post a game exited event.
-			playScene.Publish<OnGameExitEvent>();
+			playScene.Publish(new OnGameExitEvent());
 
 			// Destroy bubbles
 			playScene.m_gameLevel.DestroyAllBubbles();

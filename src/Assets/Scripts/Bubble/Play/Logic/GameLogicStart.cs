@@ -202,6 +202,8 @@ namespace SolneDex.Bubble.Play.Logic
 			if (m_alphaPlane != null) {
 				m_alphaPlane.PlayHideAnim(1);
 			}
+			BaseTutorial tutorial = TutorialManager.Instance != null ? TutorialManager.Instance.GetTutorialForLevel(playSettings.m_levelName) : null;
+			if (tutorial != null) { tutorial.ShowTutorial(); }
 		}
 
 		void CacheList()

@@ -73,7 +73,7 @@ namespace SolneDex.Bubble.LevelSelect
 
         IEnumerator ShowMenuScene( float delay )
         {
-            SceneManager.Instance.LoadScene( Bubble.SceneInfo.Type.MainMenu, null, delay );
+            SceneManager.Instance.LoadScene( SceneInfo.Type.MainMenu, null, delay );
             yield break;
         }
 
@@ -148,6 +148,7 @@ namespace SolneDex.Bubble.LevelSelect
         {
             m_topBar = this.FindObjectOfTypeInCache<GameUI.UITopBar>();
             m_topBar.Hide( true );
+            m_mapEpisodeManager.SetupLevel();
 
             yield break;
         }

@@ -33,7 +33,7 @@ namespace SolneDex.Bubble.Play
         
         public Sprite GetColorSprite(BubbleColor.Color c)
         {
-            if(c == BubbleColor.Color.NONE)
+            if(c == BubbleColor.Color.None)
             {
                 Debug.LogError("cannot get sprite for color none");
                 return null;
@@ -48,7 +48,7 @@ namespace SolneDex.Bubble.Play
         }
         public Material GetColorMaterial(BubbleColor.Color c)
         {
-            if (c == BubbleColor.Color.NONE)
+            if (c == BubbleColor.Color.None)
             {
                 return m_colorMaterialList[m_colorMaterialList.Count - 1];
             }

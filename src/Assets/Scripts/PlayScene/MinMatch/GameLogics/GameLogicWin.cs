@@ -256,7 +256,7 @@ namespace SolneDex.Bubble.Play.Logic
             yield return new WaitForSeconds(0.5f);
 
 
-            m_playScene.Publish<OnGameExitEvent>();
+            m_playScene.Publish(new OnGameExitEvent());
 
             m_playScene.m_gameLevel.DestroyAllBubbles();
 

@@ -41,16 +41,16 @@ namespace SolneDex.UI.InOut
 			public UIBaseAnimationType m_baseAnimType;
 			[NonSerialized]
 			public InOutAnimationSetInfo m_animSet;
-			public TriggerEventBase m_onStartTriggerEvent;
-			public TriggerEventBase m_onCompleteTriggerEvent;
+			public TriggerEventBase m_onStartTriggerEvent = new TriggerEventBase();
+			public TriggerEventBase m_onCompleteTriggerEvent = new TriggerEventBase();
 		};
 
 		[Serializable]
 		public class InOutAnimationSetInfo
 		{
 			public UIAnimationType m_type;
-			public TriggerEventSet m_onAnimtionStartEvent;
-			public TriggerEventSet m_onAnimtionCompleteEvent;
+			public TriggerEventSet m_onAnimtionStartEvent = new TriggerEventSet();
+			public TriggerEventSet m_onAnimtionCompleteEvent = new TriggerEventSet();
 			public InOutAnimationInfo[] m_animations;
 		};
 

@@ -78,7 +78,7 @@ namespace SolneDex.UI
 			return GetFirstActivePopup() != null;
 		}
 
-		public UIPopup PushPopup(UIPopupNameType name, bool hidePre, bool instant)
+		public UIPopup PushPopup(UIPopupNameType name, bool hidePre = false, bool instant = false)
 		{
 			var popup = GetPopupByName(name);
 			PushPopup(popup, hidePre, instant);
@@ -158,7 +158,7 @@ namespace SolneDex.UI
 			m_popupList[(int)popup.m_popupName] = null;
 		}
 
-		public UIPopup ShowPopup(UIPopupNameType name, bool instant)
+		public UIPopup ShowPopup(UIPopupNameType name, bool instant = false)
 		{
 			var popup = GetPopupByName(name);
 			if (popup != null)
@@ -168,7 +168,7 @@ namespace SolneDex.UI
 			return popup;
 		}
 
-		public UIPopup HidePopup(UIPopupNameType name, bool instant)
+		public UIPopup HidePopup(UIPopupNameType name, bool instant = false)
 		{
 			var popup = GetPopupByName(name);
 			if (popup != null)
@@ -178,7 +178,7 @@ namespace SolneDex.UI
 			return popup;
 		}
 
-		public UIPopup HidePopup(UIPopup popup, bool instant)
+		public UIPopup HidePopup(UIPopup popup, bool instant = false)
 		{
 			if (popup != null)
 			{

@@ -49,8 +49,8 @@ namespace SolneDex.UI.InOut
             public ButtonAnimationSetInfo m_animSet;
 
             //Trigger Event
-            public TriggerEventBase m_onStartTriggerEvent;
-            public TriggerEventBase m_onCompleteTriggerEvent;
+            public TriggerEventBase m_onStartTriggerEvent = new TriggerEventBase();
+            public TriggerEventBase m_onCompleteTriggerEvent = new TriggerEventBase();
         }
 
 
@@ -58,8 +58,8 @@ namespace SolneDex.UI.InOut
         public class ButtonAnimationSetInfo
         {
             public UIButtonAnimType m_type;
-            public TriggerEventSet m_onAnimtionStartEvent;
-            public TriggerEventSet m_onAnimtionCompleteEvent;            
+            public TriggerEventSet m_onAnimtionStartEvent = new TriggerEventSet();
+            public TriggerEventSet m_onAnimtionCompleteEvent = new TriggerEventSet();            
             public ButtonAnimationInfo[] m_animations;
         }
 

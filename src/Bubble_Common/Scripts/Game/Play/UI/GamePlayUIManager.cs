@@ -119,7 +119,7 @@ namespace SolneDex.Bubble.Play
             m_bottomInventoryAnimation.gameObject.SetActive(false);
         }
 
-        public void ShowBottomInventory(bool instant)
+        public void ShowBottomInventory(bool instant = false)
         {
             m_bottomInventoryAnimation.gameObject.SetActive(true);
             m_bottomInventoryAnimation.PlayAnimation(UIAnimationType.In, instant);

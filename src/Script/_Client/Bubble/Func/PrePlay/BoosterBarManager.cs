@@ -91,7 +91,7 @@ namespace SolneDex.Bubble.Play
             }
             else
             {
-                var itemType = BubbleUtility.BubbleTypeToItemType(e.bubbleType);
+                var itemType = UIBoosterBar.BubbleTypeToItemType(e.bubbleType);
                 if (itemType == GameItem.Type.None)
                 {
                     return;
@@ -105,7 +105,7 @@ namespace SolneDex.Bubble.Play
                 var saleItemInfo = ResourceManager.Instance.m_saleItemInfo;
                 var saleItem = saleItemInfo.GetItemByGameItemType(gameItemType,
                     SaleItemInfo.SaleAt.Shop | SaleItemInfo.SaleAt.PreGame | SaleItemInfo.SaleAt.InGame);
-                int coinValue = saleItem.m_coin / saleItem.m_count;
+                int coinValue = saleItem.m_coin;
 
                 var gameAnalyticsManager = this.FindObjectOfTypeInCache<Analytics.GameAnalyticsManager>();
                 gameAnalyticsManager.UseProp(gameItemType.ToString(), 1, coinValue);

@@ -31,7 +31,7 @@ namespace SolneDex.Bubble
         {
             if (Singleton<GameApp>.Instance == null)
             {
-                yield return SceneManager.LoadSceneAsync(Definition.KernelSceneName, LoadSceneMode.Additive);
+                yield return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(Definition.KernelSceneName, LoadSceneMode.Additive);
             }
             while (Singleton<GameApp>.Instance == null || !Singleton<GameApp>.Instance.m_isKernelLoaded)
             {

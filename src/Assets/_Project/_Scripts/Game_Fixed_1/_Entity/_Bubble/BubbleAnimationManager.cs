@@ -20,7 +20,7 @@ namespace SolneDex.Bubble.Play
             m_scoreManager = this.FindObjectOfTypeInCache<BubbleScoreManager>();
         }
 
-        public void ShowMatchAnimation(BubbleEntity bubble, float delay)
+        public void ShowMatchAnimation(BubbleEntity bubble, float delay = 0f)
         {
             StartCoroutine(MatchAnimationCoroutine(bubble, delay));
         }
@@ -106,7 +106,7 @@ namespace SolneDex.Bubble.Play
             return particle.gameObject;
         }
 
-        public void ShowCollectedAnimation(BubbleEntity bubble, float delay)
+        public void ShowCollectedAnimation(BubbleEntity bubble, float delay = 0f)
         {
             StartCoroutine(CollectedAnimationCoroutine(bubble, delay));
         }

@@ -13,6 +13,7 @@ using UnityEngine;
 namespace SolneDex.Bubble.Play {
 	// 消消樂遊戲主流程
 	public abstract class GameMode : MonoBehaviour {
+		public static GameMode Instance { get { return CachedMonoBehavior<GameMode>.Instance; } }
 
 		public abstract GameModeType m_modeType { get; }
 

@@ -290,7 +290,7 @@ namespace SolneDex.Bubble.Play
             var secondAmmo = secondSlot.m_bubble;
             if (firstAmmo == null || secondAmmo == null) return false;
             if (firstAmmo.m_spawnSource == BubbleSpawnSourceType.Inventory || firstAmmo.m_spawnSource == BubbleSpawnSourceType.Tutorials) return false;
-            if (firstAmmo.m_attr != BubbleAttrFlagType.None) return false; //Have shield or fire
+            if (firstAmmo.m_attr != (uint)BubbleAttrFlagType.None) return false; //Have shield or fire
             firstSlot.ConsumeAmmo();
             secondSlot.ConsumeAmmo();
             firstSlot.FillTargetSlot(firstAmmo, -1);
@@ -827,7 +827,7 @@ namespace SolneDex.Bubble.Play
             }
 
             m_shooterIndicator.setColor(color);
-            m_shooterIndicator.bubbleRadius = GameLevel.Instance.m_cellRadius;
+            m_shooterIndicator.bubbleRadius = GameLevel.Instance.m_bubbleCellRadius;
         }
 
 

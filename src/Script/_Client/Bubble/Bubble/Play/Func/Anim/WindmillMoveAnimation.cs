@@ -26,6 +26,10 @@ namespace SolneDex.Bubble.Play.Anim
             }
             windmill.m_isWindmillMoving = true;
             windmill.m_windmillMoveCount = 1;
+            windmill.m_chainPoint.Clear(); // the ring of board cells around the windmill, counter-clockwise
+            foreach (var dir in HexPoint.MainDirections)
+                if (CachedMonoBehavior<BubbleFinder>.Instance.IsValidPoint(windmill.m_gridSpace.m_hexPoint + dir))
+                    windmill.m_chainPoint.Add(windmill.m_gridSpace.m_hexPoint + dir);
             StartCoroutine(RotateWindmillCoroutine(windmill));
             StartCoroutine(RotateWindmillNeigborCoroutine(windmill));
         }
@@ -80,7 +84,7 @@ namespace SolneDex.Bubble.Play.Anim
         private void MoveNeighborBubble(BubbleEntity bubble, Vector2 pos, float t)
         {
             var tr = bubble.m_gridSpaceUI.m_cachedTr;
-            if(bubble.m_gridSpace.m_groupType != SpaceType1.Normal)
+            if(bubble.m_gridSpace.m_groupType != BubbleGroupType.Single)
                 Debug.LogError("bug");
             pos = tr.parent.InverseTransformPoint(pos);
             if (bubble.m_bubbleGraphic != null)

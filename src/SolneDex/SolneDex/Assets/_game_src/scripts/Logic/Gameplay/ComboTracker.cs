@@ -5,6 +5,7 @@ namespace SolneDex.Bubble.Play
     //bubble combo tracker
     public class ComboTracker : MonoBehaviour
     {
+        public static ComboTracker Instance { get { return CachedMonoBehavior<ComboTracker>.Instance; } }
         public bool m_showComboEffect;
         public int m_comboCount { get; private set; }
         public bool m_isSuperMode { get; private set; }

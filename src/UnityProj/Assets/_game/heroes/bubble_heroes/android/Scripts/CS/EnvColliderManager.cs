@@ -47,7 +47,7 @@ namespace SolneDex.Bubble.Play
 
         private void SetupCollider()
         {
-            float roofHeight = m_gameLevel.RoofHeightInBubbleObject + m_gameLevel.m_cellRadius;
+            float roofHeight = m_gameLevel.RoofHeightInBubbleObject + m_gameLevel.m_bubbleCellRadius;
 
             var gMode = CachedMonoBehavior<GameMode>.Instance;
             var levelScroll = CachedMonoBehavior<LevelScroll>.Instance;
@@ -129,7 +129,7 @@ namespace SolneDex.Bubble.Play
                     new Vector2(rightX, 0f),
                 };
 
-                topTrigger.transform.localPosition = new Vector2(0, levelScroll.m_roofLimitedHeight + m_gameLevel.m_cellRadius);
+                topTrigger.transform.localPosition = new Vector2(0, levelScroll.m_roofLimitedHeight + m_gameLevel.m_bubbleCellRadius);
             }
             else
             {

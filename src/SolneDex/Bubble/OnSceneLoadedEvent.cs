@@ -1,0 +1,7 @@
+namespace SolneDex.Bubble
+{
+    public struct OnSceneLoadedEvent
+    {
+        public BaseScene scene;
+    }
+}

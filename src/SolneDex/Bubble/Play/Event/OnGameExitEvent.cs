@@ -1,0 +1,9 @@
+namespace SolneDex.Bubble.Play.Event
+{
+    /// <summary>
+    /// The play scene is left.
+    /// </summary>
+    public class OnGameExitEvent
+    {
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for the Adjust analytics SDK (com.adjust.sdk): own code, written from the game's calls. Nothing is
+// sent anywhere: the start and each tracked event are logged ("adjust: ...").
+using UnityEngine;
+
+namespace com.adjust.sdk
+{
+    public enum AdjustLogLevel { Verbose = 1, Debug, Info, Warn, Error, Assert, Suppress }
+
+    public enum AdjustEnvironment { Sandbox, Production }
+
+    public class AdjustEvent
+    {
+        public readonly string eventToken;
+        public AdjustEvent(string eventToken) { this.eventToken = eventToken; }
+    }
+
+    /// <summary>The SDK's scene object: set up from its fields when it wakes, as the real one starts itself.</summary>
+    public class Adjust : MonoBehaviour
+    {
+        public string appToken = "";
+        public AdjustLogLevel logLevel = AdjustLogLevel.Info;
+        public AdjustEnvironment environment = AdjustEnvironment.Sandbox;
+
+        void Awake()
+        {
+            Debug.Log("adjust: start app " + appToken + " " + environment + " log " + logLevel);
+        }
+
+        public static void trackEvent(AdjustEvent adjustEvent)
+        {
+            if (adjustEvent != null) Debug.Log("adjust: event " + adjustEvent.eventToken);
+        }
+    }
+}

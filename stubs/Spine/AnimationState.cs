@@ -1,0 +1,149 @@
+// Stand-in for the Spine runtime's animation state (Spine, the pre-3.5 API the game calls): own code, written
+// from the game's calls. No skeleton data is loaded, so every animation lasts a placeholder second. A track holds
+// one entry and a queue; a non-looping entry completes at its end and then leaves its track (unless another is
+// queued); a looping one completes at each loop.
+using System.Collections.Generic;
+
+namespace Spine
+{
+    public class Animation
+    {
+        public const float PlaceholderDuration = 1f;
+        public readonly string name;
+        public readonly float duration;
+
+        public Animation(string name, float duration) { this.name = name; this.duration = duration; }
+        public string Name => name;
+        public float Duration => duration;
+    }
+
+    public class TrackEntry
+    {
+        internal readonly List<TrackEntry> m_queue = new List<TrackEntry>();
+        public readonly Animation animation;
+
+        public event AnimationState.StartEndDelegate Start, End;
+        public event AnimationState.CompleteDelegate Complete;
+
+        internal TrackEntry(Animation animation, int trackIndex, bool loop, float delay)
+        {
+            this.animation = animation;
+            TrackIndex = trackIndex;
+            Loop = loop;
+            Delay = delay;
+        }
+
+        public Animation Animation => animation;
+        public int TrackIndex { get; }
+        public bool Loop { get; set; }
+        /// <summary>For a queued entry: seconds after the previous entry started (0 or less: at its end).</summary>
+        public float Delay { get; set; }
+        public float Time { get; set; }
+        public float TimeScale { get; set; } = 1f;
+        public bool IsComplete => Time >= animation.duration;
+
+        internal void RaiseStart(AnimationState state) => Start?.Invoke(state, TrackIndex);
+        internal void RaiseEnd(AnimationState state) => End?.Invoke(state, TrackIndex);
+        internal void RaiseComplete(AnimationState state, int loopCount) => Complete?.Invoke(state, TrackIndex, loopCount);
+        public override string ToString() => animation.name;
+    }
+
+    public class AnimationState
+    {
+        public delegate void StartEndDelegate(AnimationState state, int trackIndex);
+        public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
+
+        readonly List<TrackEntry> m_tracks = new List<TrackEntry>();
+        public float TimeScale { get; set; } = 1f;
+
+        public event StartEndDelegate Start, End;
+        public event CompleteDelegate Complete;
+
+        public TrackEntry GetCurrent(int trackIndex) => trackIndex >= 0 && trackIndex < m_tracks.Count ? m_tracks[trackIndex] : null;
+
+        /// <summary>Plays at once on the track: what played there ends and its queue is dropped.</summary>
+        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        {
+            var entry = new TrackEntry(new Animation(animationName, Animation.PlaceholderDuration), trackIndex, loop, 0f);
+            SetCurrent(trackIndex, entry);
+            return entry;
+        }
+
+        /// <summary>Queues after the track's last entry; plays at once on an empty track.</summary>
+        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
+        {
+            var current = GetCurrent(trackIndex);
+            if (current == null) return SetAnimation(trackIndex, animationName, loop);
+            var entry = new TrackEntry(new Animation(animationName, Animation.PlaceholderDuration), trackIndex, loop, delay);
+            current.m_queue.Add(entry);
+            return entry;
+        }
+
+        public void ClearTrack(int trackIndex)
+        {
+            var current = GetCurrent(trackIndex);
+            if (current == null) return;
+            m_tracks[trackIndex] = null;
+            current.m_queue.Clear();
+            RaiseEnd(current);
+        }
+
+        public void ClearTracks()
+        {
+            for (int i = 0; i < m_tracks.Count; i++) ClearTrack(i);
+        }
+
+        void SetCurrent(int trackIndex, TrackEntry entry)
+        {
+            while (m_tracks.Count <= trackIndex) m_tracks.Add(null);
+            var old = m_tracks[trackIndex];
+            m_tracks[trackIndex] = entry;
+            if (old != null)
+            {
+                old.m_queue.Clear();
+                RaiseEnd(old);
+            }
+            entry.RaiseStart(this);
+            Start?.Invoke(this, trackIndex);
+        }
+
+        void RaiseEnd(TrackEntry entry)
+        {
+            entry.RaiseEnd(this);
+            End?.Invoke(this, entry.TrackIndex);
+        }
+
+        /// <summary>Advances every track: completions first (the entry is still current then), then a queued entry
+        /// takes over, or a finished non-looping one leaves.</summary>
+        public void Update(float delta)
+        {
+            delta *= TimeScale;
+            for (int i = 0; i < m_tracks.Count; i++)
+            {
+                var entry = m_tracks[i];
+                if (entry == null) continue;
+                float before = entry.Time, length = entry.animation.duration;
+                entry.Time += delta * entry.TimeScale;
+                int loopsBefore = (int)(before / length), loopsNow = (int)(entry.Time / length);
+                if (entry.Loop ? loopsNow > loopsBefore : before < length && entry.Time >= length)
+                {
+                    entry.RaiseComplete(this, loopsNow);
+                    Complete?.Invoke(this, i, loopsNow);
+                }
+                if (m_tracks[i] != entry) continue;
+                if (entry.m_queue.Count > 0)
+                {
+                    var next = entry.m_queue[0];
+                    float startAt = next.Delay > 0f ? next.Delay : length;
+                    if (entry.Time < startAt) continue;
+                    entry.m_queue.RemoveAt(0);
+                    var rest = new List<TrackEntry>(entry.m_queue);
+                    next.Time = entry.Time - startAt;
+                    SetCurrent(i, next);
+                    next.m_queue.AddRange(rest);
+                }
+                else if (!entry.Loop && entry.Time >= length) ClearTrack(i);
+            }
+        }
+    }
+}
