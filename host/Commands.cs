@@ -175,6 +175,7 @@ namespace Host
                 if (!go.activeInHierarchy) continue;
                 string what = Shown(go);
                 if (what == null) continue;
+                if (go.GetComponent<Animation>() is Animation anim && anim.isPlaying) what += " (playing)";
                 Vector2 p = ScreenPosition(go);
                 m_out.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0}: {1} @ ({2:F0}, {3:F0})", PathOf(go), what, p.x, p.y));
             }

@@ -113,8 +113,7 @@ namespace Host
         static void BuildTopBar(Transform parent)
         {
             var bar = Ui("TopBar", parent, 0, 600, 720, 80);
-            bar.gameObject.AddComponent<CanvasGroup>();
-            var anim = bar.gameObject.AddComponent<UIInOutAnimation>();
+            var anim = InOut(bar.gameObject, MoveType.TopScreenEdge);
             var coins = Text<TextMeshProUGUI>("CoinText", bar, "0", 200, 0);
             Image("CoinIcon", bar, "UI/Coin", 120, 0, 60, 60);
             var topBar = Go("UITopBar", parent).AddComponent<UITopBar>();

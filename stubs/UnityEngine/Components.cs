@@ -197,7 +197,7 @@ namespace UnityEngine
     }
 
     /// <summary>Legacy animation: plays a clip over its placeholder length, reports playing and finished.</summary>
-    public class Animation : Behaviour, System.Collections.IEnumerable
+    public class Animation : MonoBehaviour, System.Collections.IEnumerable
     {
         public AnimationClip clip;
         public bool playAutomatically = true;

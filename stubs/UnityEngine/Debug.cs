@@ -28,7 +28,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_random = new System.Random();
+        // A fixed seed: every run of the stand-in plays out the same way.
+        static System.Random s_random = new System.Random(1);
 
         public static void InitState(int seed) => s_random = new System.Random(seed);
         /// <summary>Integer range: max exclusive.</summary>
