@@ -259,7 +259,6 @@ namespace DG.Tweening
         static TweenManager()
         {
             Engine.AddUpdater(Update);
-            Engine.AddResetter(Reset);
         }
 
         internal static void Init() { }
@@ -290,12 +289,6 @@ namespace DG.Tweening
                 count++;
             }
             return count;
-        }
-
-        static void Reset()
-        {
-            foreach (var t in s_tweens) t.Die();
-            s_tweens.Clear();
         }
     }
 }

@@ -85,7 +85,6 @@ namespace Fabric
         internal static readonly List<EventListener> s_live = new List<EventListener>();
         public string _eventName = "";
 
-        static EventListener() { Engine.AddResetter(s_live.Clear); }
 
         void OnEnable() => s_live.Add(this);
         void OnDisable() => s_live.Remove(this);
@@ -96,8 +95,6 @@ namespace Fabric
     {
         static FabricManager s_instance;
         public static FabricManager Instance => s_instance != null ? s_instance : (s_instance = FindObjectOfType<FabricManager>());
-
-        static FabricManager() { Engine.AddResetter(() => s_instance = null); }
 
         public Component GetComponentByName(string componentName)
         {
@@ -124,7 +121,6 @@ namespace Fabric
         static EventManager()
         {
             Engine.AddUpdater(RaiseFinished);
-            Engine.AddResetter(() => { s_pending.Clear(); s_instance = null; });
         }
 
         public bool PostEvent(string eventName) => PostEvent(eventName, EventAction.PlaySound, null, null);

@@ -241,8 +241,6 @@ namespace UnityEngine
         static Dictionary<string, JsonElement> s_values;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
-        internal static void Unload() { s_values = null; }
-
         static Dictionary<string, JsonElement> Values
         {
             get

@@ -322,13 +322,6 @@ namespace UnityEngine
             if (down == false) s_queuedMouseUp = true;
         }
 
-        internal static void Reset()
-        {
-            s_held.Clear(); s_down.Clear(); s_up.Clear(); s_queuedPress.Clear(); s_queuedRelease.Clear();
-            s_mouseHeld = s_mouseDown = s_mouseUp = s_queuedMouseDown = s_queuedMouseUp = false;
-            mousePosition = Vector3.zero;
-        }
-
         internal static void BeginFrame()
         {
             s_down.Clear();

@@ -13,7 +13,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         static readonly List<Action> s_updaters = new List<Action>();
-        static readonly List<Action> s_resetters = new List<Action>();
         static readonly List<Action> s_fixedSteppers = new List<Action>();
 
         static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -42,27 +41,11 @@ namespace UnityEngine
 
         /// <summary>Runs once a frame after LateUpdate (DOTween's tweens, for one).</summary>
         public static void AddUpdater(Action updater) { s_updaters.Add(updater); }
-        /// <summary>Runs when the engine is reset for a new start (tests start several games in one process).</summary>
-        public static void AddResetter(Action resetter) { s_resetters.Add(resetter); }
         /// <summary>Runs at each fixed step after FixedUpdate (2D physics).</summary>
         public static void AddFixedStepper(Action stepper) { s_fixedSteppers.Add(stepper); }
 
         public static void RegisterScene(string name, Action builder) { s_sceneBuilders[name] = builder; }
         public static void RegisterPrefab(string path, Func<GameObject> builder) { s_prefabBuilders[path] = builder; s_prefabs.Remove(path); }
-
-        /// <summary>Clears every object, scene, coroutine and registry: a new process, as far as the game can tell.</summary>
-        public static void Reset()
-        {
-            s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
-            s_sceneBuilders.Clear(); s_prefabBuilders.Clear(); s_prefabs.Clear(); s_pendingLoads.Clear();
-            s_scenes.Clear(); s_activeScene = default(Scene); s_buildingScene = default(Scene);
-            s_assetDepth = 0; s_fixedAccumulator = 0; Frame = 0; QuitRequested = false;
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0f;
-            Time.frameCount = 0; Time.timeScale = 1f;
-            Input.Reset();
-            PlayerPrefs.Unload();
-            foreach (var r in s_resetters) r();
-        }
 
         // ---- objects ----
 

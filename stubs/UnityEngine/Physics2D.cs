@@ -273,13 +273,6 @@ namespace UnityEngine
         static Physics2D()
         {
             Engine.AddFixedStepper(Step);
-            Engine.AddResetter(() =>
-            {
-                s_colliders.Clear(); s_bodies.Clear(); s_previous.Clear(); s_current.Clear();
-                Array.Clear(s_ignoredLayers, 0, 32);
-                gravity = new Vector2(0f, -9.81f);
-                queriesHitTriggers = true;
-            });
         }
 
         internal static void Register(Collider2D c) { c.m_physicsId = s_nextId++; if (!s_colliders.Contains(c)) s_colliders.Add(c); }

@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem s_current;
 
-        static EventSystem() { Engine.AddResetter(() => s_current = null); }
 
         GameObject m_currentSelected;
 

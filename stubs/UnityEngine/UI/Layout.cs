@@ -387,7 +387,6 @@ namespace UnityEngine.UI
         static LayoutRebuilder()
         {
             Engine.AddUpdater(Flush);
-            Engine.AddResetter(() => s_pending.Clear());
         }
 
         /// <summary>Queues the outermost layout group holding the rect for a rebuild at the end of the frame.</summary>
