@@ -276,28 +276,12 @@ namespace SolneDex.Bubble.Play
         #region match
 
         /// <summary>
-        /// A colour match: each matched bubble tells its other neighbours it goes (they uncover, thaw, lose
-        /// hit points), then pops after its delay, scoring.
+        /// A colour match: each matched bubble pops after its delay, scoring. (Its neighbours have been told
+        /// in OnBubblesRemoved, which hears the match first.)
         /// </summary>
         void OnMatchBubbles(BubbleEntity startBubble, List<BubbleEntity> matchList)
         {
             var bubbles = new List<BubbleEntity>(matchList);
-            var finder = BubbleFinder.Instance;
-            var neighbors = new List<BubbleEntity>();
-            foreach (BubbleEntity bubble in bubbles)
-            {
-                if (!bubble.m_isAttachedToGrid)
-                {
-                    continue;
-                }
-                neighbors.Clear();
-                finder.GetNeighborItem(bubble, neighbors);
-                foreach (BubbleEntity neighbor in neighbors)
-                {
-                    neighbor.OnRemoveNeighborBubble(bubble);
-                }
-            }
-
             var animationManager = this.FindObjectOfTypeInCache<BubbleAnimationManager>();
             foreach (BubbleEntity bubble in bubbles)
             {
