@@ -98,8 +98,22 @@ namespace Host
             return e;
         }
 
+        /// <summary>What a click on the object's place hits: the object if it takes clicks, else its first active child that does.</summary>
+        static GameObject Clicked(GameObject go)
+        {
+            if (go.GetComponent<Button>() != null || ExecuteEvents.CanHandleEvent<IPointerClickHandler>(go)
+                || ExecuteEvents.CanHandleEvent<IPointerDownHandler>(go) || ExecuteEvents.CanHandleEvent<IPointerUpHandler>(go)) return go;
+            foreach (Transform child in go.transform)
+            {
+                var hit = child.gameObject.activeInHierarchy ? Clicked(child.gameObject) : null;
+                if (hit != null) return hit;
+            }
+            return null;
+        }
+
         void Tap(GameObject go)
         {
+            go = Clicked(go) ?? go;
             var button = go.GetComponent<Button>();
             if (button != null)
             {
@@ -137,9 +151,9 @@ namespace Host
             if (!m_dragging)
             {
                 m_dragging = true;
-                ExecuteEvents.Execute(go, Pointer(p), ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(go, Pointer(m_lastPointer), ExecuteEvents.beginDragHandler);
             }
-            else ExecuteEvents.Execute(go, Pointer(p), ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(go, Pointer(p), ExecuteEvents.dragHandler);
             Engine.Step();
         }
 
@@ -189,7 +203,7 @@ namespace Host
             var text = go.GetComponent<Text>();
             if (text != null && text.enabled) return "\"" + text.text + "\"";
             var image = go.GetComponent<Image>();
-            if (image != null && image.enabled && image.sprite != null) return "[" + image.sprite.name + "]";
+            if (image != null && image.enabled && image.overrideSprite != null) return "[" + image.overrideSprite.name + "]";
             var sprite = go.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.enabled && sprite.sprite != null) return "[" + sprite.sprite.name + "]";
             if (go.GetComponent<Button>() is Button b && b.enabled) return "(button)";
