@@ -167,8 +167,6 @@ namespace Host
 
         // ---- level select and play: built by their issues ----
 
-        static void BuildLevelScene() { }
-
         static void BuildGamePlayScene() { }
     }
 }

@@ -5,7 +5,7 @@ namespace SolneDex.Bubble.LevelSelect
 {
     /// <summary>
     /// A pool of inactive copies per prefab for UI pieces (the level pages): spawn takes one out
-    /// (or makes one) under a parent, despawn puts it back, inactive and unparented.
+    /// (or makes one) under a parent, named after its place there; despawn puts it back, inactive and unparented.
     /// </summary>
     public static class GameObjectPoolExtension
     {
@@ -35,6 +35,11 @@ namespace SolneDex.Bubble.LevelSelect
             }
 
             instance.transform.SetParent(parent, worldPositionStays);
+            if (parent != null)
+            {
+                // named after its place: LevelPage_1, LevelPage_2, ...
+                instance.name = prefab.name + "_" + parent.childCount;
+            }
             instance.SetActive(true);
             return instance;
         }

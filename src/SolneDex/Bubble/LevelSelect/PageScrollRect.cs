@@ -59,22 +59,21 @@ namespace SolneDex.Bubble.LevelSelect
                 }
                 page.m_pageIndex = m_pageViewItemList.Count;
                 m_pageViewItemList.Add(page);
+            }
 
-                RectTransform pageTr = child as RectTransform;
+            // the content is one view width a page; page i is centred on its i-th width
+            content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_pageViewItemList.Count * PageWidth);
+            foreach (PageViewItem page in m_pageViewItemList)
+            {
+                RectTransform pageTr = page.transform as RectTransform;
                 if (pageTr == null)
                 {
                     continue;
                 }
-                pageTr.anchorMin = new Vector2(0f, pageTr.anchorMin.y);
-                pageTr.anchorMax = new Vector2(0f, pageTr.anchorMax.y);
-                pageTr.pivot = new Vector2(0.5f, pageTr.pivot.y);
-                pageTr.anchoredPosition = new Vector2((page.m_pageIndex + 0.5f) * PageWidth, pageTr.anchoredPosition.y);
+                Vector3 position = pageTr.localPosition;
+                position.x = content.rect.xMin + (page.m_pageIndex + 0.5f) * PageWidth - pageTr.rect.center.x;
+                pageTr.localPosition = position;
             }
-
-            content.anchorMin = new Vector2(0f, content.anchorMin.y);
-            content.anchorMax = new Vector2(0f, content.anchorMax.y);
-            content.pivot = new Vector2(0f, content.pivot.y);
-            content.sizeDelta = new Vector2(m_pageViewItemList.Count * PageWidth, content.sizeDelta.y);
 
             if (m_pageViewItemList.Count == 0)
             {
@@ -84,6 +83,12 @@ namespace SolneDex.Bubble.LevelSelect
 
             int index = m_currentPageViewItem != null ? m_pageViewItemList.IndexOf(m_currentPageViewItem) : 0;
             SetCurrentPage(Mathf.Max(0, index), true);
+        }
+
+        // where the content sits (local x in the view) when the page fills the view
+        float PagePosition(int pageIndex)
+        {
+            return viewRect.rect.xMin - content.rect.xMin - pageIndex * PageWidth;
         }
 
         public void SetCurrentPage(int pageIndex, bool instant)
@@ -96,14 +101,16 @@ namespace SolneDex.Bubble.LevelSelect
 
             StopMovement();
             content.DOKill(false);
-            float x = -pageIndex * PageWidth;
+            float x = PagePosition(pageIndex);
             if (instant)
             {
-                content.anchoredPosition = new Vector2(x, content.anchoredPosition.y);
+                Vector3 position = content.localPosition;
+                position.x = x;
+                content.localPosition = position;
             }
             else
             {
-                content.DOAnchorPosX(x, PageMoveDuration).SetEase(Ease.OutCubic);
+                content.DOLocalMoveX(x, PageMoveDuration).SetEase(Ease.OutCubic);
             }
 
             PageViewItem page = m_pageViewItemList[pageIndex];
@@ -121,7 +128,7 @@ namespace SolneDex.Bubble.LevelSelect
         {
             content.DOKill(false);
             base.OnBeginDrag(eventData);
-            m_dragStartX = content.anchoredPosition.x;
+            m_dragStartX = content.localPosition.x;
         }
 
         public override void OnEndDrag(PointerEventData eventData)
@@ -132,7 +139,7 @@ namespace SolneDex.Bubble.LevelSelect
                 return;
             }
 
-            float moved = (content.anchoredPosition.x - m_dragStartX) / PageWidth;
+            float moved = (content.localPosition.x - m_dragStartX) / PageWidth;
             int pageIndex = m_currentPageViewItem.m_pageIndex;
             if (moved <= -SwipeThreshold)
             {

@@ -260,7 +260,7 @@ namespace SolneDex.Bubble.LevelSelect
                 {
                     Transform child = m_paginationRectTransform.GetChild(i);
                     child.gameObject.SetActive(child.GetSiblingIndex() < pageCount ? true : false);
-                    child.GetComponentInChildren<Toggle>().isOn = false;
+                    child.GetComponentInChildren<Toggle>(true).isOn = false;
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace SolneDex.Bubble.LevelSelect
                 for (int i = 0; i < m_paginationRectTransform.childCount; ++i)
                 {
                     Transform child = m_paginationRectTransform.GetChild(i);
-                    child.GetComponentInChildren<Toggle>().isOn = false;
+                    child.GetComponentInChildren<Toggle>(true).isOn = false;
                 }
 
                 m_paginationRectTransform.GetChild(curretPage.m_pageIndex).GetComponent<Toggle>().isOn = true;

@@ -295,7 +295,7 @@ public class MapScroller: MonoBehaviour, IInitializePotentialDragHandler, IBegin
                 return (m_viewBounds.min.x > m_contentBounds.min.x) ? 1 : 0;
             }
 
-            return (m_viewBounds.min.x - m_contentBounds.min.x) / (m_contentBounds.size.x - m_viewBounds.size.x);
+            return (m_viewBounds.min.x - m_contentBounds.min.x) / m_contentBounds.size.x;
         }
         set {
             SetNormalizedPosition(value, 0);
@@ -308,7 +308,7 @@ public class MapScroller: MonoBehaviour, IInitializePotentialDragHandler, IBegin
                 return (m_viewBounds.min.y > m_contentBounds.min.y) ? 1 : 0;
             }
 
-            return (m_viewBounds.min.y - m_contentBounds.min.y) / (m_contentBounds.size.y - m_viewBounds.size.y);
+            return (m_viewBounds.min.y - m_contentBounds.min.y) / m_contentBounds.size.y;
         }
         set {
             SetNormalizedPosition(value, 1);

@@ -269,6 +269,7 @@ namespace SolneDex.Bubble.LevelSelect
 
             m_mapCharacter.SpawnCharacterAt( lastPlayLevel );
             FocusLevelNameInMap( lastPlayLevel );
+            this.FindObjectOfTypeInCache<MapTriggerManager>().m_enableTrigger = true;
 
             int focusedLevelName = -1;
             int levelToUnlock = -1;
