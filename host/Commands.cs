@@ -134,12 +134,12 @@ namespace Host
         void Drag(GameObject go, Vector2 p)
         {
             Input.SetPointer(p, null);
-            if (!m_dragging)
-            {
-                m_dragging = true;
-                ExecuteEvents.Execute(go, Pointer(p), ExecuteEvents.beginDragHandler);
-            }
-            else ExecuteEvents.Execute(go, Pointer(p), ExecuteEvents.dragHandler);
+            // as Unity's event system: the first move past the threshold begins the drag, and every move drags
+            bool begin = !m_dragging;
+            m_dragging = true;
+            var e = Pointer(p);
+            if (begin) ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
             Engine.Step();
         }
 

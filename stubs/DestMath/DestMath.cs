@@ -9,7 +9,8 @@ namespace Dest.Math
     /// <summary>A random source; Instance is the shared one.</summary>
     public class Rand
     {
-        public static readonly Rand Instance = new Rand();
+        /// <summary>Fixed seed, as UnityEngine.Random here: a game runs the same way each time.</summary>
+        public static readonly Rand Instance = new Rand(1);
         readonly System.Random m_random;
 
         public Rand() { m_random = new System.Random(); }

@@ -180,7 +180,19 @@ namespace UnityEngine
         public float length = 1f;
         public WrapMode wrapMode;
         public bool legacy = true;
+        public AnimationEvent[] events = new AnimationEvent[0];
+        public void AddEvent(AnimationEvent e) { var list = new List<AnimationEvent>(events) { e }; list.Sort((a, b) => a.time.CompareTo(b.time)); events = list.ToArray(); }
         public void SampleAnimation(GameObject go, float time) { }
+    }
+
+    /// <summary>A call made by name (SendMessage) to the animated object when its clip passes the time.</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+        public float floatParameter;
+        public int intParameter;
     }
 
     public class AnimationState
@@ -238,12 +250,21 @@ namespace UnityEngine
         public AnimationClip GetClip(string name) => m_states.TryGetValue(name, out var s) ? s.clip : null;
         public System.Collections.IEnumerator GetEnumerator() => m_states.Values.GetEnumerator();
 
+        void OnEnable()
+        {
+            if (playAutomatically && clip != null) Play();
+        }
+
         void Update()
         {
-            foreach (var s in m_states.Values)
+            foreach (var s in new List<AnimationState>(m_states.Values))
             {
                 if (!s.enabled) continue;
+                float from = s.time;
                 s.time += Time.deltaTime * s.speed;
+                if (s.clip != null)
+                    foreach (var e in s.clip.events)
+                        if (e.time > from && e.time <= s.time && s.enabled) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
                 if (s.time >= s.length && s.wrapMode != WrapMode.Loop && wrapMode != WrapMode.Loop) { s.enabled = false; s.time = 0f; }
             }
         }
