@@ -167,8 +167,7 @@ namespace Host
 
         // ---- level select and play: built by their issues ----
 
-        static void BuildLevelScene() { }
+        static void BuildLevelScene() => BuildLevelSceneUntilMerge();
 
-        static void BuildGamePlayScene() { }
     }
 }

@@ -11,7 +11,7 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             string shown = run.Play("wait 3", "show", "tap PlayButton", "wait 0.3", "show", "wait 2", "show");
-            string[] shows = shown.Split("scene ").Skip(1).ToArray();
+            string[] shows = shown.Split("\nscene ").Skip(1).ToArray();
             Assert.StartsWith("MainMenuScene", shows[0]);
             Assert.DoesNotContain("DevIconButton", shows[0]);
             Assert.Contains("LoadingUI(Clone)", shows[1]);
