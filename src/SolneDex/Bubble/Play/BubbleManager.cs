@@ -276,29 +276,14 @@ namespace SolneDex.Bubble.Play
         #region match
 
         /// <summary>
-        /// A colour match: each matched bubble tells its other neighbours it goes (they uncover, thaw, lose
-        /// hit points), then pops after its delay, scoring.
+        /// A colour match (its bubbles' neighbours were told in OnBubblesRemoved): each matched bubble pops after its
+        /// delay, scoring; a big match in super mode is praised.
         /// </summary>
         void OnMatchBubbles(BubbleEntity startBubble, List<BubbleEntity> matchList)
         {
             var bubbles = new List<BubbleEntity>(matchList);
-            var finder = BubbleFinder.Instance;
-            var neighbors = new List<BubbleEntity>();
-            foreach (BubbleEntity bubble in bubbles)
-            {
-                if (!bubble.m_isAttachedToGrid)
-                {
-                    continue;
-                }
-                neighbors.Clear();
-                finder.GetNeighborItem(bubble, neighbors);
-                foreach (BubbleEntity neighbor in neighbors)
-                {
-                    neighbor.OnRemoveNeighborBubble(bubble);
-                }
-            }
-
             var animationManager = this.FindObjectOfTypeInCache<BubbleAnimationManager>();
+            animationManager.ShowPlayingParseEffect(startBubble.GetRootTransform().position, bubbles.Count);
             foreach (BubbleEntity bubble in bubbles)
             {
                 animationManager.ShowMatchAnimation(bubble, bubble.m_matchDepth * m_matchPopInterval);

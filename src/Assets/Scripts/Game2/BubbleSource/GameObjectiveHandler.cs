@@ -202,6 +202,7 @@ namespace SolneDex.Bubble.Play
                 target.gameObject.SetActive(true);
                 m_collectionCount++;
             }
+            SetCurCollectionCount(m_collectionCount);
             if (m_collectionCount >= m_maxCollectionCount)
             {
                 ReleaseResource();
