@@ -148,6 +148,7 @@ namespace Host
         void Drag(GameObject go, Vector2 p)
         {
             Input.SetPointer(p, null);
+            // the drag begins where the pointer went down, then every move drags
             if (!m_dragging)
             {
                 m_dragging = true;

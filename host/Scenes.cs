@@ -167,6 +167,5 @@ namespace Host
 
         // ---- level select and play: built by their issues ----
 
-        static void BuildGamePlayScene() { }
     }
 }

@@ -39,6 +39,13 @@ namespace Game.Tests
 
         public string DataFile(string relative) => Path.Combine(DataDir, relative);
 
+        /// <summary>Saved progress up to a level, as the game saves a level's status: every level before it opens too.</summary>
+        public void Unlock(int level)
+        {
+            Directory.CreateDirectory(DataFile("LevelStatus"));
+            File.WriteAllText(DataFile($"LevelStatus/LS_{level}.bin"), "{\"m_levelName\": " + level + ", \"m_isUnlocked\": true}");
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);

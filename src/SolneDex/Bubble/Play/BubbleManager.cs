@@ -276,13 +276,14 @@ namespace SolneDex.Bubble.Play
         #region match
 
         /// <summary>
-        /// A colour match: each matched bubble pops after its delay, scoring. (Its neighbours have been told
-        /// in OnBubblesRemoved, which hears the match first.)
+        /// A colour match (its bubbles' neighbours were told in OnBubblesRemoved): each matched bubble pops after its
+        /// delay, scoring; a big match in super mode is praised.
         /// </summary>
         void OnMatchBubbles(BubbleEntity startBubble, List<BubbleEntity> matchList)
         {
             var bubbles = new List<BubbleEntity>(matchList);
             var animationManager = this.FindObjectOfTypeInCache<BubbleAnimationManager>();
+            animationManager.ShowPlayingParseEffect(startBubble.GetRootTransform().position, bubbles.Count);
             foreach (BubbleEntity bubble in bubbles)
             {
                 animationManager.ShowMatchAnimation(bubble, bubble.m_matchDepth * m_matchPopInterval);
