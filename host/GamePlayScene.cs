@@ -88,6 +88,7 @@ namespace Host
             Set(scene, "_scoreManager", score);
             Set(scene, "_canvasRoot", canvas.gameObject);
             Set(scene, "_background", background);
+            BuildTutorials(root, canvas);
         }
 
         // ---- the board ----
@@ -190,7 +191,7 @@ namespace Host
                 Set(combo, "comboNumSpriteRenders", digits);
                 Set(combo, "m_numSprites", numbers);
                 Set(combo, "m_uiRoot", body.transform);
-                Set(combo, "rootGroup", go.AddComponent<SpriteGroup>());
+                Set(combo, "rootGroup", SpriteGroupOf(go));
                 Set(combo, "_animation", PopupAnimation(go));
             });
             list[(int)PrefabName.BubbleParse] = Entity<UIPraise>("Praise", PrefabName.BubbleParse, go =>
@@ -200,7 +201,7 @@ namespace Host
                 Set(praise, "pariseSpriteRender", SpriteChild("Label", body.transform, null));
                 Set(praise, "m_praiseImg", new[] { null, Sprite("Play/Praise_Good"), Sprite("Play/Praise_Great"), Sprite("Play/Praise_Wonderful"), Sprite("Play/Praise_Exciting") });
                 Set(praise, "m_uiRoot", body.transform);
-                Set(praise, "rootGroup", go.AddComponent<SpriteGroup>());
+                Set(praise, "rootGroup", SpriteGroupOf(go));
                 PopupAnimation(go);
             });
             list[(int)PrefabName.CollectionDiamond] = Entity<CollectionEntity>("Diamond", PrefabName.CollectionDiamond,
@@ -404,7 +405,7 @@ namespace Host
             var go = Go("Background", parent);
             go.transform.localPosition = new Vector3(0f, 0f, 10f);
             go.AddComponent<SpriteRenderer>();
-            go.AddComponent<FX_Fire>();
+            Set(go.AddComponent<FX_Fire>(), "m_fireEffect", SpriteChild("Fire", go.transform, "Play/Fire").gameObject);
             var background = go.AddComponent<GamePlayBackground>();
             Set(background, "m_episodeFileName", new[] { "Day.jpg", "Night.jpg" });
             Set(background, "_leftTransRender", SpriteChild("LeftEdge", go.transform, "Play/EdgeLeft"));

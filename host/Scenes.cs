@@ -33,6 +33,7 @@ namespace Host
             Engine.RegisterScene("LevelScene", BuildLevelScene);
             Engine.RegisterScene("GamePlayScene", BuildGamePlayScene);
             Engine.RegisterPrefab("PrefabRoot/LoadingUI", BuildLoadingUI);
+            RegisterTutorials();
         }
 
         /// <summary>The kernel scene is the first scene, as in the built game.</summary>
@@ -163,6 +164,7 @@ namespace Host
             Set(menu, "_mainCamera", camera);
             Set(menu, "_uiContentGO", content);
             Set(menu, "backgroundSprite", background);
+            BuildCutScene(canvas.transform);
         }
 
         // ---- level select and play: built by their issues ----

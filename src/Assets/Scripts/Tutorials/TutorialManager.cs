@@ -72,7 +72,15 @@ namespace SolneDex.Bubble.Play
                     }
                     break;
                 default:
-                    return null;
+                    {
+                        // a level that unlocks a booster points at it on the booster bar
+                        if (InventoryTutorial.GetBoosterUnlockedAt(levelIndex) == GameItem.Type.None || this.FindObjectOfTypeInCache<UIBaseBoosterBar>() == null)
+                        {
+                            return null;
+                        }
+                        type = TutorialType.Inventory;
+                    }
+                    break;
             }
 
             if (m_curTutorial != null && m_curTutorial.Type == type)

@@ -38,6 +38,7 @@ namespace SolneDex.Bubble.Play {
 			CurrentEventManager.Subscribe<OnGameLoadedEvent> (OnGameLoaded);
 			CurrentEventManager.Subscribe<OnSetupGamePlayBackgroundEvent> (OnUpdateBounds);
 			CurrentEventManager.Subscribe<OnEnvColliderSetupEvent> (OnEnvColliderSetup);
+			GameEvent.m_onSuperModeEvent += OnSuperModeChanged;
 
 			// init
 			(GetComponent<FX_Fire> ().enabled) = false;
@@ -47,6 +48,7 @@ namespace SolneDex.Bubble.Play {
 			CurrentEventManager.Unsubscribe<OnGameLoadedEvent> (OnGameLoaded);
 			CurrentEventManager.Unsubscribe<OnSetupGamePlayBackgroundEvent> (OnUpdateBounds);
 			CurrentEventManager.Unsubscribe<OnEnvColliderSetupEvent> (OnEnvColliderSetup);
+			GameEvent.m_onSuperModeEvent -= OnSuperModeChanged;
 		}
 		#endregion
 
