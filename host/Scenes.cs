@@ -107,6 +107,7 @@ namespace Host
                 Go("Music_" + type, music).AddComponent<Fabric.Component>().Loop = true;
             Go("Audio_PlaySceneSfx", fabric).AddComponent<Fabric.GroupComponent>();
             Go("Audio_DialogSfx", fabric).AddComponent<Fabric.GroupComponent>();
+            BuildSfx(fabric);
         }
 
         /// <summary>The coin bar at the top: slides in and out, shows the coins.</summary>
@@ -129,6 +130,7 @@ namespace Host
             root.AddComponent<CanvasGroup>();
             Image("Background", root.transform, "UI/LoadingBackground", 0, 0, 720, 1280);
             Text<Text>("LoadingText", root.transform, "Loading...", 0, -400);
+            LoadingSpinner(root.transform);
             Ui("NativeAdContainer", root.transform, 0, 0, 640, 400).gameObject.AddComponent<AdContainer>();
             return root;
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Fabric audio middleware (Fabric): own code, written from the game's calls. Nothing is heard:
 // posted events are logged ("fabric: <event> <action>"), reach the components listening for them, and a played
-// sound finishes after a placeholder length, when PostEventNotify's callback hears OnFinished.
+// sound finishes after a placeholder length, when PostEventNotify's callback hears OnFinished. A muted component, or
+// one under a muted group or switch, plays unheard: its PlaySound is logged with "(muted)".
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,6 +25,13 @@ namespace Fabric
 
         public bool Mute { get => m_mute; set => m_mute = value; }
         public float Volume => m_volume;
+        /// <summary>Muted itself or through a component above it.</summary>
+        public bool IsMuted()
+        {
+            for (var t = transform; t != null; t = t.parent)
+                if (t.GetComponent<Component>() is Component c && c.m_mute) return true;
+            return false;
+        }
         public void SetVolume(float volume) => m_volume = Mathf.Clamp01(volume);
 
         /// <summary>Playing for the placeholder length, or until stopped when it loops.</summary>
@@ -128,17 +136,16 @@ namespace Fabric
         public bool PostEvent(string eventName, EventAction eventAction, GameObject parentGameObject) => PostEvent(eventName, eventAction, null, parentGameObject);
         public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
         {
-            Debug.Log("fabric: " + eventName + " " + eventAction + (parameter != null ? " " + parameter : ""));
-            bool heard = false;
+            var heard = new List<Component>();
             foreach (var listener in EventListener.s_live.ToArray())
             {
-                if (listener._eventName != eventName) continue;
-                var component = listener.GetComponent<Component>();
-                if (component == null) continue;
-                component.OnEvent(eventAction, parameter);
-                heard = true;
+                var component = listener._eventName == eventName ? listener.GetComponent<Component>() : null;
+                if (component != null) heard.Add(component);
             }
-            return heard;
+            bool muted = eventAction == EventAction.PlaySound && heard.Count > 0 && heard.TrueForAll(c => c.IsMuted());
+            Debug.Log("fabric: " + eventName + " " + eventAction + (parameter != null ? " " + parameter : "") + (muted ? " (muted)" : ""));
+            foreach (var component in heard) component.OnEvent(eventAction, parameter);
+            return heard.Count > 0;
         }
 
         /// <summary>Plays the event; the callback hears OnFinished once the placeholder length has passed.</summary>
