@@ -182,6 +182,7 @@ namespace SolneDex.Advertisement
 		}
 		public void ShowExitDialog()
 		{
+			Debug.Log("ADS:ShowExitDialog:===========>");
 			GetAdInstance().ShowExitDialog();
 		}
 

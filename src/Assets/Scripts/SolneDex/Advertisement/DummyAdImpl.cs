@@ -1,6 +1,7 @@
 namespace SolneDex.Advertisement
 {
 	using System;
+	using com.adjust.sdk;
 
 	public class DummyAdImpl : IAD
 	{
@@ -110,7 +111,9 @@ namespace SolneDex.Advertisement
 
 
 		public void SendAdjustEvent(string eventName)
-		{}
+		{
+			Adjust.trackEvent(new AdjustEvent(eventName));
+		}
 
 		public bool HasOffer(int taskType)
 		{
