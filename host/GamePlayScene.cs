@@ -457,6 +457,7 @@ namespace Host
             manager.m_bottomInventoryAnimation = InOut(bottom, MoveType.BottomScreenEdge);
 
             BuildTaskHint(canvas.transform);
+            BuildResultPopups(canvas.transform);
             return canvas;
         }
 
