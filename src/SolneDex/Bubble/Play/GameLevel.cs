@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -148,10 +149,17 @@ namespace SolneDex.Bubble.Play
             m_hasWheelPivot = true;
         }
 
-        /// <summary>Builds the board of PlaySceneSettings' level definition.</summary>
+        /// <summary>Builds the board of PlaySceneSettings' level definition over the next frame (callers wait for m_isLevelLoaded).</summary>
         public void LoadLevel()
         {
             m_isLevelLoaded = false;
+            StartCoroutine(LoadLevelCoroutine());
+        }
+
+        // a restart comes from inside the lose logic: the start logic it runs after loading must find that logic ended
+        IEnumerator LoadLevelCoroutine()
+        {
+            yield return null;
             LevelItemFullDefinition def = PlaySceneSettings.Instance.levelDefinition;
 
             m_gameContext.Init();

@@ -277,6 +277,11 @@ namespace SolneDex.Bubble.Play
         {
             base.SetupTarget();
 
+            // a restart sets the target up again: the last game's diamonds and handlers go first
+            OnGameExit(null);
+            m_targets.Clear();
+            m_playScene.m_gameLevel.m_onAddBubbleEvent -= OnAddBubble;
+            m_playScene.m_gameLevel.m_onRemoveBubbleEvent -= OnRemoveBubble;
             m_playScene.m_gameLevel.m_onAddBubbleEvent += OnAddBubble;
             m_playScene.m_gameLevel.m_onRemoveBubbleEvent += OnRemoveBubble;
 
