@@ -147,6 +147,7 @@ namespace Host
             ctrl.m_defaultHitCount = 1;
             regular.AddComponent<BubbleCtrl_RegularBubble>();
             regular.AddComponent<BubbleCtrl_TintColor>();
+            BuildSpecialControllers(manager, graphic, tail);
         }
 
         static void BuildFactory(Transform parent, GamePlayResource resource)
@@ -206,6 +207,7 @@ namespace Host
             list[(int)PrefabName.CollectionDiamond] = Entity<CollectionEntity>("Diamond", PrefabName.CollectionDiamond,
                 go => go.AddComponent<SpriteRenderer>().sprite = Sprite("Play/Diamond"));
             list[(int)PrefabName.SfxSound] = Entity<SfxSoundEntity>("Sound", PrefabName.SfxSound, go => { });
+            SpecialBubblePrefabs(list);
             Set(Go("PoolablePrefabDB", parent).AddComponent<PoolablePrefabDB>(), "_poolableList", list);
         }
 
@@ -226,6 +228,7 @@ namespace Host
             Go("PlayerBubbleAttached", handlers).AddComponent<PlayerBubbleAttachedHandler>();
             Go("Dispatch", handlers).AddComponent<DispatchHandler>();
             Go("Matcher", handlers).AddComponent<MatcherHandler>();
+            BuildEffectHandlers(handlers);
             Go("Combo", handlers).AddComponent<ComboHandler>();
             Go("Hang", handlers).AddComponent<HangHandler>();
             Go("BoardScroll", handlers).AddComponent<BoardScrollHandler>();

@@ -36,9 +36,10 @@ namespace SolneDex.Bubble.Play
             m_gameLevel = this.FindObjectOfTypeInCache<GameLevel>();
             m_gameLevel.m_gameContext.m_onMatchBubbleEvent += OnBubblesRemoved;
             m_gameLevel.m_gameContext.m_onMatchBubbleEvent += OnMatchBubbles;
-            m_gameLevel.m_gameContext.m_onExplosionBubblesEvent += OnEffectBubbles;
-            m_gameLevel.m_gameContext.m_onLightBubblesEvent += OnEffectBubbles;
+            m_gameLevel.m_gameContext.m_onExplosionBubblesEvent += OnExplosionBubbles;
+            m_gameLevel.m_gameContext.m_onLightBubblesEvent += OnLightBubbles;
             m_gameLevel.m_gameContext.m_onTriggerLavaBubbleEvent += OnEffectBubbles;
+            m_gameLevel.m_gameContext.m_onTriggerAwardBubbleEvent += OnAwardBubble;
         }
 
         void OnDestroy()
@@ -47,9 +48,10 @@ namespace SolneDex.Bubble.Play
             {
                 m_gameLevel.m_gameContext.m_onMatchBubbleEvent -= OnBubblesRemoved;
                 m_gameLevel.m_gameContext.m_onMatchBubbleEvent -= OnMatchBubbles;
-                m_gameLevel.m_gameContext.m_onExplosionBubblesEvent -= OnEffectBubbles;
-                m_gameLevel.m_gameContext.m_onLightBubblesEvent -= OnEffectBubbles;
+                m_gameLevel.m_gameContext.m_onExplosionBubblesEvent -= OnExplosionBubbles;
+                m_gameLevel.m_gameContext.m_onLightBubblesEvent -= OnLightBubbles;
                 m_gameLevel.m_gameContext.m_onTriggerLavaBubbleEvent -= OnEffectBubbles;
+                m_gameLevel.m_gameContext.m_onTriggerAwardBubbleEvent -= OnAwardBubble;
             }
         }
 
@@ -331,6 +333,38 @@ namespace SolneDex.Bubble.Play
         #endregion
 
         #region effects
+
+        /// <summary>A bomb goes off with its explosion.</summary>
+        void OnExplosionBubbles(BubbleEntity bombBubble, List<BubbleEntity> bubbleList)
+        {
+            this.FindObjectOfTypeInCache<BubbleAnimationManager>().ShowExplosionAnimationAtPoint(bombBubble.GetRootTransform().position);
+            OnEffectBubbles(bombBubble, bubbleList);
+        }
+
+        /// <summary>A lightning strikes from its bubble (the factory pools the strike's particles for each lightning bubble).</summary>
+        void OnLightBubbles(BubbleEntity lightBubble, List<BubbleEntity> bubbleList)
+        {
+            var effect = Factory.CreateEntity<LightningVisualEffect>(PrefabName.VisualEffect_Lightning);
+            effect.transform.SetParent(this.FindObjectOfTypeInCache<GameEnv>().m_effectRootTr, false);
+            effect.m_originatorPosition = lightBubble.GetRootTransform().position;
+            effect.TriggerEffect();
+            OnEffectBubbles(lightBubble, bubbleList);
+        }
+
+        /// <summary>
+        /// An award bubble pops and sends its three awards to the shooter, a shot each (the factory pools two effects of
+        /// three awards when the level holds award bubbles).
+        /// </summary>
+        void OnAwardBubble(BubbleEntity awardBubble)
+        {
+            var effect = Factory.CreateEntity<AwardBubbleVisualEffect>(PrefabName.VisualEffect_Award);
+            effect.transform.SetParent(this.FindObjectOfTypeInCache<GameEnv>().m_effectRootTr, false);
+            effect.m_spawnPosition = awardBubble.GetRootTransform().position;
+            effect.m_destinationPosition = this.FindObjectOfTypeInCache<BubbleShooterManager>().GetFirstSlotPosition();
+            effect.m_awardCount = 3;
+            effect.TriggerEffect();
+            OnEffectBubbles(awardBubble, new List<BubbleEntity>());
+        }
 
         /// <summary>
         /// Bubbles blown away by a bomb, a lightning or lava pop and score as matched ones do;
