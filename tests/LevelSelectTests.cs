@@ -69,11 +69,11 @@ namespace Game.Tests
             Assert.Null(Item(shows[0], "Episode_2/Ground"));
             Assert.Null(Item(shows[0], "TBCCloud/Cloud"));
             // pulled past the top, the map goes on and then springs back to rest at its top edge
-            Assert.NotEqual(At(shows[1], "Episode_2/Ground"), At(shows[2], "Episode_2/Ground"));
-            Assert.NotEqual(At(shows[2], "Episode_2/Ground"), At(shows[3], "Episode_2/Ground"));
+            Assert.NotEqual(At(shows[1], "Episode_3/Ground"), At(shows[2], "Episode_3/Ground"));
+            Assert.NotEqual(At(shows[2], "Episode_3/Ground"), At(shows[3], "Episode_3/Ground"));
             Assert.Equal(At(shows[3], "TBCCloud/Cloud"), At(shows[4], "TBCCloud/Cloud"));
             Assert.Null(Item(shows[4], "Episode_1/Ground"));
-            Assert.NotNull(Item(shows[4], "MapLevel_12/MapLevelIcon(Clone)"));
+            Assert.NotNull(Item(shows[4], "MapLevel_15/MapLevelIcon(Clone)"));
         }
 
         [Fact]
