@@ -208,7 +208,16 @@ namespace Host
             var sprite = go.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.enabled && sprite.sprite != null) return "[" + sprite.sprite.name + "]";
             if (go.GetComponent<Button>() is Button b && b.enabled) return "(button)";
+            if (go.GetComponent<Spine.Unity.SkeletonAnimation>() is Spine.Unity.SkeletonAnimation spine && spine.enabled) return Playing(spine.state);
             return null;
+        }
+
+        /// <summary>A skeleton (not drawn): the animations its tracks play, as {track0+track1}.</summary>
+        static string Playing(Spine.AnimationState state)
+        {
+            var names = new List<string>();
+            for (int i = 0; i < 4; i++) if (state.GetCurrent(i) is Spine.TrackEntry entry) names.Add(entry.Animation.Name);
+            return "{" + string.Join("+", names) + "}";
         }
 
         public static string PathOf(GameObject go)

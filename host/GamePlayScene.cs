@@ -70,6 +70,7 @@ namespace Host
             BuildPrefabDB(root.transform);
             BuildLogics(root.transform);
             BuildHandlers(root.transform);
+            BuildGameModeParts(root.transform);
 
             var shooter = BuildShooter(root.transform);
             BuildBuckets(root.transform);

@@ -96,8 +96,6 @@ namespace SolneDex.Bubble.Play
             }
 
             GridSpaceContainer container = GetContainer();
-            Vector2Int offset = GameUtil.HexPointToOffsetPoint(point);
-            container.gameObject.name = "Cell_" + offset.x + "_" + offset.y;
             container.m_gridSpace = space;
             container.m_bubbleEntity = bubble;
             space.m_gridSpaceUI = container;

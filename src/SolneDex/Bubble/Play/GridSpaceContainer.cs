@@ -35,9 +35,11 @@ namespace SolneDex.Bubble.Play
             m_visibleNode = new LinkedListNode<GridSpaceContainer>(this);
         }
 
-        /// <summary>Takes m_visualPosition from the space's hex point.</summary>
+        /// <summary>Takes m_visualPosition and the name (Cell_col_row) from the space's hex point.</summary>
         public void UpdatePosition()
         {
+            Vector2Int offset = GameUtil.HexPointToOffsetPoint(m_gridSpace.m_hexPoint);
+            gameObject.name = "Cell_" + offset.x + "_" + offset.y;
             m_visualPosition = GameLevel.Instance.CubicToBubblesObjectPosition(m_gridSpace.m_hexPoint);
         }
     }

@@ -87,7 +87,7 @@ namespace SolneDex.Bubble.Play
                 dragonPointList = _playScene.bubbleTracker.GetBubbleListByType(new BubbleTypeColor(BubbleType.Type.DragonShieldBubble, BubbleColor.Color.None));
             }
 
-            if (dragonPointList.Count == 0)
+            if (dragonPointList == null || dragonPointList.Count == 0)
             {
                 return null;
             }
