@@ -36,7 +36,8 @@ namespace Game.Tests
             Assert.Equal("LEVEL 1", Shown(win, "WinPopup/Level"));
             Assert.Equal(3, Regex.Matches(win, @"WinPopup/Star\d/On").Count);
             string score = Shown(win, "WinPopup/Score");
-            Assert.Equal("31", Shown(win, "WinPopup/Coins"));
+            int coins = 3 * 10 + int.Parse(score) / 1000;
+            Assert.Equal(coins.ToString(), Shown(win, "WinPopup/Coins"));
             Assert.StartsWith("LevelScene", shows[^1]);
             Assert.Equal("LevelUnlocked", Shown(shows[^1], @"MapLevel_2/MapLevelIcon\(Clone\)"));
             Assert.Equal("LevelLocked", Shown(shows[^1], @"MapLevel_3/MapLevelIcon\(Clone\)"));
@@ -44,7 +45,7 @@ namespace Game.Tests
             Assert.Contains("\"m_winCount\": 1", status);
             Assert.Contains("\"m_highestScore\": " + score, status);
             Assert.Contains("\"m_highestStars\": 3", status);
-            Assert.Contains("\"Inventory_Coin\": 131", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
+            Assert.Contains("\"Inventory_Coin\": " + (100 + coins), File.ReadAllText(run.DataFile("PlayerPrefs.json")));
         }
 
         [Fact]
