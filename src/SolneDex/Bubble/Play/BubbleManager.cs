@@ -39,6 +39,7 @@ namespace SolneDex.Bubble.Play
             m_gameLevel.m_gameContext.m_onExplosionBubblesEvent += OnEffectBubbles;
             m_gameLevel.m_gameContext.m_onLightBubblesEvent += OnEffectBubbles;
             m_gameLevel.m_gameContext.m_onTriggerLavaBubbleEvent += OnEffectBubbles;
+            m_gameLevel.m_gameContext.m_onTriggerAwardBubbleEvent += OnAwardBubble;
         }
 
         void OnDestroy()
@@ -50,6 +51,7 @@ namespace SolneDex.Bubble.Play
                 m_gameLevel.m_gameContext.m_onExplosionBubblesEvent -= OnEffectBubbles;
                 m_gameLevel.m_gameContext.m_onLightBubblesEvent -= OnEffectBubbles;
                 m_gameLevel.m_gameContext.m_onTriggerLavaBubbleEvent -= OnEffectBubbles;
+                m_gameLevel.m_gameContext.m_onTriggerAwardBubbleEvent -= OnAwardBubble;
             }
         }
 
@@ -352,6 +354,22 @@ namespace SolneDex.Bubble.Play
             OnBubblesRemoved(effectBubble, bubbles);
             bubbles.RemoveAll(bubble => bubble.m_isDestroyed);
             OnMatchBubbles(effectBubble, bubbles);
+        }
+
+        /// <summary>
+        /// An award bubble pops as blown-away bubbles do, and its three shots fly from it into the shooter
+        /// (AwardBubbleVisualEffect): one more shot each as it arrives.
+        /// </summary>
+        void OnAwardBubble(BubbleEntity awardBubble)
+        {
+            GamePlayScene playScene = GamePlayScene.Instance;
+            var effect = Factory.CreateEntity<AwardBubbleVisualEffect>(PrefabName.VisualEffect_Award);
+            effect.transform.SetParent(playScene.m_gameEnv.m_effectRootTr, false);
+            effect.m_spawnPosition = awardBubble.GetRootTransform().position;
+            effect.m_destinationPosition = playScene.bubbleShooter.GetFirstSlotPosition();
+            effect.m_awardCount = 3;
+            effect.TriggerEffect();
+            OnEffectBubbles(awardBubble, new List<BubbleEntity>());
         }
 
         /// <summary>

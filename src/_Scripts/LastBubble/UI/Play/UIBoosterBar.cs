@@ -89,7 +89,7 @@ namespace SolneDex.Bubble.Play
 
         public override bool HideTutorial()
         {
-            var curTuto = TutorialManager.Instance.m_curTutorial;
+            var curTuto = TutorialManager.Instance != null ? TutorialManager.Instance.m_curTutorial : null;
             if (curTuto == null || curTuto.Type != TutorialType.Inventory)
             {
                 return false;
