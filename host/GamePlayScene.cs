@@ -76,6 +76,7 @@ namespace Host
             var envCollider = BuildWalls(root.transform);
             var background = BuildBackground(root.transform);
             var canvas = BuildHud(root.transform);
+            BuildBoosters(root, canvas);
 
             Set(scene, "_bubbleFinder", finder);
             Set(scene, "_levelScroll", scroll);

@@ -32,6 +32,7 @@ namespace Host
             root.AddComponent<LevelScene>().levelGame = root.AddComponent<LevelGame>();
             if (s_options.LevelSelect == "grid") BuildLevelGrid(root);
             else BuildWorldMap(root);
+            BuildFreeCoins(root.GetComponentInChildren<Canvas>().transform);
         }
 
         // ---- world map ----
