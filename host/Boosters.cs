@@ -35,6 +35,7 @@ namespace Host
             int next = handlers.Find("Matcher").GetSiblingIndex() + 1;
             Go("Explosion", handlers).AddComponent<ExplosionHandler>().transform.SetSiblingIndex(next);
             Go("Award", handlers).AddComponent<AwardHandler>().transform.SetSiblingIndex(next + 1);
+            Go("Lava", handlers).AddComponent<LavaHandler>().transform.SetSiblingIndex(next + 2);
             BuildAwardPrefabs(root.transform.Find("PoolablePrefabDB").GetComponent<PoolablePrefabDB>());
 
             BuildBoosterBar(canvas.transform.Find("BottomInventory"));
