@@ -1,6 +1,6 @@
 // The play scene's boosters: the bottom booster bar (UIBoosterBar) and the side bar of owned boosters
 // (UIBoosterBar3 through BoosterBarManager), the buy-booster and more-shots popups, the controllers of the
-// bubbles boosters load (bomb, fire, rainbow, lava), the handlers of the bomb and the award bubble, and the
+// bubbles boosters load (bomb, fire, rainbow, lava), the handlers of the bomb, the award bubble and lava, and the
 // award effects that bring extra shots (pre-game +8/+10, an award bubble popped in play).
 using SolneDex;
 using SolneDex.Advertisement;
