@@ -74,7 +74,7 @@ namespace SolneDex.Bubble.Play
                 default:
                     {
                         // a level that unlocks a booster points at it on the booster bar
-                        if (InventoryTutorial.GetBoosterUnlockedAt(levelIndex) == GameItem.Type.None || this.FindObjectOfTypeInCache<UIBaseBoosterBar>() == null)
+                        if (InventoryTutorial.GetBoosterUnlockedAt(levelIndex) == GameItem.Type.None)
                         {
                             return null;
                         }

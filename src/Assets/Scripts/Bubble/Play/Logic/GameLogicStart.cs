@@ -202,7 +202,7 @@ namespace SolneDex.Bubble.Play.Logic
 			if (m_alphaPlane != null) {
 				m_alphaPlane.PlayHideAnim(1);
 			}
-			BaseTutorial tutorial = TutorialManager.Instance != null ? TutorialManager.Instance.GetTutorialForLevel(playSettings.m_levelName) : null;
+			BaseTutorial tutorial = TutorialManager.Instance.GetTutorialForLevel(playSettings.m_levelName);
 			if (tutorial != null) { tutorial.ShowTutorial(); }
 		}
 
