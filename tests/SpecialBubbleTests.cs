@@ -66,13 +66,16 @@ namespace Game.Tests
         [Fact]
         public void ALightningClearsItsRowAndTheRowHangingFromItFalls()
         {
-            string[] shows = Shows(Play(6, Show, Shot(589, 940), Show));
+            string output = Play(6, Show, Shot(589, 940), Show);
+            string[] shows = Shows(output);
             var before = Board(shows[0]);
             var after = Board(shows[1]);
             Assert.Equal("Light", before["8_5"]);
             Assert.DoesNotContain(after.Keys, c => c.EndsWith("_5") || c.EndsWith("_6"));
             Assert.Equal(before.Keys.Where(c => !c.EndsWith("_5") && !c.EndsWith("_6")).OrderBy(c => c), after.Keys.OrderBy(c => c));
             Assert.True(Score(shows[1]) >= 10 * before.Keys.Count(c => c.EndsWith("_5")), shows[1]);
+            // the strike sounds twice: from the audio manager at the bubble, and from its sound entity
+            Assert.Equal(2, Regex.Matches(output, "fabric: Sfx_Lightning PlaySound").Count);
         }
 
         [Fact]

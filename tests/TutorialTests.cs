@@ -50,6 +50,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstUseOfABoosterInPlayShowsItsPopupOnce()
+        {
+            using var run = new GameRun();
+            run.Unlock(6);
+            string[] shows = Shows(run.Play(ToLevel(6).Concat(new[] { "tap TaskHintBackground", "wait 3",
+                "tap BombBooster", "wait 1", "tap BuyButton", "wait 1", "show", "tap Toturial6/TouchPanel", "wait 1", "show" }).ToArray()));
+            Assert.Contains("Toturial6/Text: \"Bomb Bubble:", shows[0]);
+            Assert.DoesNotContain("Toturial6", shows[1]);
+            Assert.Contains("\"Player_ToturialShown_Toturial6\": 1", Prefs(run));
+        }
+
+        [Fact]
         public void AFreshProfileGetsTheTaskHintAndTheFingerOnLevelOneOnceOnly()
         {
             using var run = new GameRun();
