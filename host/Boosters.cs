@@ -110,7 +110,7 @@ namespace Host
         /// <summary>The popup a booster with none left opens: its price for the pack, Buy, and a close button.</summary>
         static void BuildBuyBoosterPopup(Transform parent)
         {
-            var go = PlayPopup("BuyBoosterPopup", parent, UIPopupNameType.BuyBooster);
+            var go = Popup("BuyBoosterPopup", parent, UIPopupNameType.BuyBooster).gameObject;
             var buy = Button("BuyButton", go.transform, "UI/Buy", 0, -250);
             var popup = go.AddComponent<UIBuyBooster>();
             Set(popup, "m_titleText", Text<TextMeshProUGUI>("Title", go.transform, "", 0, 330));
@@ -123,16 +123,6 @@ namespace Host
             // the scene's close button takes the popup off the stack
             Button("CloseButton", go.transform, "UI/Close", 260, 380, () => UIManager.Instance.HidePopup(UIPopupNameType.BuyBooster));
         }
-
-        static GameObject PlayPopup(string name, Transform parent, UIPopupNameType type)
-        {
-            var go = Ui(name, parent, 0, 0, 720, 1280).gameObject;
-            InOut(go, MoveType.MiddleCenter);
-            go.AddComponent<UIPopup>().m_popupName = type;
-            Image("Panel", go.transform, "UI/PopupPanel", 0, 0, 620, 860);
-            return go;
-        }
-    
 
         // ---- free coins, in the level scene ----
 
@@ -150,7 +140,7 @@ namespace Host
             var offer = Button("OfferButton", canvas, "LevelSelect/Offer", 270, -520);
             Set(offer.gameObject.AddComponent<OfferAds>(), "m_button", offer);
 
-            var go = PlayPopup("AwardCoinPopup", canvas, UIPopupNameType.HintAwardCoin);
+            var go = Popup("AwardCoinPopup", canvas, UIPopupNameType.HintAwardCoin).gameObject;
             Text<TextMeshProUGUI>("Title", go.transform, "Free coins!", 0, 330);
             Image("CoinIcon", go.transform, "UI/Coin", 0, 100, 160, 160);
             Set(go.AddComponent<HintRewardCoinPopup>(), "m_rewardCoinsTxt", Text<TextMeshProUGUI>("Coins", go.transform, "0", 0, -50));
