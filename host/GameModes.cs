@@ -63,8 +63,7 @@ namespace Host
             var ghost = Controller(manager, BubbleType.Type.GhostBubble, "Bubble/Ghost", BubbleGraphicPrefab());
             ghost.AddComponent<BubbleCtrl_SaveGhost>();
 
-            var windmill = Controller(manager, BubbleType.Type.WindMillBubble, "Bubble/WindMill", BubbleGraphicPrefab());
-            windmill.GetComponent<BubbleController>().m_recordVisibleBubble = true;
+            Controller(manager, BubbleType.Type.WindMillBubble, "Bubble/WindMill", BubbleGraphicPrefab(), recordVisible: true);
 
             // a coloured bubble: a dragon sitting on it shows a shield of its colour
             var shield = Controller(manager, BubbleType.Type.DragonShieldBubble, null, DragonShieldGraphicPrefab());
@@ -73,13 +72,16 @@ namespace Host
         }
 
         /// <summary>A controller of one bubble type, painted with one sprite (none: it paints itself).</summary>
-        static GameObject Controller(Transform manager, BubbleType.Type type, string sprite, BubbleGraphic graphic)
+        static GameObject Controller(Transform manager, BubbleType.Type type, string sprite, BubbleGraphic graphic,
+            int hitCount = 1, TailParticle tail = null, bool recordVisible = false)
         {
             var go = Go(type.ToString(), manager);
             var ctrl = go.AddComponent<BubbleController>();
             Set(ctrl, "_bubbleType", type);
             ctrl.m_bubbleGraphPrefab = graphic;
-            ctrl.m_defaultHitCount = 1;
+            ctrl.m_tailParticlePrefab = tail;
+            ctrl.m_defaultHitCount = hitCount;
+            ctrl.m_recordVisibleBubble = recordVisible;
             if (sprite != null) Set(go.AddComponent<BubbleCtrl_SimplePaint>(), "m_sprite", Sprite(sprite));
             return go;
         }

@@ -142,12 +142,7 @@ namespace Host
             var graphic = BubbleGraphicPrefab();
             var tail = TailPrefab("Tail");
 
-            var regular = Go("RegularBubble", manager);
-            var ctrl = regular.AddComponent<BubbleController>();
-            Set(ctrl, "_bubbleType", BubbleType.Type.RegularBubble);
-            ctrl.m_bubbleGraphPrefab = graphic;
-            ctrl.m_tailParticlePrefab = tail;
-            ctrl.m_defaultHitCount = 1;
+            var regular = Controller(manager.transform, BubbleType.Type.RegularBubble, null, graphic, tail: tail);
             regular.AddComponent<BubbleCtrl_RegularBubble>();
             regular.AddComponent<BubbleCtrl_TintColor>();
             BuildSpecialControllers(manager, graphic, tail);

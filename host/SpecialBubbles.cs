@@ -21,23 +21,8 @@ namespace Host
         /// </summary>
         static void BuildSpecialControllers(GameObject manager, BubbleGraphic graphic, TailParticle tail)
         {
-            GameObject Controller(BubbleType.Type type, int hitCount = 1, bool recordVisible = false, TailParticle shotTail = null)
-            {
-                var go = Go(type.ToString(), manager);
-                var ctrl = go.AddComponent<BubbleController>();
-                Set(ctrl, "_bubbleType", type);
-                ctrl.m_bubbleGraphPrefab = graphic;
-                ctrl.m_tailParticlePrefab = shotTail;
-                ctrl.m_defaultHitCount = hitCount;
-                ctrl.m_recordVisibleBubble = recordVisible;
-                return go;
-            }
-            GameObject Painted(BubbleType.Type type, string sprite, int hitCount = 1, TailParticle shotTail = null)
-            {
-                var go = Controller(type, hitCount, false, shotTail);
-                Set(go.AddComponent<BubbleCtrl_SimplePaint>(), "m_sprite", Sprite("Bubble/" + sprite));
-                return go;
-            }
+            GameObject Painted(BubbleType.Type type, string sprite, int hitCount = 1, TailParticle shotTail = null) =>
+                Controller(manager.transform, type, "Bubble/" + sprite, graphic, hitCount, shotTail);
 
             Painted(BubbleType.Type.SmallBombBubble, "SmallBomb").AddComponent<BubbleCtrl_EffectOnPlayerBubbleAttached>();
             Painted(BubbleType.Type.BombBubble, "Bomb", 1, tail).AddComponent<BubbleCtrl_EffectOnPlayerBubbleAttached>();
@@ -50,9 +35,9 @@ namespace Host
 
             Painted(BubbleType.Type.BlackHoleBubble, "BlackHole", 3).AddComponent<BubbleCtrl_AbsorbBubble>();
 
-            Controller(BubbleType.Type.ChameleonBubble, 1, true).AddComponent<BubbleCtrl_ChameleonBubbleColor>();
+            Controller(manager.transform, BubbleType.Type.ChameleonBubble, null, graphic, recordVisible: true).AddComponent<BubbleCtrl_ChameleonBubbleColor>();
 
-            var generator = Controller(BubbleType.Type.GeneratorBubble, 1, true).AddComponent<BubbleCtrl_GeneratorBubble>();
+            var generator = Controller(manager.transform, BubbleType.Type.GeneratorBubble, null, graphic, recordVisible: true).AddComponent<BubbleCtrl_GeneratorBubble>();
             Set(generator, "m_spriteState1", Sprite("Bubble/Generator1"));
             Set(generator, "m_spriteState2", Sprite("Bubble/Generator2"));
             Set(generator, "m_spriteState3", Sprite("Bubble/Generator3"));
