@@ -83,8 +83,6 @@ namespace Host
             var root = Ui("TutorialRoot", canvas.transform, 0, 0, 720, 1280);
             var highlight = Ui("HighLightRoot", root, 0, 0, 720, 1280);
             highlight.gameObject.tag = "HighLightRoot";
-            var bar = scene.GetComponentInChildren<UIBoosterBar>(true);
-            if (bar != null && Get(bar, "_highlightRoot") == null) Set(bar, "_highlightRoot", highlight.gameObject);
             Go("TutorialManager", scene).AddComponent<TutorialManager>().m_rootTr = root;
 
             foreach (var entry in s_boosterTutorials)
