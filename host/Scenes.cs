@@ -50,7 +50,8 @@ namespace Host
             adjust.AddComponent<Adjust>();
 
             Go("EventSystem").AddComponent<EventSystem>();
-            Camera(out Camera uiCamera);
+            var uiCamera = Kit.Camera("UICamera", null, 6.4f, false);
+            uiCamera.transform.position = new Vector3(0, 0, -100);
 
             var uiRoot = Canvas("UIRoot", null, uiCamera, 10).gameObject;
             var loading = Go("LoadingUIManager");
@@ -87,12 +88,6 @@ namespace Host
             Set(sceneManager, "loaderHolder", loaders);
         }
 
-        static void Camera(out Camera uiCamera)
-        {
-            uiCamera = Kit.Camera("UICamera", null, 6.4f, false);
-            uiCamera.transform.position = new Vector3(0, 0, -100);
-        }
-
         static void BuildAudio()
         {
             var audio = Go("AudioManager");
@@ -102,7 +97,7 @@ namespace Host
             fabric.AddComponent<Fabric.FabricManager>();
             fabric.AddComponent<Fabric.EventManager>();
             var music = Go("Audio_Music", fabric);
-            var musicSwitch = music.AddComponent<Fabric.SwitchComponent>();
+            music.AddComponent<Fabric.SwitchComponent>();
             music.AddComponent<Fabric.EventListener>()._eventName = "Music";
             foreach (MusicType type in Enum.GetValues(typeof(MusicType)))
                 Go("Music_" + type, music).AddComponent<Fabric.Component>().Loop = true;
