@@ -26,12 +26,11 @@ namespace SolneDex.Soldevo.System
         public class TaskState
         {
             IEnumerator m_coroutine;
-            bool m_stopped;
 
             /// <summary>Raised when the task starts, before its coroutine's first step.</summary>
             public event Action OnStartEvent;
 
-            /// <summary>Raised when the task ends; true when it was stopped by Stop().</summary>
+            /// <summary>Raised when the task ends, with false: it ran to its end (a task is not stopped).</summary>
             public event Action<bool> OnFinishedEvent;
 
             public bool Running { get; private set; }
@@ -44,13 +43,7 @@ namespace SolneDex.Soldevo.System
             public void Start()
             {
                 Running = true;
-                m_stopped = false;
                 Instance.StartCoroutine(CallWrapper());
-            }
-
-            public void Stop()
-            {
-                m_stopped = true;
             }
 
             IEnumerator CallWrapper()
@@ -60,14 +53,14 @@ namespace SolneDex.Soldevo.System
                     OnStartEvent();
                 }
                 IEnumerator e = m_coroutine;
-                while (!m_stopped && e != null && e.MoveNext())
+                while (e != null && e.MoveNext())
                 {
                     yield return e.Current;
                 }
                 Running = false;
                 if (OnFinishedEvent != null)
                 {
-                    OnFinishedEvent(m_stopped);
+                    OnFinishedEvent(false);
                 }
             }
         }
