@@ -14,7 +14,6 @@ namespace SolneDex.Bubble.Play
     {
         public class FsmState
         {
-            public string m_name;
             public Action OnEnter;
             public Action OnUpdate;
             public Action OnExit;
@@ -36,7 +35,7 @@ namespace SolneDex.Bubble.Play
 
         public FsmState AddEmptyState(string name)
         {
-            var state = new FsmState { m_name = name };
+            var state = new FsmState();
             m_states[name] = state;
             return state;
         }
