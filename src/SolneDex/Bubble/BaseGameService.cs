@@ -16,12 +16,10 @@ namespace SolneDex.Bubble
             get { return m_initPriority; }
         }
 
-        public EventDispatcher EventDispatcher { get; private set; }
         public bool SetupIsComplete { get; private set; }
 
         public void Init(EventDispatcher dispatcher)
         {
-            EventDispatcher = dispatcher;
             SetupIsComplete = false;
         }
 
