@@ -12,7 +12,6 @@ namespace SolneDex.Advertisement
         void ShowMoreGame();
         void ShowBanner();
         void HideBanner();
-        void SetBannerSize(bool isSmall);
 
         void PlayVideo(Action cb);
         void OnVideoComplete(string msg);
@@ -21,7 +20,6 @@ namespace SolneDex.Advertisement
         bool CanShowMoreGame();
         bool IsVideoAvailable();
         void ShowExitDialog();
-        void ShowRate();
 
         bool IsNativeLoaded(int pageName);
         void ShowNative(int pageName, int w, int h, int x, int y);
