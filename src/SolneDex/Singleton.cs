@@ -1,24 +1,17 @@
+using SolneDex.Bubble;
 using UnityEngine;
 
 namespace SolneDex
 {
     /// <summary>
     /// The one live instance of a manager in the loaded scenes; null when there is none.
+    /// Looked up and cached as CachedMonoBehavior does.
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
-        static T s_instance;
-
         public static T Instance
         {
-            get
-            {
-                if (s_instance == null)
-                {
-                    s_instance = FindObjectOfType<T>();
-                }
-                return s_instance;
-            }
+            get { return CachedMonoBehavior<T>.Instance; }
         }
 
         public static bool HasInstance
