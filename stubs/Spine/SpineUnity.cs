@@ -27,11 +27,6 @@ namespace Spine.Unity
     [AttributeUsage(AttributeTargets.Field)]
     public class SpineAnimation : Attribute
     {
-        public string startsWith, dataField;
-        public SpineAnimation(string startsWith = "", string dataField = "")
-        {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-        }
+        public SpineAnimation(string startsWith = "", string dataField = "") { }
     }
 }
