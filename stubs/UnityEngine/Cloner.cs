@@ -84,7 +84,7 @@ namespace UnityEngine
             }
         }
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -100,7 +100,6 @@ namespace UnityEngine
             }
 
             var map = new Dictionary<object, object>();
-            bool wasBuilding = srcGo.m_activeSelf;
             var clone = Engine.BuildAsset(() => CloneTree(srcGo, map));
             foreach (var pair in new List<KeyValuePair<object, object>>(map))
                 if (pair.Key is Component sc) CopyFields(sc, (Component)pair.Value, map);
@@ -116,14 +115,11 @@ namespace UnityEngine
                 foreach (var c in go.m_components) c.m_isAsset = false;
                 Engine.Register(go);
             }
-            var t = clone.transform;
-            if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
             if (parent != null)
             {
                 bool active = clone.m_activeSelf;
                 clone.m_activeSelf = false;
-                t.SetParent(parent, worldPositionStays && !position.HasValue ? true : false);
-                if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
+                clone.transform.SetParent(parent, worldPositionStays);
                 clone.m_activeSelf = active;
             }
             foreach (var go in all)

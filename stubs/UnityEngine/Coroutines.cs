@@ -51,7 +51,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour m_owner;
         internal readonly IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
-        internal string m_name;
         internal bool m_done;
         internal object m_wait;
         internal float m_until;
@@ -62,17 +61,6 @@ namespace UnityEngine
             m_owner = owner;
             m_root = routine;
             m_stack.Push(routine);
-            string typeName = routine.GetType().Name;
-            int lt = typeName.IndexOf('<'), gt = typeName.IndexOf('>');
-            if (lt >= 0 && gt > lt) m_name = typeName.Substring(lt + 1, gt - lt - 1);
-            if (m_name == "InvokeLater") m_name = "Invoke:" + InvokedName(routine);
-        }
-
-        static string InvokedName(IEnumerator routine)
-        {
-            foreach (var f in routine.GetType().GetFields())
-                if (f.Name == "methodName") return (string)f.GetValue(routine);
-            return "";
         }
     }
 

@@ -34,7 +34,6 @@ namespace UnityEngine
         static int s_deferDepth;
         static readonly List<MonoBehaviour> s_deferred = new List<MonoBehaviour>();
         static float s_fixedAccumulator;
-        static bool s_inEndOfFrame;
 
         public static int Frame { get; private set; }
         public static bool QuitRequested { get; internal set; }
@@ -266,26 +265,10 @@ namespace UnityEngine
         {
             foreach (var co in owner.m_coroutines) if (co.m_root == routine) co.m_done = true;
         }
-        internal static void StopCoroutine(MonoBehaviour owner, string name)
-        {
-            foreach (var co in owner.m_coroutines)
-                if (co.m_name == name || (name == "Invoke:" && co.m_name != null && co.m_name.StartsWith("Invoke:"))) co.m_done = true;
-        }
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in owner.m_coroutines) co.m_done = true;
             owner.m_coroutines.Clear();
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour mb, string methodName, float time, float repeat)
-        {
-            yield return new WaitForSeconds(time);
-            do
-            {
-                var m = FindMessage(mb.GetType(), methodName, 0);
-                if (m != null) m.Invoke(mb, null);
-                if (repeat > 0f) yield return new WaitForSeconds(repeat);
-            } while (repeat > 0f);
         }
 
         /// <summary>Runs the coroutine until it yields something to wait for.</summary>
@@ -458,9 +441,7 @@ namespace UnityEngine
             RunCoroutines(false, false);
             ForEachActive("LateUpdate");
             foreach (var u in s_updaters.ToArray()) u();
-            s_inEndOfFrame = true;
             RunCoroutines(true, false);
-            s_inEndOfFrame = false;
 
             for (int i = 0; i < s_destroyQueue.Count; i++)
             {
