@@ -71,9 +71,7 @@ namespace UnityEngine
         {
             if (s_prefabs.TryGetValue(path, out var prefab)) return prefab;
             if (!s_prefabBuilders.TryGetValue(path, out var builder)) return null;
-            s_assetDepth++;
-            try { prefab = builder(); }
-            finally { s_assetDepth--; }
+            prefab = BuildAsset(builder);
             s_prefabs[path] = prefab;
             return prefab;
         }
