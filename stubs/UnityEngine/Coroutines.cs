@@ -1,5 +1,4 @@
 // Stand-in for Unity's coroutine and yield types (UnityEngine): own code, run by Engine.cs.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -14,7 +13,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -22,28 +20,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal readonly float m_seconds;
-        readonly float m_until;
-        public WaitForSecondsRealtime(float time) { m_seconds = time; m_until = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < m_until - 1e-5f;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -68,16 +44,8 @@ namespace UnityEngine
     {
         bool m_isDone;
         public bool isDone => m_isDone;
-        public float progress => m_isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
-        public int priority;
-        public event Action<AsyncOperation> completed;
 
-        internal void Complete()
-        {
-            m_isDone = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => m_isDone = true;
 
         internal static AsyncOperation Done()
         {

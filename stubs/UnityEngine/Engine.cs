@@ -295,7 +295,6 @@ namespace UnityEngine
                 switch (y)
                 {
                     case WaitForSeconds w: co.m_until = Time.time + w.m_seconds; return;
-                    case WaitForSecondsRealtime r: co.m_until = Time.unscaledTime + r.m_seconds; return;
                     case CustomYieldInstruction c: if (!c.keepWaiting) continue; return;
                     case IEnumerator nested: co.m_stack.Push(nested); continue;
                     case Coroutine other: if (other.m_done) continue; return;
@@ -306,18 +305,16 @@ namespace UnityEngine
             if (co.m_done) co.m_owner.m_coroutines.Remove(co);
         }
 
-        static bool Ready(Coroutine co, bool endOfFrame, bool fixedStep)
+        static bool Ready(Coroutine co, bool endOfFrame)
         {
             switch (co.m_wait)
             {
                 case WaitForEndOfFrame _: return endOfFrame;
-                case WaitForFixedUpdate _: return fixedStep;
-                case WaitForSeconds _: return !endOfFrame && !fixedStep && Time.time >= co.m_until - 1e-5f;
-                case WaitForSecondsRealtime _: return !endOfFrame && !fixedStep && Time.unscaledTime >= co.m_until - 1e-5f;
-                case CustomYieldInstruction c: return !endOfFrame && !fixedStep && !c.keepWaiting;
-                case Coroutine other: return !endOfFrame && !fixedStep && other.m_done;
-                case AsyncOperation op: return !endOfFrame && !fixedStep && op.isDone;
-                default: return !endOfFrame && !fixedStep && Frame > co.m_yieldFrame;
+                case WaitForSeconds _: return !endOfFrame && Time.time >= co.m_until - 1e-5f;
+                case CustomYieldInstruction c: return !endOfFrame && !c.keepWaiting;
+                case Coroutine other: return !endOfFrame && other.m_done;
+                case AsyncOperation op: return !endOfFrame && op.isDone;
+                default: return !endOfFrame && Frame > co.m_yieldFrame;
             }
         }
 
@@ -327,7 +324,7 @@ namespace UnityEngine
             {
                 if (co.m_done) continue;
                 if (co.m_owner.m_destroyed || !co.m_owner.gameObject.activeInHierarchy) { co.m_done = true; continue; }
-                if (Ready(co, endOfFrame, fixedStep)) Step(co);
+                if (!fixedStep && Ready(co, endOfFrame)) Step(co);
             }
             s_coroutines.RemoveAll(c => c.m_done);
         }
