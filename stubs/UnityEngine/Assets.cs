@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -21,57 +20,29 @@ namespace UnityEngine
         }
     }
 
-    public class TextAsset : Object
-    {
-        readonly byte[] m_bytes;
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
-        public string text => Encoding.UTF8.GetString(m_bytes);
-        public byte[] bytes => m_bytes;
-    }
-
     /// <summary>Art that is never drawn: a placeholder named after its path.</summary>
     public class Texture : Object
     {
         public int width = 64, height = 64;
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public bool LoadImage(byte[] data) => data != null;
-        public void Apply() { }
-        public void SetPixel(int x, int y, Color c) { }
-        public Color GetPixel(int x, int y) => Color.clear;
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public byte[] EncodeToPNG() => new byte[0];
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect = new Rect(0, 0, 100, 100);
         public Vector2 pivot = new Vector2(50, 50);
         public float pixelsPerUnit = 100f;
         public Bounds bounds => new Bounds(new Vector3(rect.width / 2f - pivot.x, rect.height / 2f - pivot.y) / pixelsPerUnit,
             new Vector3(rect.width, rect.height) / pixelsPerUnit);
-        public Rect textureRect => rect;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-            => new Sprite { name = texture != null ? texture.name : "", texture = texture, rect = rect,
+            => new Sprite { name = texture != null ? texture.name : "", rect = rect,
                 pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
-    }
-
-    public class AudioClip : Object
-    {
-        public float length = 1f;
     }
 
     public static class Resources
@@ -80,21 +51,13 @@ namespace UnityEngine
         public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {
-            if (type == typeof(GameObject) || type == typeof(Object))
-            {
-                var prefab = Engine.LoadPrefab(path);
-                if (prefab != null || type == typeof(GameObject)) return prefab;
-            }
-            if (typeof(Component).IsAssignableFrom(type)) return Engine.LoadPrefab(path)?.GetComponent(type);
-            string file = FindFile(path);
-            if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
-                return file == null ? null : new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            if (type == typeof(GameObject)) return Engine.LoadPrefab(path);
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
+                string file = FindFile(path);
                 if (file == null) return null;
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
                 so.name = Path.GetFileName(path);
@@ -123,12 +86,10 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.Done();
-        public static void UnloadAsset(Object asset) { }
     }
 
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";
@@ -273,7 +234,6 @@ namespace UnityEngine
             => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {
@@ -282,87 +242,60 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Chinese = 6, Unknown = 42 }
+    public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
         public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "BubbleShooter");
         public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.GetTempPath();
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
         public static int targetFrameRate = 60;
-        public static bool runInBackground;
-        public static string version = "1.0";
-        public static string identifier = "com.bubble.shooter";
-        public static string productName = "Bubble Shooter";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
 
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
         [Obsolete("Use ScreenCapture.CaptureScreenshot.")]
         public static void CaptureScreenshot(string filename) => Debug.Log("CaptureScreenshot " + filename);
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Portrait = 1, AutoRotation = 5 }
 
     public static class Screen
     {
         public static int width = 720;
         public static int height = 1280;
-        public static float dpi = 320f;
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
         public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
-        public static int sleepTimeout;
-        public static bool fullScreen = true;
-        public static Rect safeArea => new Rect(0, 0, width, height);
     }
 
     public static class SystemInfo
     {
         public static bool supportsAccelerometer => false;
-        public static string deviceUniqueIdentifier => "host";
-        public static string deviceModel => "host";
-        public static int systemMemorySize => 4096;
     }
 
     public static class QualitySettings
     {
-        public static int vSyncCount;
-        public static int antiAliasing;
         static int s_level;
         public static string[] names => new[] { "Low", "Medium", "High" };
         public static int GetQualityLevel() => s_level;
-        public static void SetQualityLevel(int index) => s_level = index;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_level = index;
     }
 
     /// <summary>Reads local files (file:// URLs and paths) at once; no network.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        readonly byte[] m_bytes;
         public readonly string url;
 
         public WWW(string url)
         {
             this.url = url;
             string path = url.StartsWith("file://") ? url.Substring("file://".Length) : url;
-            if (File.Exists(path)) m_bytes = File.ReadAllBytes(path);
-            else error = "Cannot open " + url;
+            if (!File.Exists(path)) error = "Cannot open " + url;
         }
 
         public override bool keepWaiting => false;
         public bool isDone => true;
-        public float progress => 1f;
         public string error { get; }
-        public byte[] bytes => m_bytes ?? new byte[0];
-        public string text => m_bytes == null ? "" : Encoding.UTF8.GetString(m_bytes);
         public Texture2D texture => new Texture2D(64, 64) { name = Path.GetFileNameWithoutExtension(url) };
         public void Dispose() { }
     }

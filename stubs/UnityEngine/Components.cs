@@ -1,5 +1,5 @@
-// Stand-in for Unity's built-in components (UnityEngine): cameras, canvases, renderers, audio and
-// animation hold their state; nothing is drawn or heard. Own code, written from the game's calls.
+// Stand-in for Unity's built-in components (UnityEngine): cameras, canvases, renderers and
+// animation hold their state; nothing is drawn. Own code, written from the game's calls.
 using System;
 using System.Collections.Generic;
 
@@ -152,26 +152,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-        public static bool pause;
-    }
-
-    public class AudioSource : Behaviour
-    {
-        public AudioClip clip;
-        public float volume = 1f;
-        public float pitch = 1f;
-        public bool loop, mute, playOnAwake = true;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-    }
 
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
