@@ -5,25 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
         public int eventMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-        public Color backgroundColor = Color.black;
-        public Rect rect = new Rect(0, 0, 1, 1);
 
         public float aspect => (float)Screen.width / Screen.height;
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public static Camera main
         {
@@ -34,7 +21,6 @@ namespace UnityEngine
             }
         }
         public static Camera[] allCameras => Array.ConvertAll(FindObjectsOfType(typeof(Camera)), o => (Camera)o);
-        public static int allCamerasCount => allCameras.Length;
 
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {
@@ -60,10 +46,6 @@ namespace UnityEngine
         public Camera worldCamera;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public int sortingLayerID;
-        public bool overrideSorting;
-        public bool pixelPerfect;
-        public float planeDistance = 100f;
         public float scaleFactor = 1f;
 
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
@@ -77,7 +59,6 @@ namespace UnityEngine
                 return root;
             }
         }
-        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Behaviour
@@ -90,30 +71,13 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
         public static int PropertyToID(string name) => name.GetHashCode();
     }
 
+    /// <summary>Nothing is drawn, so no shader property is kept.</summary>
     public class Material : Object
     {
-        public Shader shader;
-        public Color color = Color.white;
-        public Texture mainTexture;
-        readonly Dictionary<string, object> m_props = new Dictionary<string, object>();
-
-        public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
-
-        public void SetFloat(string name, float value) => m_props[name] = value;
-        public void SetFloat(int nameID, float value) => m_props[nameID.ToString()] = value;
-        public float GetFloat(string name) => m_props.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetColor(string name, Color value) { m_props[name] = value; if (name == "_Color") color = value; }
-        public Color GetColor(string name) => m_props.TryGetValue(name, out var v) ? (Color)v : color;
-        public void SetInt(string name, int value) => m_props[name] = value;
-        public void SetTexture(string name, Texture value) => m_props[name] = value;
-        public void SetVector(string name, Vector4 value) => m_props[name] = value;
-        public bool HasProperty(string name) => true;
+        public void SetFloat(int nameID, float value) { }
     }
 
     public class Renderer : Component
@@ -121,25 +85,16 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public int sortingLayerID;
         public Material sharedMaterial;
         public Material material { get => sharedMaterial ??= new Material(); set => sharedMaterial = value; }
-        public Material[] materials { get => new[] { material }; set => sharedMaterial = value.Length > 0 ? value[0] : null; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
-
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
-        public SpriteDrawMode drawMode;
-        public Vector2 size = Vector2.one;
 
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -151,15 +106,12 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
-
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Loop = 2 }
 
     public class AnimationClip : Object
     {
         public float length = 1f;
         public WrapMode wrapMode;
-        public bool legacy = true;
         public AnimationEvent[] events = new AnimationEvent[0];
         public void AddEvent(AnimationEvent e) { var list = new List<AnimationEvent>(events) { e }; list.Sort((a, b) => a.time.CompareTo(b.time)); events = list.ToArray(); }
         public void SampleAnimation(GameObject go, float time) { }
@@ -170,19 +122,14 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
     }
 
     public class AnimationState
     {
-        public string name;
         public float length = 1f;
         public float time;
         public float speed = 1f;
         public bool enabled;
-        public float weight = 1f;
         public WrapMode wrapMode;
         public AnimationClip clip;
         public float normalizedTime { get => length > 0f ? time / length : 1f; set => time = value * length; }
@@ -201,12 +148,11 @@ namespace UnityEngine
         {
             name ??= clip != null ? clip.name : "";
             if (!m_states.TryGetValue(name, out var s))
-                m_states[name] = s = new AnimationState { name = name, clip = clip, length = clip != null ? clip.length : 1f };
+                m_states[name] = s = new AnimationState { clip = clip, length = clip != null ? clip.length : 1f };
             return s;
         }
 
         public bool isPlaying { get { foreach (var s in m_states.Values) if (s.enabled) return true; return false; } }
-        public bool IsPlaying(string name) => m_states.TryGetValue(name, out var s) && s.enabled;
         public bool Play() => Play(null);
         public bool Play(string name)
         {
@@ -216,17 +162,9 @@ namespace UnityEngine
             s.enabled = true;
             return true;
         }
-        public bool Play(PlayMode mode) => Play();
-        public bool Play(string name, PlayMode mode) => Play(name);
-        public void CrossFade(string name) => Play(name);
-        public void CrossFade(string name, float fadeLength) => Play(name);
-        public AnimationState PlayQueued(string name) { Play(name); return State(name); }
         public void Stop() { foreach (var s in m_states.Values) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { if (m_states.TryGetValue(name, out var s)) { s.enabled = false; s.time = 0f; } }
         public void Sample() { }
-        public void Rewind() { foreach (var s in m_states.Values) s.time = 0f; }
-        public int GetClipCount() => m_states.Count;
-        public void AddClip(AnimationClip c, string name) => m_states[name] = new AnimationState { name = name, clip = c, length = c != null ? c.length : 1f };
+        public void AddClip(AnimationClip c, string name) => m_states[name] = new AnimationState { clip = c, length = c != null ? c.length : 1f };
         public AnimationClip GetClip(string name) => m_states.TryGetValue(name, out var s) ? s.clip : null;
         public System.Collections.IEnumerator GetEnumerator() => m_states.Values.GetEnumerator();
 
@@ -249,7 +187,6 @@ namespace UnityEngine
             }
         }
     }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
     public struct LayerMask
     {
@@ -258,13 +195,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string name) => Array.IndexOf(s_names, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public enum KeyCode
@@ -276,60 +206,33 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position;
-        public Vector2 deltaPosition;
-        public TouchPhase phase;
-        public int tapCount;
-    }
-
     /// <summary>Fed by the host's commands: a key press is down for one frame and up the next.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
         static readonly List<KeyCode> s_queuedPress = new List<KeyCode>(), s_queuedRelease = new List<KeyCode>();
         static bool s_mouseHeld, s_mouseDown, s_mouseUp, s_queuedMouseDown, s_queuedMouseUp;
 
-        public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled;
-        public static bool anyKeyDown => s_down.Count > 0 || s_mouseDown;
-        public static bool anyKey => s_held.Count > 0 || s_mouseHeld;
         public static int touchCount => s_mouseHeld || s_mouseUp ? 1 : 0;
-        public static Touch GetTouch(int index) => new Touch
-        {
-            position = mousePosition,
-            phase = s_mouseDown ? TouchPhase.Began : s_mouseUp ? TouchPhase.Ended : TouchPhase.Moved,
-            tapCount = 1
-        };
 
-        public static bool GetKey(KeyCode key) => s_held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
         public static bool GetMouseButton(int button) => button == 0 && s_mouseHeld;
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_mouseDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_mouseUp;
-        public static float GetAxis(string axisName) => 0f;
 
         /// <summary>The key goes down at the next frame and up at the frame after.</summary>
         public static void PressKey(KeyCode key) => s_queuedPress.Add(key);
+        /// <summary>Pointer down (true), up (false) or moved (null); the game reads no pointer position.</summary>
         public static void SetPointer(Vector2 position, bool? down)
         {
-            mousePosition = new Vector3(position.x, position.y, 0f);
             if (down == true) s_queuedMouseDown = true;
             if (down == false) s_queuedMouseUp = true;
         }
 
         internal static void BeginFrame()
         {
-            s_down.Clear();
             s_up.Clear();
-            foreach (var k in s_queuedRelease) { s_held.Remove(k); s_up.Add(k); }
+            s_up.UnionWith(s_queuedRelease);
             s_queuedRelease.Clear();
-            foreach (var k in s_queuedPress) { s_held.Add(k); s_down.Add(k); s_queuedRelease.Add(k); }
+            s_queuedRelease.AddRange(s_queuedPress);
             s_queuedPress.Clear();
             s_mouseDown = s_queuedMouseDown;
             s_mouseUp = s_queuedMouseUp && !s_queuedMouseDown;
@@ -345,8 +248,6 @@ namespace UnityEngine
     {
         public static Color color;
         public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawSphere(Vector3 center, float radius) { }
     }
 }
