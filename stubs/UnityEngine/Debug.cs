@@ -9,21 +9,12 @@ namespace UnityEngine
         public static Action<string, string> Sink = (kind, message) => Console.WriteLine("[" + kind + "] " + message);
 
         public static void Log(object message) => Sink("log", message?.ToString());
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Sink("warn", message?.ToString());
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Sink("error", message?.ToString());
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Sink("error", e.ToString());
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Random
@@ -31,20 +22,10 @@ namespace UnityEngine
         // A fixed seed: every run of the stand-in plays out the same way.
         static System.Random s_random = new System.Random(1);
 
-        public static void InitState(int seed) => s_random = new System.Random(seed);
         /// <summary>Integer range: max exclusive.</summary>
         public static int Range(int min, int max) => max <= min ? min : s_random.Next(min, max);
         /// <summary>Float range: max inclusive.</summary>
         public static float Range(float min, float max) => min + (float)s_random.NextDouble() * (max - min);
-        public static float value => (float)s_random.NextDouble();
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double a = s_random.NextDouble() * Math.PI * 2, r = Math.Sqrt(s_random.NextDouble());
-                return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r));
-            }
-        }
     }
 
     public static class Time
