@@ -34,9 +34,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime = 1f / 60f;
         public static float fixedDeltaTime = 0.02f;
         public static float time;
-        public static float unscaledTime;
-        public static float realtimeSinceStartup;
-        public static float timeSinceLevelLoad;
         public static int frameCount;
         public static float timeScale = 1f;
     }

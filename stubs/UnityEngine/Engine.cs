@@ -359,7 +359,6 @@ namespace UnityEngine
             s_buildingScene = scene;
             try { Deserialize(builder); }
             finally { s_buildingScene = default(Scene); }
-            Time.timeSinceLevelLoad = 0f;
             SceneManager.RaiseLoaded(scene, mode);
         }
 
@@ -397,9 +396,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += FrameTime;
-            Time.realtimeSinceStartup += FrameTime;
-            Time.timeSinceLevelLoad += Time.deltaTime;
             Input.BeginFrame();
 
             if (s_pendingLoads.Count > 0)
