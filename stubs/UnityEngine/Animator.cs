@@ -1,13 +1,8 @@
 // Stand-in for Unity's Animator (UnityEngine): own code, written from the game's calls. The current state plays
-// over its clip's length (a placeholder second when the controller names no such clip); triggers are taken and
-// dropped. No state machine: no transitions, no blending, nothing drawn.
+// over a placeholder second (no controller or clip is ever given); triggers are taken and dropped. No state
+// machine: no transitions, no blending, nothing drawn.
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips = new AnimationClip[0];
-    }
-
     public struct AnimatorStateInfo
     {
         internal float m_time, m_length;
@@ -19,7 +14,6 @@ namespace UnityEngine
     public class Animator : MonoBehaviour
     {
         public const float PlaceholderLength = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
 
         bool m_playing;
@@ -37,11 +31,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>As Unity does on enable: back to the default state (the controller's first clip).</summary>
+        /// <summary>As Unity does on enable: back to the default state.</summary>
         void OnEnable()
         {
-            var clips = runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : null;
-            m_state = StringToHash(clips != null && clips.Length > 0 && clips[0] != null ? clips[0].name : "Default");
+            m_state = StringToHash("Default");
             m_time = 0f;
             m_playing = true;
         }
@@ -51,20 +44,6 @@ namespace UnityEngine
             if (m_playing) m_time += Time.deltaTime * speed;
         }
 
-        AnimationClip Clip(int hash)
-        {
-            if (runtimeAnimatorController != null)
-                foreach (var c in runtimeAnimatorController.animationClips)
-                    if (c != null && StringToHash(c.name) == hash) return c;
-            return null;
-        }
-
-        float StateLength()
-        {
-            var clip = Clip(m_state);
-            return clip != null && clip.length > 0f ? clip.length : PlaceholderLength;
-        }
-
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
         /// <summary>Negative infinity: from the start unless the state is already playing.</summary>
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -72,14 +51,14 @@ namespace UnityEngine
             bool same = m_playing && m_state == stateNameHash;
             m_state = stateNameHash;
             m_playing = true;
-            if (!float.IsNegativeInfinity(normalizedTime)) m_time = normalizedTime * StateLength();
+            if (!float.IsNegativeInfinity(normalizedTime)) m_time = normalizedTime * PlaceholderLength;
             else if (!same) m_time = 0f;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (!m_playing) return default(AnimatorStateInfo);
-            return new AnimatorStateInfo { m_time = m_time, m_length = StateLength() };
+            return new AnimatorStateInfo { m_time = m_time, m_length = PlaceholderLength };
         }
 
         /// <summary>No transition listens for it.</summary>
