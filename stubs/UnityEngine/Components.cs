@@ -130,7 +130,6 @@ namespace UnityEngine
         public float time;
         public float speed = 1f;
         public bool enabled;
-        public WrapMode wrapMode;
         public AnimationClip clip;
         public float normalizedTime { get => length > 0f ? time / length : 1f; set => time = value * length; }
     }
@@ -183,7 +182,7 @@ namespace UnityEngine
                 if (s.clip != null)
                     foreach (var e in s.clip.events)
                         if (e.time > from && e.time <= s.time && s.enabled) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
-                if (s.time >= s.length && s.wrapMode != WrapMode.Loop && wrapMode != WrapMode.Loop) { s.enabled = false; s.time = 0f; }
+                if (s.time >= s.length && wrapMode != WrapMode.Loop) { s.enabled = false; s.time = 0f; }
             }
         }
     }
