@@ -8,7 +8,7 @@ namespace UnityEngine
         [SerializeField] float m_duration = 1f;
         [SerializeField] bool m_loop;
         [SerializeField] bool m_playOnAwake = true;
-        bool m_playing, m_paused;
+        bool m_playing;
         float m_time;
 
         /// <summary>Settings, read and written through to the system (as Unity's module structs are).</summary>
@@ -16,36 +16,25 @@ namespace UnityEngine
         {
             readonly ParticleSystem m_system;
             internal MainModule(ParticleSystem system) { m_system = system; }
-            public float duration { get => m_system.m_duration; set => m_system.m_duration = value; }
             public bool loop { get => m_system.m_loop; set => m_system.m_loop = value; }
-            public bool playOnAwake { get => m_system.m_playOnAwake; set => m_system.m_playOnAwake = value; }
         }
 
         public MainModule main => new MainModule(this);
-        public float duration => m_duration;
-        public float time => m_time;
-        public bool isPlaying => m_playing && !m_paused;
-        public bool isPaused => m_playing && m_paused;
-        public bool isStopped => !m_playing;
-        public bool isEmitting => isPlaying;
 
         ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 
         public void Play() => Play(true);
-        /// <summary>Starts a stopped system from the beginning, resumes a paused one, leaves a playing one be.</summary>
+        /// <summary>Starts a stopped system from the beginning, leaves a playing one be.</summary>
         public void Play(bool withChildren)
         {
             foreach (var s in Systems(withChildren))
             {
                 if (!s.m_playing) s.m_time = 0f;
                 s.m_playing = true;
-                s.m_paused = false;
             }
         }
         public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { foreach (var s in Systems(withChildren)) { s.m_playing = s.m_paused = false; s.m_time = 0f; } }
-        public void Pause() => Pause(true);
-        public void Pause(bool withChildren) { foreach (var s in Systems(withChildren)) if (s.m_playing) s.m_paused = true; }
+        public void Stop(bool withChildren) { foreach (var s in Systems(withChildren)) { s.m_playing = false; s.m_time = 0f; } }
         public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren)
         {
@@ -62,7 +51,7 @@ namespace UnityEngine
 
         void Update()
         {
-            if (!m_playing || m_paused) return;
+            if (!m_playing) return;
             m_time += Time.deltaTime;
             if (!m_loop && m_time >= m_duration) m_playing = false;
         }
