@@ -10,15 +10,9 @@ namespace UnityEngine
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
 
-    public class PhysicsMaterial2D : Object
-    {
-        public float bounciness;
-        public float friction = 0.4f;
-    }
-
     /// <summary>
     /// A body. Dynamic: gravity, forces, drag, pushed out of the colliders it meets. Kinematic: moved by its
-    /// velocity and MovePosition/MoveRotation only (becoming kinematic stops it). Static: never moves.
+    /// velocity and MoveRotation only (becoming kinematic stops it). Static: never moves.
     /// </summary>
     public class Rigidbody2D : MonoBehaviour
     {
@@ -35,9 +29,9 @@ namespace UnityEngine
         public bool useFullKinematicContacts;
 
         float m_rotation;
-        Vector2 m_force, m_movePosition;
+        Vector2 m_force;
         float m_moveRotation;
-        bool m_hasMovePosition, m_hasMoveRotation;
+        bool m_hasMoveRotation;
 
         public RigidbodyType2D bodyType
         {
@@ -54,12 +48,6 @@ namespace UnityEngine
             set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
         }
 
-        public Vector2 position
-        {
-            get => transform.position;
-            set { Vector3 p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
-        }
-
         /// <summary>The body's angle in degrees, kept continuous (not wrapped) while the transform follows it.</summary>
         public float rotation
         {
@@ -72,10 +60,8 @@ namespace UnityEngine
             set { m_rotation = value; transform.rotation = Quaternion.Euler(0f, 0f, value); }
         }
 
-        public void MovePosition(Vector2 target) { m_movePosition = target; m_hasMovePosition = true; }
         public void MoveRotation(float angle) { m_moveRotation = angle; m_hasMoveRotation = true; }
 
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (m_bodyType != RigidbodyType2D.Dynamic) return;
@@ -103,7 +89,6 @@ namespace UnityEngine
             Vector2 p = p3;
             bool moved = false, turned = false;
             float angle = rotation;
-            if (first && m_hasMovePosition) { p = m_movePosition; moved = true; }
             if (first && m_hasMoveRotation) { angle = m_moveRotation; turned = true; }
             if (m_bodyType == RigidbodyType2D.Dynamic)
             {
@@ -120,7 +105,7 @@ namespace UnityEngine
         internal void EndStep()
         {
             m_force = Vector2.zero;
-            m_hasMovePosition = m_hasMoveRotation = false;
+            m_hasMoveRotation = false;
         }
     }
 
@@ -152,7 +137,6 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public PhysicsMaterial2D sharedMaterial;
         internal int m_physicsId;
 
         public Rigidbody2D attachedRigidbody
@@ -211,7 +195,6 @@ namespace UnityEngine
     public class EdgeCollider2D : Collider2D
     {
         public Vector2[] points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-        public int pointCount => points != null ? points.Length : 0;
         internal override Shape2D WorldShape() => Shape2D.Poly(Array.ConvertAll(points ?? new Vector2[0], World), false);
     }
 
@@ -222,29 +205,19 @@ namespace UnityEngine
         public Vector2 normal { get; set; }
         public Vector2 centroid { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     /// <summary>What a collision message carries, seen from the receiver: collider is the other one.</summary>
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
-        public Rigidbody2D otherRigidbody { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics2D
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
         public static Vector2 gravity = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers = true;
 
@@ -322,12 +295,6 @@ namespace UnityEngine
             return n;
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            foreach (var c in Queryable(layerMask)) if (Contains(c.WorldShape(), point)) return c;
-            return null;
-        }
-
         /// <summary>Sweeps a circle (a point when radius is 0); hits sorted by distance, those overlapping the start at 0.</summary>
         static int Cast(Vector2 origin, float radius, Vector2 direction, float distance, RaycastHit2D[] results, int layerMask)
         {
@@ -340,8 +307,7 @@ namespace UnityEngine
                 if (!SweepHit(s, origin, radius, d, distance, out float t, out Vector2 point, out Vector2 normal)) continue;
                 hits.Add(new RaycastHit2D
                 {
-                    collider = c, point = point, normal = normal, centroid = origin + d * t, distance = t,
-                    fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance
+                    collider = c, point = point, normal = normal, centroid = origin + d * t, distance = t
                 });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
@@ -620,7 +586,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Pushes the dynamic side(s) apart and takes away the closing speed (bouncing per the materials).</summary>
+        /// <summary>Pushes the dynamic side(s) apart and takes away the closing speed (no bounce: no collider has a material).</summary>
         static void Resolve(Entry a, Entry b, Vector2 normal, float depth)
         {
             float ia = a.body != null ? a.body.InverseMass : 0f, ib = b.body != null ? b.body.InverseMass : 0f;
@@ -632,13 +598,10 @@ namespace UnityEngine
             Vector2 va = a.body != null ? a.body.velocity : Vector2.zero, vb = b.body != null ? b.body.velocity : Vector2.zero;
             float closing = Vector2.Dot(va - vb, normal);
             if (closing >= 0f) return;
-            float e = Mathf.Max(Bounciness(a), Bounciness(b));
-            float j = -(1f + e) * closing / sum;
+            float j = -closing / sum;
             if (ia > 0f) a.body.velocity += normal * (j * ia);
             if (ib > 0f) b.body.velocity -= normal * (j * ib);
         }
-
-        static float Bounciness(Entry e) => e.collider.sharedMaterial != null ? e.collider.sharedMaterial.bounciness : 0f;
 
         static void Dispatch(Contact c, bool enter)
         {
@@ -649,9 +612,8 @@ namespace UnityEngine
                 return;
             }
             string message = enter ? "OnCollisionEnter2D" : "OnCollisionStay2D";
-            Vector2 va = c.ra != null ? c.ra.velocity : Vector2.zero, vb = c.rb != null ? c.rb.velocity : Vector2.zero;
-            Send(c.a, c.ra, message, new Collision2D { collider = c.b, otherCollider = c.a, rigidbody = c.rb, otherRigidbody = c.ra, relativeVelocity = vb - va });
-            Send(c.b, c.rb, message, new Collision2D { collider = c.a, otherCollider = c.b, rigidbody = c.ra, otherRigidbody = c.rb, relativeVelocity = va - vb });
+            Send(c.a, c.ra, message, new Collision2D { collider = c.b, rigidbody = c.rb });
+            Send(c.b, c.rb, message, new Collision2D { collider = c.a, rigidbody = c.ra });
         }
 
         /// <summary>To the collider's object and, when it is elsewhere, to its body's object.</summary>
