@@ -13,13 +13,10 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
-    /// <summary>The one event system: what is selected. Pointer input is fed by the host through ExecuteEvents.</summary>
+    /// <summary>The one event system. Pointer input is fed by the host through ExecuteEvents.</summary>
     public class EventSystem : UIBehaviour
     {
         static EventSystem s_current;
-
-
-        GameObject m_currentSelected;
 
         /// <summary>The active event system; one is made on first use if the scene has none.</summary>
         public static EventSystem current
@@ -34,15 +31,6 @@ namespace UnityEngine.EventSystems
             }
             set => s_current = value;
         }
-
-        public GameObject currentSelectedGameObject => m_currentSelected;
-
-        public void SetSelectedGameObject(GameObject selected) => m_currentSelected = selected;
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => m_currentSelected = selected;
-
-        /// <summary>Whether the pointer is over a UI object: the stand-in draws nothing, so never.</summary>
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
 
         protected override void OnEnable()
         {

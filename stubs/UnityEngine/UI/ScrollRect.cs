@@ -1,5 +1,5 @@
 // Stand-in for Unity's ScrollRect (UnityEngine.UI): own code, written from the game's calls. The content moves inside
-// the viewport under drag and scroll events, with inertia and an elastic or clamped edge in LateUpdate. Positions are
+// the viewport under drag events, with inertia and an elastic or clamped edge in LateUpdate. Positions are
 // in the viewport's local space, and the content is taken to sit in that space (a child of the viewport).
 using System;
 using UnityEngine.Events;
@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
@@ -219,18 +219,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             m_dragging = false;
-        }
-
-        public virtual void OnScroll(PointerEventData eventData)
-        {
-            if (!IsActive() || m_content == null) return;
-            Vector2 delta = eventData.scrollDelta;
-            delta.y = -delta.y;
-            if (m_vertical && !m_horizontal) { if (Math.Abs(delta.x) > Math.Abs(delta.y)) delta.y = delta.x; delta.x = 0f; }
-            if (m_horizontal && !m_vertical) { if (Math.Abs(delta.y) > Math.Abs(delta.x)) delta.x = delta.y; delta.y = 0f; }
-            Vector2 position = m_content.anchoredPosition + delta * m_scrollSensitivity;
-            if (m_movementType == MovementType.Clamped) position += CalculateOffset(position - m_content.anchoredPosition);
-            SetContentAnchoredPosition(position);
         }
 
         // ---- frame ----
