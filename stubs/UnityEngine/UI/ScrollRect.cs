@@ -22,7 +22,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_elasticity = 0.1f;
         [SerializeField] bool m_inertia = true;
         [SerializeField] float m_decelerationRate = 0.135f;
-        [SerializeField] float m_scrollSensitivity = 1f;
         [SerializeField] ScrollRectEvent m_onValueChanged = new ScrollRectEvent();
 
         Vector2 m_velocity;
@@ -33,15 +32,8 @@ namespace UnityEngine.UI
         Vector2 m_seenPosition, m_seenContentSize, m_seenViewSize;
 
         public RectTransform content { get => m_content; set => m_content = value; }
-        public RectTransform viewport { get => m_viewport; set => m_viewport = value; }
         public bool horizontal { get => m_horizontal; set => m_horizontal = value; }
         public bool vertical { get => m_vertical; set => m_vertical = value; }
-        public MovementType movementType { get => m_movementType; set => m_movementType = value; }
-        public float elasticity { get => m_elasticity; set => m_elasticity = value; }
-        public bool inertia { get => m_inertia; set => m_inertia = value; }
-        public float decelerationRate { get => m_decelerationRate; set => m_decelerationRate = value; }
-        public float scrollSensitivity { get => m_scrollSensitivity; set => m_scrollSensitivity = value; }
-        public Vector2 velocity { get => m_velocity; set => m_velocity = value; }
         public ScrollRectEvent onValueChanged { get => m_onValueChanged ?? (m_onValueChanged = new ScrollRectEvent()); set => m_onValueChanged = value; }
 
         /// <summary>The visible area: the viewport, else this object's own rect.</summary>
