@@ -1,7 +1,6 @@
-// Stand-in for Unity's Selectable, Button, Toggle and ToggleGroup (UnityEngine.UI): own code, written from the game's
+// Stand-in for Unity's Selectable, Button and Toggle (UnityEngine.UI): own code, written from the game's
 // calls. They hold their state and raise their events; the host invokes a Button's onClick when it is tapped.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -55,7 +54,6 @@ namespace UnityEngine.UI
 
         [SerializeField] bool m_isOn;
         [SerializeField] Graphic m_graphic;
-        [SerializeField] ToggleGroup m_group;
         [SerializeField] ToggleEvent m_onValueChanged = new ToggleEvent();
 
         public ToggleEvent onValueChanged
@@ -65,21 +63,7 @@ namespace UnityEngine.UI
         }
         /// <summary>The check mark: shown (enabled) while the toggle is on.</summary>
         public Graphic graphic { get => m_graphic; set { m_graphic = value; ShowGraphic(); } }
-        public ToggleGroup group
-        {
-            get => m_group;
-            set
-            {
-                if (m_group != null) m_group.UnregisterToggle(this);
-                m_group = value;
-                if (m_group != null && IsActive())
-                {
-                    m_group.RegisterToggle(this);
-                    if (m_isOn) m_group.NotifyToggleOn(this);
-                }
-            }
-        }
-        /// <summary>Setting it raises onValueChanged when the value changes; in a group, turning one on turns the others off.</summary>
+        /// <summary>Setting it raises onValueChanged when the value changes.</summary>
         public bool isOn { get => m_isOn; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
@@ -87,16 +71,6 @@ namespace UnityEngine.UI
         {
             bool old = m_isOn;
             m_isOn = value;
-            if (m_group != null && m_group.isActiveAndEnabled && IsActive())
-            {
-                m_group.RegisterToggle(this);
-                // A group that may not be all off keeps its last toggle on.
-                if (m_isOn || (!m_group.AnyTogglesOn() && !m_group.allowSwitchOff))
-                {
-                    m_isOn = true;
-                    m_group.NotifyToggleOn(this, notify);
-                }
-            }
             if (m_isOn == old) return;
             ShowGraphic();
             if (notify) onValueChanged.Invoke(m_isOn);
@@ -104,64 +78,12 @@ namespace UnityEngine.UI
 
         void ShowGraphic() { if (m_graphic != null) m_graphic.enabled = m_isOn; }
 
-        protected override void OnEnable()
-        {
-            if (m_group != null)
-            {
-                m_group.RegisterToggle(this);
-                if (m_isOn) m_group.NotifyToggleOn(this);
-            }
-            ShowGraphic();
-        }
-
-        protected override void OnDisable()
-        {
-            if (m_group != null) m_group.UnregisterToggle(this);
-        }
+        protected override void OnEnable() => ShowGraphic();
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
             isOn = !isOn;
-        }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        [SerializeField] bool m_allowSwitchOff;
-        readonly List<Toggle> m_toggles = new List<Toggle>();
-
-        public bool allowSwitchOff { get => m_allowSwitchOff; set => m_allowSwitchOff = value; }
-
-        public void RegisterToggle(Toggle toggle) { if (!m_toggles.Contains(toggle)) m_toggles.Add(toggle); }
-        public void UnregisterToggle(Toggle toggle) { m_toggles.Remove(toggle); }
-
-        /// <summary>Turns every other toggle of the group off.</summary>
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-        {
-            foreach (var t in m_toggles.ToArray())
-            {
-                if (t == toggle || t == null) continue;
-                if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            }
-        }
-
-        public bool AnyTogglesOn() => m_toggles.Exists(t => t != null && t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_toggles.FindAll(t => t != null && t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_allowSwitchOff;
-            m_allowSwitchOff = true;
-            foreach (var t in m_toggles.ToArray())
-                if (t != null) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            m_allowSwitchOff = old;
-        }
-
-        protected override void Start()
-        {
-            // Without switch-off, one toggle is on from the start.
-            if (!m_allowSwitchOff && !AnyTogglesOn() && m_toggles.Count > 0) m_toggles[0].isOn = true;
         }
     }
 }
