@@ -179,13 +179,12 @@ namespace UnityEngine.UI
 
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             m_velocity = Vector2.zero;
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_content == null) return;
+            if (!IsActive() || m_content == null) return;
             m_pointerStart = eventData.position;
             m_contentStart = m_content.anchoredPosition;
             m_dragging = true;
@@ -193,7 +192,7 @@ namespace UnityEngine.UI
 
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!m_dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_content == null) return;
+            if (!m_dragging || !IsActive() || m_content == null) return;
             Vector2 position = m_contentStart + ScreenToViewDelta(m_pointerStart, eventData.position);
             Vector2 offset = CalculateOffset(position - m_content.anchoredPosition);
             position += offset;
@@ -209,7 +208,6 @@ namespace UnityEngine.UI
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             m_dragging = false;
         }
 
