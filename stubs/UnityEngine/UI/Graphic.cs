@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Material m_Material;
         [SerializeField] Color m_color = Color.white;
-        [SerializeField] bool m_raycastTarget = true;
 
         /// <summary>The material used when none is set: one shared placeholder.</summary>
         public static Material defaultGraphicMaterial
@@ -24,21 +23,16 @@ namespace UnityEngine.UI
         }
 
         public virtual Color color { get => m_color; set => m_color = value; }
-        public virtual bool raycastTarget { get => m_raycastTarget; set => m_raycastTarget = value; }
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic, ILayoutElement
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] Sprite m_sprite;
-        [SerializeField] Type m_type = Type.Simple;
         [SerializeField] float m_fillAmount = 1f;
         [SerializeField] bool m_fillClockwise = true;
         Sprite m_overrideSprite;
@@ -46,7 +40,6 @@ namespace UnityEngine.UI
         public Sprite sprite { get => m_sprite; set => m_sprite = value; }
         /// <summary>A sprite shown instead of <see cref="sprite"/> while set.</summary>
         public Sprite overrideSprite { get => m_overrideSprite != null ? m_overrideSprite : m_sprite; set => m_overrideSprite = value; }
-        public Type type { get => m_type; set => m_type = value; }
         /// <summary>How much of a Filled image shows, 0..1.</summary>
         public float fillAmount { get => m_fillAmount; set => m_fillAmount = Mathf.Clamp01(value); }
         public bool fillClockwise { get => m_fillClockwise; set => m_fillClockwise = value; }
@@ -61,11 +54,6 @@ namespace UnityEngine.UI
         public virtual float preferredHeight => overrideSprite == null ? 0f : overrideSprite.rect.height;
         public virtual float flexibleHeight => -1f;
         public virtual int layoutPriority => 0;
-
-        public virtual void SetNativeSize()
-        {
-            if (overrideSprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(preferredWidth, preferredHeight);
-        }
     }
 
     public class Text : MaskableGraphic
