@@ -46,7 +46,6 @@ namespace UnityEngine
         public Camera worldCamera;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public float scaleFactor = 1f;
 
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
         public Canvas rootCanvas

@@ -149,12 +149,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_childForceExpandWidth = true;
         [SerializeField] bool m_childForceExpandHeight = true;
 
-        public float spacing { get => m_spacing; set { m_spacing = value; SetDirty(); } }
-        public bool childControlWidth { get => m_childControlWidth; set { m_childControlWidth = value; SetDirty(); } }
-        public bool childControlHeight { get => m_childControlHeight; set { m_childControlHeight = value; SetDirty(); } }
-        public bool childForceExpandWidth { get => m_childForceExpandWidth; set { m_childForceExpandWidth = value; SetDirty(); } }
-        public bool childForceExpandHeight { get => m_childForceExpandHeight; set { m_childForceExpandHeight = value; SetDirty(); } }
-
         float ChildSize(RectTransform child, int axis) =>
             (axis == 0 ? m_childControlWidth : m_childControlHeight) ? LayoutSizes.Preferred(child, axis) : child.sizeDelta[axis];
 
@@ -230,7 +224,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_constraintCount = 2;
 
         public Vector2 cellSize { get => m_cellSize; set { m_cellSize = value; SetDirty(); } }
-        public Vector2 spacing { get => m_spacing; set { m_spacing = value; SetDirty(); } }
         public Constraint constraint { get => m_constraint; set { m_constraint = value; SetDirty(); } }
         public int constraintCount { get => m_constraintCount; set { m_constraintCount = Math.Max(1, value); SetDirty(); } }
 
@@ -344,40 +337,9 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>Works out the canvas scale factor from the screen size.</summary>
+    /// <summary>Would work out the canvas scale factor; nothing reads one, so it holds nothing.</summary>
     [RequireComponent(typeof(Canvas))]
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-        [SerializeField] ScaleMode m_uiScaleMode = ScaleMode.ConstantPixelSize;
-        [SerializeField] Vector2 m_referenceResolution = new Vector2(800f, 600f);
-        [SerializeField] float m_matchWidthOrHeight;
-        [SerializeField] float m_scaleFactor = 1f;
-
-        public ScaleMode uiScaleMode { get => m_uiScaleMode; set => m_uiScaleMode = value; }
-        public Vector2 referenceResolution { get => m_referenceResolution; set => m_referenceResolution = value; }
-        public float matchWidthOrHeight { get => m_matchWidthOrHeight; set => m_matchWidthOrHeight = value; }
-        public float scaleFactor { get => m_scaleFactor; set => m_scaleFactor = value; }
-
-        protected override void OnEnable() => Handle();
-        protected virtual void Update() => Handle();
-
-        void Handle()
-        {
-            var canvas = GetComponent<Canvas>();
-            if (canvas == null || canvas.renderMode == RenderMode.WorldSpace) return;
-            float scale = m_scaleFactor;
-            if (m_uiScaleMode == ScaleMode.ScaleWithScreenSize && m_referenceResolution.x > 0f && m_referenceResolution.y > 0f)
-            {
-                // Between the width and the height ratios, on a log scale.
-                float logW = (float)Math.Log(Screen.width / m_referenceResolution.x, 2.0);
-                float logH = (float)Math.Log(Screen.height / m_referenceResolution.y, 2.0);
-                scale = Mathf.Pow(2f, Mathf.Lerp(logW, logH, m_matchWidthOrHeight));
-            }
-            canvas.scaleFactor = scale;
-        }
-    }
+    public class CanvasScaler : UIBehaviour { }
 
     /// <summary>Runs layout passes: input sizes bottom-up, then placement top-down, horizontal then vertical.</summary>
     public static class LayoutRebuilder
