@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEvent and UnityAction (UnityEngine.Events): own code, written from the game's calls.
-// Listeners run in the order they were added; one added or removed during Invoke takes effect from the next Invoke.
+// Listeners run in the order they were added; one added during Invoke takes effect from the next Invoke.
 using System;
 using System.Collections.Generic;
 
@@ -18,25 +18,19 @@ namespace UnityEngine.Events
         List<Delegate> Listeners => m_listeners ?? (m_listeners = new List<Delegate>());
 
         protected void AddCall(Delegate call) { if (call != null) Listeners.Add(call); }
-        protected void RemoveCall(Delegate call) { if (call != null) Listeners.RemoveAll(d => d.Equals(call)); }
         protected Delegate[] Calls() => m_listeners == null ? Array.Empty<Delegate>() : m_listeners.ToArray();
-
-        public void RemoveAllListeners() { m_listeners?.Clear(); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke() { foreach (UnityAction call in Calls()) call(); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in Calls()) call(arg0); }
     }
 
@@ -44,7 +38,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> call in Calls()) call(arg0, arg1); }
     }
 }
