@@ -1,7 +1,7 @@
 // Stand-in for the Spine runtime's animation state (Spine, the pre-3.5 API the game calls): own code, written
 // from the game's calls. No skeleton data is loaded, so every animation lasts a placeholder second. A track holds
-// one entry and a queue; a non-looping entry completes at its end and then leaves its track (unless another is
-// queued); a looping one completes at each loop.
+// one entry; a non-looping entry completes at its end and then leaves its track; a looping one completes at each
+// loop.
 using System.Collections.Generic;
 
 namespace Spine
@@ -14,33 +14,26 @@ namespace Spine
 
         public Animation(string name, float duration) { this.name = name; this.duration = duration; }
         public string Name => name;
-        public float Duration => duration;
     }
 
     public class TrackEntry
     {
-        internal readonly List<TrackEntry> m_queue = new List<TrackEntry>();
         public readonly Animation animation;
 
         public event AnimationState.StartEndDelegate Start, End;
         public event AnimationState.CompleteDelegate Complete;
 
-        internal TrackEntry(Animation animation, int trackIndex, bool loop, float delay)
+        internal TrackEntry(Animation animation, int trackIndex, bool loop)
         {
             this.animation = animation;
             TrackIndex = trackIndex;
             Loop = loop;
-            Delay = delay;
         }
 
         public Animation Animation => animation;
         public int TrackIndex { get; }
         public bool Loop { get; set; }
-        /// <summary>For a queued entry: seconds after the previous entry started (0 or less: at its end).</summary>
-        public float Delay { get; set; }
         public float Time { get; set; }
-        public float TimeScale { get; set; } = 1f;
-        public bool IsComplete => Time >= animation.duration;
 
         internal void RaiseStart(AnimationState state) => Start?.Invoke(state, TrackIndex);
         internal void RaiseEnd(AnimationState state) => End?.Invoke(state, TrackIndex);
@@ -54,28 +47,17 @@ namespace Spine
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
         readonly List<TrackEntry> m_tracks = new List<TrackEntry>();
-        public float TimeScale { get; set; } = 1f;
 
         public event StartEndDelegate Start, End;
         public event CompleteDelegate Complete;
 
         public TrackEntry GetCurrent(int trackIndex) => trackIndex >= 0 && trackIndex < m_tracks.Count ? m_tracks[trackIndex] : null;
 
-        /// <summary>Plays at once on the track: what played there ends and its queue is dropped.</summary>
+        /// <summary>Plays at once on the track: what played there ends.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = new TrackEntry(new Animation(animationName, Animation.PlaceholderDuration), trackIndex, loop, 0f);
+            var entry = new TrackEntry(new Animation(animationName, Animation.PlaceholderDuration), trackIndex, loop);
             SetCurrent(trackIndex, entry);
-            return entry;
-        }
-
-        /// <summary>Queues after the track's last entry; plays at once on an empty track.</summary>
-        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
-        {
-            var current = GetCurrent(trackIndex);
-            if (current == null) return SetAnimation(trackIndex, animationName, loop);
-            var entry = new TrackEntry(new Animation(animationName, Animation.PlaceholderDuration), trackIndex, loop, delay);
-            current.m_queue.Add(entry);
             return entry;
         }
 
@@ -84,7 +66,6 @@ namespace Spine
             var current = GetCurrent(trackIndex);
             if (current == null) return;
             m_tracks[trackIndex] = null;
-            current.m_queue.Clear();
             RaiseEnd(current);
         }
 
@@ -98,11 +79,7 @@ namespace Spine
             while (m_tracks.Count <= trackIndex) m_tracks.Add(null);
             var old = m_tracks[trackIndex];
             m_tracks[trackIndex] = entry;
-            if (old != null)
-            {
-                old.m_queue.Clear();
-                RaiseEnd(old);
-            }
+            if (old != null) RaiseEnd(old);
             entry.RaiseStart(this);
             Start?.Invoke(this, trackIndex);
         }
@@ -113,17 +90,16 @@ namespace Spine
             End?.Invoke(this, entry.TrackIndex);
         }
 
-        /// <summary>Advances every track: completions first (the entry is still current then), then a queued entry
-        /// takes over, or a finished non-looping one leaves.</summary>
+        /// <summary>Advances every track: completions first (the entry is still current then), then a finished
+        /// non-looping one leaves.</summary>
         public void Update(float delta)
         {
-            delta *= TimeScale;
             for (int i = 0; i < m_tracks.Count; i++)
             {
                 var entry = m_tracks[i];
                 if (entry == null) continue;
                 float before = entry.Time, length = entry.animation.duration;
-                entry.Time += delta * entry.TimeScale;
+                entry.Time += delta;
                 int loopsBefore = (int)(before / length), loopsNow = (int)(entry.Time / length);
                 if (entry.Loop ? loopsNow > loopsBefore : before < length && entry.Time >= length)
                 {
@@ -131,18 +107,7 @@ namespace Spine
                     Complete?.Invoke(this, i, loopsNow);
                 }
                 if (m_tracks[i] != entry) continue;
-                if (entry.m_queue.Count > 0)
-                {
-                    var next = entry.m_queue[0];
-                    float startAt = next.Delay > 0f ? next.Delay : length;
-                    if (entry.Time < startAt) continue;
-                    entry.m_queue.RemoveAt(0);
-                    var rest = new List<TrackEntry>(entry.m_queue);
-                    next.Time = entry.Time - startAt;
-                    SetCurrent(i, next);
-                    next.m_queue.AddRange(rest);
-                }
-                else if (!entry.Loop && entry.Time >= length) ClearTrack(i);
+                if (!entry.Loop && entry.Time >= length) ClearTrack(i);
             }
         }
     }
