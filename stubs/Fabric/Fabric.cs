@@ -18,13 +18,11 @@ namespace Fabric
     public class Component : MonoBehaviour
     {
         public const float PlaceholderLength = 1f;
-        [SerializeField] float m_volume = 1f;
         [SerializeField] bool m_mute;
         public bool Loop;
         float m_playingUntil = -1f;
 
         public bool Mute { get => m_mute; set => m_mute = value; }
-        public float Volume => m_volume;
         /// <summary>Muted itself or through a component above it.</summary>
         public bool IsMuted()
         {
@@ -32,7 +30,8 @@ namespace Fabric
                 if (t.GetComponent<Component>() is Component c && c.m_mute) return true;
             return false;
         }
-        public void SetVolume(float volume) => m_volume = Mathf.Clamp01(volume);
+        /// <summary>Nothing is heard and nothing asks for the volume back, so it is not kept.</summary>
+        public void SetVolume(float volume) { }
 
         /// <summary>Playing for the placeholder length, or until stopped when it loops.</summary>
         public virtual bool IsPlaying() => m_playingUntil >= 0f && (Loop || UnityEngine.Time.time < m_playingUntil);
@@ -131,7 +130,6 @@ namespace Fabric
             Engine.AddUpdater(RaiseFinished);
         }
 
-        public bool PostEvent(string eventName) => PostEvent(eventName, EventAction.PlaySound, null, null);
         public bool PostEvent(string eventName, GameObject parentGameObject) => PostEvent(eventName, EventAction.PlaySound, null, parentGameObject);
         public bool PostEvent(string eventName, EventAction eventAction, GameObject parentGameObject) => PostEvent(eventName, eventAction, null, parentGameObject);
         public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
