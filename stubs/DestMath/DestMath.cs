@@ -22,8 +22,6 @@ namespace Dest.Math
         public float NextFloat(float min, float max) => min + (max - min) * (float)m_random.NextDouble();
         /// <summary>In [0, max).</summary>
         public int NextInt(int max) => max <= 0 ? 0 : m_random.Next(max);
-        /// <summary>In [min, max).</summary>
-        public int NextInt(int min, int max) => max <= min ? min : m_random.Next(min, max);
         public bool NextBool() => m_random.Next(2) == 1;
 
         /// <summary>A point spread evenly over the disc of the given radius around the origin.</summary>
