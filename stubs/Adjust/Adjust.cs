@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace com.adjust.sdk
 {
-    public enum AdjustLogLevel { Verbose = 1, Debug, Info, Warn, Error, Assert, Suppress }
+    public enum AdjustLogLevel { Verbose = 1, Info = 3 }
 
     public enum AdjustEnvironment { Sandbox, Production }
 
