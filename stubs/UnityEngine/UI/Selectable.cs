@@ -64,16 +64,16 @@ namespace UnityEngine.UI
         /// <summary>The check mark: shown (enabled) while the toggle is on.</summary>
         public Graphic graphic { get => m_graphic; set { m_graphic = value; ShowGraphic(); } }
         /// <summary>Setting it raises onValueChanged when the value changes.</summary>
-        public bool isOn { get => m_isOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-        void Set(bool value, bool notify)
+        public bool isOn
         {
-            bool old = m_isOn;
-            m_isOn = value;
-            if (m_isOn == old) return;
-            ShowGraphic();
-            if (notify) onValueChanged.Invoke(m_isOn);
+            get => m_isOn;
+            set
+            {
+                if (m_isOn == value) return;
+                m_isOn = value;
+                ShowGraphic();
+                onValueChanged.Invoke(m_isOn);
+            }
         }
 
         void ShowGraphic() { if (m_graphic != null) m_graphic.enabled = m_isOn; }
