@@ -284,8 +284,7 @@ namespace DG.Tweening
             foreach (var t in s_tweens.ToArray())
             {
                 if (t.m_killed || t.m_parent != null || !t.Targets(target)) continue;
-                if (complete) t.Finish(true);
-                t.Die();
+                t.Kill(complete);
                 count++;
             }
             return count;
