@@ -54,15 +54,16 @@ namespace UnityEngine
         internal static void Register(GameObject go) { if (!go.m_isAsset) s_objects.Add(go); }
         public static List<GameObject> LiveObjects() => s_objects.FindAll(go => !go.m_destroyed);
 
-        internal static List<Object> FindObjects(Type type, bool includeInactive)
+        /// <summary>Active objects only, and enabled behaviours (Unity's FindObjectsOfType).</summary>
+        internal static List<Object> FindObjects(Type type)
         {
             var list = new List<Object>();
             foreach (var go in s_objects)
             {
-                if (go.m_destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
+                if (go.m_destroyed || !go.activeInHierarchy) continue;
                 if (type == typeof(GameObject)) { list.Add(go); continue; }
                 foreach (var c in go.m_components)
-                    if (!c.m_destroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) list.Add(c);
+                    if (!c.m_destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
             }
             return list;
         }

@@ -42,10 +42,10 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
-            foreach (var o in Engine.FindObjects(type, false)) return o;
+            foreach (var o in Engine.FindObjects(type)) return o;
             return null;
         }
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
+        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type).ToArray();
     }
 
     public sealed class GameObject : Object
