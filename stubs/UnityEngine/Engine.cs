@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float at)> s_destroyQueue = new List<(Object, float)>();
+        static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
         static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
@@ -207,7 +207,7 @@ namespace UnityEngine
             else Deactivate(mb, false);
         }
 
-        internal static void QueueDestroy(Object obj, float delay) => s_destroyQueue.Add((obj, Time.time + delay));
+        internal static void QueueDestroy(Object obj) => s_destroyQueue.Add(obj);
 
         internal static void DestroyNow(Object obj)
         {
@@ -435,14 +435,11 @@ namespace UnityEngine
             foreach (var u in s_updaters.ToArray()) u();
             RunCoroutines(true, false);
 
-            for (int i = 0; i < s_destroyQueue.Count; i++)
+            while (s_destroyQueue.Count > 0)
             {
-                var (obj, at) = s_destroyQueue[i];
-                if (at <= Time.time + 1e-5f)
-                {
-                    s_destroyQueue.RemoveAt(i--);
-                    DestroyNow(obj);
-                }
+                var obj = s_destroyQueue[0];
+                s_destroyQueue.RemoveAt(0);
+                DestroyNow(obj);
             }
             s_objects.RemoveAll(go => go.m_destroyed);
             s_behaviours.RemoveAll(mb => mb.m_destroyed);
