@@ -253,11 +253,10 @@ namespace UnityEngine
         internal static void Register(Rigidbody2D b) { if (!s_bodies.Contains(b)) s_bodies.Add(b); }
         internal static void Unregister(Rigidbody2D b) => s_bodies.Remove(b);
 
-        public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore) { s_ignoredLayers[layer1] |= 1 << layer2; s_ignoredLayers[layer2] |= 1 << layer1; }
-            else { s_ignoredLayers[layer1] &= ~(1 << layer2); s_ignoredLayers[layer2] &= ~(1 << layer1); }
+            s_ignoredLayers[layer1] |= 1 << layer2;
+            s_ignoredLayers[layer2] |= 1 << layer1;
         }
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (s_ignoredLayers[layer1] & (1 << layer2)) != 0;
 
