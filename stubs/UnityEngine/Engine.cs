@@ -123,11 +123,6 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
 
-        static void CallStartLike(MonoBehaviour mb, string message)
-        {
-            if (Call(mb, message) is IEnumerator routine) mb.StartCoroutine(routine);
-        }
-
         internal static bool SendMessageTo(GameObject go, string name, object value)
         {
             bool got = false;
@@ -414,7 +409,7 @@ namespace UnityEngine
                 if (!mb.m_started && !mb.m_destroyed && mb.enabled && mb.gameObject.activeInHierarchy)
                 {
                     mb.m_started = true;
-                    CallStartLike(mb, "Start");
+                    if (Call(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
                 }
 
             s_fixedAccumulator += Time.deltaTime;
