@@ -39,10 +39,9 @@ namespace UnityEngine
         public Bounds bounds => new Bounds(new Vector3(rect.width / 2f - pivot.x, rect.height / 2f - pivot.y) / pixelsPerUnit,
             new Vector3(rect.width, rect.height) / pixelsPerUnit);
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
             => new Sprite { name = texture != null ? texture.name : "", rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
     }
 
     public static class Resources
