@@ -151,11 +151,10 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { foreach (var s in m_states.Values) if (s.enabled) return true; return false; } }
-        public bool Play() => Play(null);
-        public bool Play(string name)
+        public bool Play()
         {
             foreach (var o in m_states.Values) o.enabled = false;
-            var s = State(name);
+            var s = State(null);
             s.time = 0f;
             s.enabled = true;
             return true;
