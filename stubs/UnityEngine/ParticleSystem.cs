@@ -35,10 +35,9 @@ namespace UnityEngine
         }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren) { foreach (var s in Systems(withChildren)) { s.m_playing = false; s.m_time = 0f; } }
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren)
+        public bool IsAlive()
         {
-            foreach (var s in Systems(withChildren)) if (s.m_playing) return true;
+            foreach (var s in Systems(true)) if (s.m_playing) return true;
             return false;
         }
 
