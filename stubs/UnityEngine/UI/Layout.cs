@@ -55,9 +55,9 @@ namespace UnityEngine.UI
             return list;
         }
 
-        static float Pick(RectTransform rect, Func<ILayoutElement, float> value, float fallback)
+        static float Pick(RectTransform rect, Func<ILayoutElement, float> value)
         {
-            float best = fallback;
+            float best = 0f;
             int priority = int.MinValue;
             foreach (var e in Enabled<ILayoutElement>(rect.gameObject))
             {
@@ -69,10 +69,10 @@ namespace UnityEngine.UI
             return best;
         }
 
-        internal static float Min(RectTransform rect, int axis) => Pick(rect, e => axis == 0 ? e.minWidth : e.minHeight, 0f);
+        internal static float Min(RectTransform rect, int axis) => Pick(rect, e => axis == 0 ? e.minWidth : e.minHeight);
         internal static float Preferred(RectTransform rect, int axis) =>
-            Math.Max(Min(rect, axis), Pick(rect, e => axis == 0 ? e.preferredWidth : e.preferredHeight, 0f));
-        internal static float Flexible(RectTransform rect, int axis) => Pick(rect, e => axis == 0 ? e.flexibleWidth : e.flexibleHeight, 0f);
+            Math.Max(Min(rect, axis), Pick(rect, e => axis == 0 ? e.preferredWidth : e.preferredHeight));
+        internal static float Flexible(RectTransform rect, int axis) => Pick(rect, e => axis == 0 ? e.flexibleWidth : e.flexibleHeight);
     }
 
     [RequireComponent(typeof(RectTransform))]
