@@ -10,9 +10,8 @@ namespace Spine
     {
         public const float PlaceholderDuration = 1f;
         public readonly string name;
-        public readonly float duration;
 
-        public Animation(string name, float duration) { this.name = name; this.duration = duration; }
+        public Animation(string name) { this.name = name; }
         public string Name => name;
     }
 
@@ -56,7 +55,7 @@ namespace Spine
         /// <summary>Plays at once on the track: what played there ends.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = new TrackEntry(new Animation(animationName, Animation.PlaceholderDuration), trackIndex, loop);
+            var entry = new TrackEntry(new Animation(animationName), trackIndex, loop);
             SetCurrent(trackIndex, entry);
             return entry;
         }
@@ -98,7 +97,7 @@ namespace Spine
             {
                 var entry = m_tracks[i];
                 if (entry == null) continue;
-                float before = entry.Time, length = entry.animation.duration;
+                float before = entry.Time, length = Animation.PlaceholderDuration;
                 entry.Time += delta;
                 int loopsBefore = (int)(before / length), loopsNow = (int)(entry.Time / length);
                 if (entry.Loop ? loopsNow > loopsBefore : before < length && entry.Time >= length)
