@@ -179,7 +179,7 @@ namespace UnityEngine
                 s.time += Time.deltaTime * s.speed;
                 if (s.clip != null)
                     foreach (var e in s.clip.events)
-                        if (e.time > from && e.time <= s.time && s.enabled) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                        if (e.time > from && e.time <= s.time && s.enabled) gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
                 if (s.time >= s.length && wrapMode != WrapMode.Loop) { s.enabled = false; s.time = 0f; }
             }
         }

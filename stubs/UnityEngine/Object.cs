@@ -131,26 +131,24 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => transform.GetComponentsInParent<T>(includeInactive);
 
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool got = Engine.SendMessageTo(this, methodName, value);
             if (!got && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
-            bool got = Broadcast(transform, methodName, parameter);
+            bool got = Broadcast(transform, methodName);
             if (!got && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
-        static bool Broadcast(Transform t, string methodName, object parameter)
+        static bool Broadcast(Transform t, string methodName)
         {
             if (!t.gameObject.activeInHierarchy) return false;
-            bool got = Engine.SendMessageTo(t.gameObject, methodName, parameter);
-            foreach (var child in t.m_children.ToArray()) got |= Broadcast(child, methodName, parameter);
+            bool got = Engine.SendMessageTo(t.gameObject, methodName, null);
+            foreach (var child in t.m_children.ToArray()) got |= Broadcast(child, methodName);
             return got;
         }
 
