@@ -1,6 +1,5 @@
 // Stand-in for the Dest.Math library (Dest.Math): own code, written from the game's calls. Random
 // numbers and points, list shuffling, 2D lines and Poisson-disk sampling, all computed for real.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
