@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float at)> s_destroyQueue = new List<(Object, float)>();
+        static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
         static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
@@ -34,7 +34,6 @@ namespace UnityEngine
         static int s_deferDepth;
         static readonly List<MonoBehaviour> s_deferred = new List<MonoBehaviour>();
         static float s_fixedAccumulator;
-        static bool s_inEndOfFrame;
 
         public static int Frame { get; private set; }
         public static bool QuitRequested { get; internal set; }
@@ -55,15 +54,16 @@ namespace UnityEngine
         internal static void Register(GameObject go) { if (!go.m_isAsset) s_objects.Add(go); }
         public static List<GameObject> LiveObjects() => s_objects.FindAll(go => !go.m_destroyed);
 
-        internal static List<Object> FindObjects(Type type, bool includeInactive)
+        /// <summary>Active objects only, and enabled behaviours (Unity's FindObjectsOfType).</summary>
+        internal static List<Object> FindObjects(Type type)
         {
             var list = new List<Object>();
             foreach (var go in s_objects)
             {
-                if (go.m_destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
+                if (go.m_destroyed || !go.activeInHierarchy) continue;
                 if (type == typeof(GameObject)) { list.Add(go); continue; }
                 foreach (var c in go.m_components)
-                    if (!c.m_destroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) list.Add(c);
+                    if (!c.m_destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
             }
             return list;
         }
@@ -72,9 +72,7 @@ namespace UnityEngine
         {
             if (s_prefabs.TryGetValue(path, out var prefab)) return prefab;
             if (!s_prefabBuilders.TryGetValue(path, out var builder)) return null;
-            s_assetDepth++;
-            try { prefab = builder(); }
-            finally { s_assetDepth--; }
+            prefab = BuildAsset(builder);
             s_prefabs[path] = prefab;
             return prefab;
         }
@@ -123,11 +121,6 @@ namespace UnityEngine
             if (m == null) return null;
             try { return m.Invoke(mb, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-        }
-
-        static void CallStartLike(MonoBehaviour mb, string message)
-        {
-            if (Call(mb, message) is IEnumerator routine) mb.StartCoroutine(routine);
         }
 
         internal static bool SendMessageTo(GameObject go, string name, object value)
@@ -209,7 +202,7 @@ namespace UnityEngine
             else Deactivate(mb, false);
         }
 
-        internal static void QueueDestroy(Object obj, float delay) => s_destroyQueue.Add((obj, Time.time + delay));
+        internal static void QueueDestroy(Object obj) => s_destroyQueue.Add(obj);
 
         internal static void DestroyNow(Object obj)
         {
@@ -266,26 +259,10 @@ namespace UnityEngine
         {
             foreach (var co in owner.m_coroutines) if (co.m_root == routine) co.m_done = true;
         }
-        internal static void StopCoroutine(MonoBehaviour owner, string name)
-        {
-            foreach (var co in owner.m_coroutines)
-                if (co.m_name == name || (name == "Invoke:" && co.m_name != null && co.m_name.StartsWith("Invoke:"))) co.m_done = true;
-        }
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in owner.m_coroutines) co.m_done = true;
             owner.m_coroutines.Clear();
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour mb, string methodName, float time, float repeat)
-        {
-            yield return new WaitForSeconds(time);
-            do
-            {
-                var m = FindMessage(mb.GetType(), methodName, 0);
-                if (m != null) m.Invoke(mb, null);
-                if (repeat > 0f) yield return new WaitForSeconds(repeat);
-            } while (repeat > 0f);
         }
 
         /// <summary>Runs the coroutine until it yields something to wait for.</summary>
@@ -314,7 +291,6 @@ namespace UnityEngine
                 switch (y)
                 {
                     case WaitForSeconds w: co.m_until = Time.time + w.m_seconds; return;
-                    case WaitForSecondsRealtime r: co.m_until = Time.unscaledTime + r.m_seconds; return;
                     case CustomYieldInstruction c: if (!c.keepWaiting) continue; return;
                     case IEnumerator nested: co.m_stack.Push(nested); continue;
                     case Coroutine other: if (other.m_done) continue; return;
@@ -325,18 +301,16 @@ namespace UnityEngine
             if (co.m_done) co.m_owner.m_coroutines.Remove(co);
         }
 
-        static bool Ready(Coroutine co, bool endOfFrame, bool fixedStep)
+        static bool Ready(Coroutine co, bool endOfFrame)
         {
             switch (co.m_wait)
             {
                 case WaitForEndOfFrame _: return endOfFrame;
-                case WaitForFixedUpdate _: return fixedStep;
-                case WaitForSeconds _: return !endOfFrame && !fixedStep && Time.time >= co.m_until - 1e-5f;
-                case WaitForSecondsRealtime _: return !endOfFrame && !fixedStep && Time.unscaledTime >= co.m_until - 1e-5f;
-                case CustomYieldInstruction c: return !endOfFrame && !fixedStep && !c.keepWaiting;
-                case Coroutine other: return !endOfFrame && !fixedStep && other.m_done;
-                case AsyncOperation op: return !endOfFrame && !fixedStep && op.isDone;
-                default: return !endOfFrame && !fixedStep && Frame > co.m_yieldFrame;
+                case WaitForSeconds _: return !endOfFrame && Time.time >= co.m_until - 1e-5f;
+                case CustomYieldInstruction c: return !endOfFrame && !c.keepWaiting;
+                case Coroutine other: return !endOfFrame && other.m_done;
+                case AsyncOperation op: return !endOfFrame && op.isDone;
+                default: return !endOfFrame && Frame > co.m_yieldFrame;
             }
         }
 
@@ -346,7 +320,7 @@ namespace UnityEngine
             {
                 if (co.m_done) continue;
                 if (co.m_owner.m_destroyed || !co.m_owner.gameObject.activeInHierarchy) { co.m_done = true; continue; }
-                if (Ready(co, endOfFrame, fixedStep)) Step(co);
+                if (!fixedStep && Ready(co, endOfFrame)) Step(co);
             }
             s_coroutines.RemoveAll(c => c.m_done);
         }
@@ -381,7 +355,6 @@ namespace UnityEngine
             s_buildingScene = scene;
             try { Deserialize(builder); }
             finally { s_buildingScene = default(Scene); }
-            Time.timeSinceLevelLoad = 0f;
             SceneManager.RaiseLoaded(scene, mode);
         }
 
@@ -419,9 +392,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += FrameTime;
-            Time.realtimeSinceStartup += FrameTime;
-            Time.timeSinceLevelLoad += Time.deltaTime;
             Input.BeginFrame();
 
             if (s_pendingLoads.Count > 0)
@@ -439,7 +409,7 @@ namespace UnityEngine
                 if (!mb.m_started && !mb.m_destroyed && mb.enabled && mb.gameObject.activeInHierarchy)
                 {
                     mb.m_started = true;
-                    CallStartLike(mb, "Start");
+                    if (Call(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
                 }
 
             s_fixedAccumulator += Time.deltaTime;
@@ -458,18 +428,13 @@ namespace UnityEngine
             RunCoroutines(false, false);
             ForEachActive("LateUpdate");
             foreach (var u in s_updaters.ToArray()) u();
-            s_inEndOfFrame = true;
             RunCoroutines(true, false);
-            s_inEndOfFrame = false;
 
-            for (int i = 0; i < s_destroyQueue.Count; i++)
+            while (s_destroyQueue.Count > 0)
             {
-                var (obj, at) = s_destroyQueue[i];
-                if (at <= Time.time + 1e-5f)
-                {
-                    s_destroyQueue.RemoveAt(i--);
-                    DestroyNow(obj);
-                }
+                var obj = s_destroyQueue[0];
+                s_destroyQueue.RemoveAt(0);
+                DestroyNow(obj);
             }
             s_objects.RemoveAll(go => go.m_destroyed);
             s_behaviours.RemoveAll(mb => mb.m_destroyed);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's ScrollRect (UnityEngine.UI): own code, written from the game's calls. The content moves inside
-// the viewport under drag and scroll events, with inertia and an elastic or clamped edge in LateUpdate. Positions are
+// the viewport under drag events, with inertia and an elastic or clamped edge in LateUpdate. Positions are
 // in the viewport's local space, and the content is taken to sit in that space (a child of the viewport).
 using System;
 using UnityEngine.Events;
@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
@@ -22,7 +22,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_elasticity = 0.1f;
         [SerializeField] bool m_inertia = true;
         [SerializeField] float m_decelerationRate = 0.135f;
-        [SerializeField] float m_scrollSensitivity = 1f;
         [SerializeField] ScrollRectEvent m_onValueChanged = new ScrollRectEvent();
 
         Vector2 m_velocity;
@@ -33,15 +32,8 @@ namespace UnityEngine.UI
         Vector2 m_seenPosition, m_seenContentSize, m_seenViewSize;
 
         public RectTransform content { get => m_content; set => m_content = value; }
-        public RectTransform viewport { get => m_viewport; set => m_viewport = value; }
         public bool horizontal { get => m_horizontal; set => m_horizontal = value; }
         public bool vertical { get => m_vertical; set => m_vertical = value; }
-        public MovementType movementType { get => m_movementType; set => m_movementType = value; }
-        public float elasticity { get => m_elasticity; set => m_elasticity = value; }
-        public bool inertia { get => m_inertia; set => m_inertia = value; }
-        public float decelerationRate { get => m_decelerationRate; set => m_decelerationRate = value; }
-        public float scrollSensitivity { get => m_scrollSensitivity; set => m_scrollSensitivity = value; }
-        public Vector2 velocity { get => m_velocity; set => m_velocity = value; }
         public ScrollRectEvent onValueChanged { get => m_onValueChanged ?? (m_onValueChanged = new ScrollRectEvent()); set => m_onValueChanged = value; }
 
         /// <summary>The visible area: the viewport, else this object's own rect.</summary>
@@ -187,13 +179,12 @@ namespace UnityEngine.UI
 
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             m_velocity = Vector2.zero;
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_content == null) return;
+            if (!IsActive() || m_content == null) return;
             m_pointerStart = eventData.position;
             m_contentStart = m_content.anchoredPosition;
             m_dragging = true;
@@ -201,7 +192,7 @@ namespace UnityEngine.UI
 
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!m_dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_content == null) return;
+            if (!m_dragging || !IsActive() || m_content == null) return;
             Vector2 position = m_contentStart + ScreenToViewDelta(m_pointerStart, eventData.position);
             Vector2 offset = CalculateOffset(position - m_content.anchoredPosition);
             position += offset;
@@ -217,20 +208,7 @@ namespace UnityEngine.UI
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             m_dragging = false;
-        }
-
-        public virtual void OnScroll(PointerEventData eventData)
-        {
-            if (!IsActive() || m_content == null) return;
-            Vector2 delta = eventData.scrollDelta;
-            delta.y = -delta.y;
-            if (m_vertical && !m_horizontal) { if (Math.Abs(delta.x) > Math.Abs(delta.y)) delta.y = delta.x; delta.x = 0f; }
-            if (m_horizontal && !m_vertical) { if (Math.Abs(delta.y) > Math.Abs(delta.x)) delta.x = delta.y; delta.y = 0f; }
-            Vector2 position = m_content.anchoredPosition + delta * m_scrollSensitivity;
-            if (m_movementType == MovementType.Clamped) position += CalculateOffset(position - m_content.anchoredPosition);
-            SetContentAnchoredPosition(position);
         }
 
         // ---- frame ----
