@@ -180,7 +180,9 @@ namespace UnityEngine
                 if (s.clip != null)
                     foreach (var e in s.clip.events)
                         if (e.time > from && e.time <= s.time && s.enabled) gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
-                if (s.time >= s.length && wrapMode != WrapMode.Loop) { s.enabled = false; s.time = 0f; }
+                if (s.time < s.length) continue;
+                if (wrapMode == WrapMode.Loop || (s.clip != null && s.clip.wrapMode == WrapMode.Loop)) s.time -= s.length;
+                else { s.enabled = false; s.time = 0f; }
             }
         }
     }
