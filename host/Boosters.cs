@@ -56,8 +56,6 @@ namespace Host
         static void BuildBoosterBar(Transform bottomInventory)
         {
             var go = Ui("BoosterBar", bottomInventory, 0, 0, 720, 120).gameObject;
-            var highlight = Ui("HighlightRoot", bottomInventory, 0, 0, 720, 120).gameObject;
-            highlight.tag = "HighLightRoot";
             for (int i = 0; i < s_boosters.Length; i++)
             {
                 var (type, name) = s_boosters[i];
@@ -76,7 +74,6 @@ namespace Host
             }
             var bar = go.AddComponent<UIBoosterBar>();
             Set(bar, "canvasGroup", go.AddComponent<CanvasGroup>());
-            Set(bar, "_highlightRoot", highlight);
             Set(bar, "_thisCanvas", bottomInventory.GetComponentInParent<Canvas>());
         }
 

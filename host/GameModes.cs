@@ -163,6 +163,8 @@ namespace Host
             var manager = gadgets.AddComponent<GadgetManager>();
             manager.m_pool = dragonflyPool;
             manager.m_colliderBox1 = box;
+            // room for a falling bubble between the left wall and a dragonfly: the push off a dragonfly never goes right
+            manager.rightLeftPadding = 0.9f;
 
             var rescue = Go("RescueEntityManager", root);
             var kittenPool = rescue.AddComponent<GadgetPool>();

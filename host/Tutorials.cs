@@ -1,6 +1,6 @@
 // Tutorials and the cut scene: the story cut scene over the main menu, the play scene's tutorial manager with its root
 // and highlight root, the booster tutorial popups (Toturial3..7), and the tutorial prefabs it loads from
-// Resources/GamePlay/Tutorials (FirstStart: the finger hint; Inventory: the hole over a booster of the booster bar);
+// Resources/GamePlay/Tutorials (FirstStart: the finger hint);
 // and the sprite group that fades a combo or praise hint.
 using System.Collections.Generic;
 using SolneDex.Bubble;
@@ -20,7 +20,6 @@ namespace Host
         static void RegisterTutorials()
         {
             Engine.RegisterPrefab("GamePlay/Tutorials/" + TutorialType.FirstStart, BuildFirstStartTutorial);
-            Engine.RegisterPrefab("GamePlay/Tutorials/" + TutorialType.Inventory, BuildInventoryTutorial);
         }
 
         // ---- the cut scene (main menu) ----
@@ -77,12 +76,10 @@ namespace Host
             { UIPopupNameType.Toturial7, "Fire Bubble: it burns through the bubbles it hits." },
         };
 
-        /// <summary>The tutorial manager and its root over the HUD (with the highlight root), and the booster tutorial popups.</summary>
+        /// <summary>The tutorial manager and its root over the HUD, and the booster tutorial popups.</summary>
         static void BuildTutorials(GameObject scene, Canvas canvas)
         {
             var root = Ui("TutorialRoot", canvas.transform, 0, 0, 720, 1280);
-            var highlight = Ui("HighLightRoot", root, 0, 0, 720, 1280);
-            highlight.gameObject.tag = "HighLightRoot";
             Go("TutorialManager", scene).AddComponent<TutorialManager>().m_rootTr = root;
 
             foreach (var entry in s_boosterTutorials)
@@ -114,16 +111,6 @@ namespace Host
             Set(tutorial, "_fingerImage", finger);
             Set(tutorial, "_fingerAnimation", anim);
             Set(tutorial, "_canvasGroup", group);
-            return go;
-        }
-
-        /// <summary>The hole (a mask with a hole over the booster) is laid under the highlight root.</summary>
-        static GameObject BuildInventoryTutorial()
-        {
-            var go = Ui("Inventory", null, 0, 0, 720, 1280).gameObject;
-            var tutorial = go.AddComponent<InventoryTutorial>();
-            Set(tutorial, "_canvasGroup", go.AddComponent<CanvasGroup>());
-            Set(tutorial, "_holePrefab", Engine.BuildAsset(() => Image("Hole", null, "Tutorial/Hole", 0, 0, 160, 160).gameObject));
             return go;
         }
 

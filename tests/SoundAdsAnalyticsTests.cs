@@ -37,28 +37,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EscapeOnTheMenuAsksForTheExitDialogAndOnTheLevelSelectGoesBackToTheMenu()
+        public void EscapeOnTheMenuKeepsTheMenuAndOnTheLevelSelectGoesBackToIt()
         {
             using var run = new GameRun();
-            string output = run.Play("wait 3", "key Escape", "tap PlayButton", "wait 3", "key Escape", "wait 3", "show");
-            Assert.Equal(1, Count(output, "[log] ADS:ShowExitDialog:===========>"));
-            Assert.True(output.IndexOf("ADS:ShowExitDialog") < output.IndexOf("LoadLevel with Single LevelScene"));
+            string output = run.Play("wait 3", "key Escape", "wait 1", "show", "tap PlayButton", "wait 3", "key Escape", "wait 3", "show");
+            // the platform has no exit dialog: the menu stays
+            Assert.Contains("MenuCanvas/Content/PlayButton", Shows(output)[0]);
             Assert.StartsWith("MainMenuScene", Shows(output)[^1]);
+            Assert.DoesNotContain("[error]", output);
         }
 
         [Fact]
-        public void AdjustEventsReachTheSdkAndTheMenuEntryIsSentOnlyOnce()
+        public void TheMenuEntryIsMarkedAsSentOnTheFirstMenu()
         {
             using var run = new GameRun();
-            string first = run.Play("wait 3", "tap PlayButton", "wait 3", "tap BackButton", "wait 3");
-            Assert.Equal(1, Count(first, "[log] adjust: event init_loading"));
-            Assert.Equal(2, Count(first, "[log] Menu Scene, Setup Scene"));
-            Assert.Equal(1, Count(first, "[log] adjust: event entry_menu_scene"));
+            run.Play("wait 3", "tap PlayButton", "wait 3", "tap BackButton", "wait 3");
             Assert.Contains("\"entry_menu_scene\": 1", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
-
-            string again = run.Play("wait 3");
-            Assert.Equal(1, Count(again, "[log] adjust: event init_loading"));
-            Assert.Equal(0, Count(again, "[log] adjust: event entry_menu_scene"));
         }
 
         [Fact]
@@ -99,9 +93,7 @@ namespace Game.Tests
             using var run = new GameRun();
             var aims = new[] { (393, 1034), (262, 1034), (458, 1034), (589, 1034), (131, 1034), (687, 1204), (655, 1147) };
             string output = run.Play(ToLevel1.Concat(aims.SelectMany(a => Shot(a.Item1, a.Item2))).Append("wait 8").ToArray());
-            int pass = output.IndexOf("[log] adjust: event pass_guid_level\n");
-            int ad = output.IndexOf("[log] ADS:ShowGameAd:===========>order=0 pageType=SUCCESS\n");
-            Assert.True(pass > 0 && ad > pass, $"pass {pass}, ad {ad}");
+            Assert.Contains("[log] ADS:ShowGameAd:===========>order=0 pageType=SUCCESS\n", output);
             Assert.DoesNotContain("FailLevel", output);
             Assert.Contains("\"pass_guid_level\": 1", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
         }

@@ -93,7 +93,8 @@ namespace Game.Tests
         [Fact]
         public void AShotIntoAColourRemoverDropsEveryBubbleOfItsColour()
         {
-            string[] shows = Shows(Play(7, Show, Shot(131, 826, 4), Show));
+            // a dropped bubble may bounce between the dragonflies for a while before it falls past them
+            string[] shows = Shows(Play(7, Show, Shot(131, 826, 10), Show));
             var before = Board(shows[0]);
             var after = Board(shows[1]);
             string color = Shown(shows[0], @"FirstSlot/Bubble\(Clone\)/Sprite");

@@ -86,13 +86,18 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             run.Unlock(2);
-            string[] shows = Shows(run.Play(ToLevel(2).Concat(new[] { "tap TaskHintBackground", "wait 2", "show", "tap TouchPanel", "wait 2", "show" }).ToArray()));
+            string[] shows = Shows(run.Play(ToLevel(2).Concat(new[] { "tap TaskHintBackground", "wait 2", "show", "tap TouchPanel", "wait 2", "show",
+                "tap BombBooster", "wait 1", "tap BuyButton", "wait 1", "show", "press Turret 360 700", "drag Turret 393 1034", "release Turret 393 1034", "wait 3", "show" }).ToArray()));
             // level 2 unlocks the bomb: its popup holds the start until it is tapped away
             Assert.Contains("Toturial6/Text: \"Bomb Bubble: it blows up the bubbles around where it lands.\"", shows[0]);
             Assert.DoesNotContain("Shooter/FirstSlot/Bubble", shows[0]);
             Assert.DoesNotContain("Toturial6", shows[1]);
             Assert.Contains("Shooter/FirstSlot/Bubble(Clone)", shows[1]);
             Assert.Contains("\"Player_ToturialShown_Toturial6\": 1", Prefs(run));
+            // the bomb is bought and shot at once: no pointer holds it
+            Assert.Contains("Shooter/FirstSlot/Bubble(Clone)/Sprite: [Bomb]", shows[2]);
+            Assert.Contains("BombBooster/CountBg/Count: \"+\"", shows[3]);
+            Assert.Contains("\"Inventory_BombBubble\": 0", Prefs(run));
 
             string again = Shows(run.Play(ToLevel(2).Concat(new[] { "show" }).ToArray()))[^1];
             Assert.DoesNotContain("Toturial", again);

@@ -1,5 +1,5 @@
 // Stand-in for the Adjust analytics SDK (com.adjust.sdk): own code, written from the game's calls. Nothing is
-// sent anywhere: the start and each tracked event are logged ("adjust: ...").
+// sent anywhere: its start is logged ("adjust: start app ...").
 using UnityEngine;
 
 namespace com.adjust.sdk
@@ -7,12 +7,6 @@ namespace com.adjust.sdk
     public enum AdjustLogLevel { Verbose = 1, Info = 3 }
 
     public enum AdjustEnvironment { Sandbox, Production }
-
-    public class AdjustEvent
-    {
-        public readonly string eventToken;
-        public AdjustEvent(string eventToken) { this.eventToken = eventToken; }
-    }
 
     /// <summary>The SDK's scene object: set up from its fields when it wakes, as the real one starts itself.</summary>
     public class Adjust : MonoBehaviour
@@ -24,11 +18,6 @@ namespace com.adjust.sdk
         void Awake()
         {
             Debug.Log("adjust: start app " + appToken + " " + environment + " log " + logLevel);
-        }
-
-        public static void trackEvent(AdjustEvent adjustEvent)
-        {
-            if (adjustEvent != null) Debug.Log("adjust: event " + adjustEvent.eventToken);
         }
     }
 }

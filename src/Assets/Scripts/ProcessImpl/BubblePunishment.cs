@@ -78,7 +78,6 @@ namespace SolneDex.Bubble.Play
                 {
                     //游戏已经失败或者胜利
                     m_curPunishmentCount = 0;
-                    shootLogic.UnBlock( Logic.ShootLogic.BlockReasonType.BubblePunishment );
                     yield break;
                 }
                 if (gameState.m_state != GameState.State.Running)
@@ -107,7 +106,7 @@ namespace SolneDex.Bubble.Play
                     ammoBubble = bubble;
                 }
                 curShootCount++;
-                Vector3 position = curSpawnPoint[curShootCount - 1];
+                Vector3 position = curSpawnPoint[curShootCount];
                 position.z = 3f;
                 ammoBubble.SetSpawnReason(BubbleSpawnSourceType.Punishment);
                 shootManager.ShootBubble(ammoBubble, direction, 10, position,false);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using SolneDex.Bubble.Data;
 
 namespace SolneDex.Bubble.Play
 {
@@ -60,19 +59,6 @@ namespace SolneDex.Bubble.Play
 
         GameItem.Type GetInventoryType()
         {
-            return GetBoosterUnlockedAt(m_levelIndex);
-        }
-
-        // the booster of the booster bar (not a pre-game one) that the level unlocks, or None
-        public static GameItem.Type GetBoosterUnlockedAt(int levelName)
-        {
-            foreach (var item in ResourceManager.Instance.m_gameItemInfo.m_items)
-            {
-                if (item.m_unlockLevel == levelName && !item.m_isPreBooster)
-                {
-                    return item.m_name;
-                }
-            }
             return GameItem.Type.None;
         }
 

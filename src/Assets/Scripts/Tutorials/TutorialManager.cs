@@ -72,15 +72,7 @@ namespace SolneDex.Bubble.Play
                     }
                     break;
                 default:
-                    {
-                        // a level that unlocks a booster points at it on the booster bar
-                        if (InventoryTutorial.GetBoosterUnlockedAt(levelIndex) == GameItem.Type.None)
-                        {
-                            return null;
-                        }
-                        type = TutorialType.Inventory;
-                    }
-                    break;
+                    return null;
             }
 
             if (m_curTutorial != null && m_curTutorial.Type == type)

@@ -182,7 +182,6 @@ namespace SolneDex.Advertisement
 		}
 		public void ShowExitDialog()
 		{
-			Debug.Log("ADS:ShowExitDialog:===========>");
 			GetAdInstance().ShowExitDialog();
 		}
 

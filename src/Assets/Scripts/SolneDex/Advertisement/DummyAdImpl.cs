@@ -1,7 +1,6 @@
 namespace SolneDex.Advertisement
 {
 	using System;
-	using com.adjust.sdk;
 
 	public class DummyAdImpl : IAD
 	{
@@ -111,9 +110,7 @@ namespace SolneDex.Advertisement
 
 
 		public void SendAdjustEvent(string eventName)
-		{
-			Adjust.trackEvent(new AdjustEvent(eventName));
-		}
+		{}
 
 		public bool HasOffer(int taskType)
 		{
