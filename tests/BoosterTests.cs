@@ -13,7 +13,7 @@ namespace Game.Tests
         // From the menu into a level through its start popup (the given taps there), the first game's task hint tapped away.
         static string[] Play(int level, string[] inPopup, params string[] then) =>
             new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1" }.Concat(inPopup)
-                .Concat(new[] { "tap StartGamePopup/PlayButton", "wait 4", "tap TaskHintBackground", "wait 3" }).Concat(then).ToArray();
+                .Concat(new[] { "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" }).Concat(then).ToArray();
 
         static readonly string[] None = { };
 

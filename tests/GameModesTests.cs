@@ -11,7 +11,7 @@ namespace Game.Tests
     {
         // From the menu into an opened level; the first game's task hint tapped away.
         static string[] Play(int level, params string[][] then) =>
-            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/PlayButton", "wait 4", "tap TaskHintBackground", "wait 3", "show" }
+            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3", "show" }
                 .Concat(then.SelectMany(c => c)).ToArray();
 
         static string[] Shot(int x, int y, float wait = 3) => new[] { "press Turret 360 700", $"drag Turret {x} {y}", $"release Turret {x} {y}", $"wait {wait}", "show" };

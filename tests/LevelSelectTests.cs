@@ -101,7 +101,7 @@ namespace Game.Tests
             using var run = new GameRun();
             string output = run.Play(ToLevels.Concat(new[] { "tap MapLevel_1", "wait 1", "show",
                 "tap Booster1/Get", "show", "tap Booster2/Get", "tap Booster1/Get", "show",
-                "tap Booster2/Get", "show", "tap CloseButton", "wait 1", "show" }).ToArray());
+                "tap Booster2/Get", "show", "tap GetItButton", "wait 3", "tap CloseButton", "wait 1", "show" }).ToArray());
             string[] shows = Shows(output);
             Assert.StartsWith("\"100\"", Item(shows[0], "Booster1/Price"));
             Assert.StartsWith("[Award10]", Item(shows[0], "Booster1/Icon"));
@@ -112,6 +112,7 @@ namespace Game.Tests
             Assert.StartsWith("\"100\"", Item(shows[2], "TopBar/CoinText"));
             Assert.Null(Item(shows[2], "Booster1/Selected"));
             Assert.StartsWith("\"20\"", Item(shows[3], "TopBar/CoinText"));
+            // once the gift box is open, Close gives back what was bought (the free booster cost nothing)
             Assert.StartsWith("\"100\"", Item(shows[4], "TopBar/CoinText"));
             Assert.DoesNotContain("StartGamePopup", shows[4]);
             Assert.Contains("\"Inventory_Coin\": 100", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
@@ -122,27 +123,40 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             string output = run.Play(Grid, ToLevels.Concat(new[] { "wait 1", "tap LevelPage_1/Slot1", "wait 1",
-                "tap Booster3/Get", "tap PlayButton", "wait 2", "show" }).ToArray());
+                "tap Booster3/Get", "tap CloseButton", "wait 2", "show" }).ToArray());
             Assert.Contains("LoadLevel with Single GamePlayScene", output);
             Assert.StartsWith("GamePlayScene", Shows(output)[0]);
             Assert.Contains("\"Inventory_Coin\": 40", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
         }
 
         [Fact]
-        public void WithNoAdTheGiftboxStaysShutAndTheExplainPanelSwapsWithIt()
+        public void TheGiftboxGivesABoosterFreeForTheGameAndTheExplainPanelSwapsWithIt()
         {
             using var run = new GameRun();
-            string[] shows = Shows(run.Play(ToLevels.Concat(new[] { "tap MapLevel_1", "wait 2", "show",
-                "tap ExplainButton", "show", "tap ExplainCloseButton", "show" }).ToArray()));
-            Assert.NotNull(Item(shows[0], "GiftboxPanel/NoAds"));
-            Assert.Null(Item(shows[0], "GiftboxPanel/Giftbox"));
-            Assert.Null(Item(shows[0], "GetItButton"));
-            Assert.NotNull(Item(shows[0], "StartGamePopup/PlayButton"));
+            string output = run.Play(ToLevels.Concat(new[] { "tap MapLevel_1", "wait 2", "show",
+                "tap ExplainButton", "show", "tap ExplainCloseButton", "show", "tap GetItButton", "wait 3", "show",
+                "tap PlayButton", "wait 4", "tap TaskHintBackground", "wait 3", "show" }).ToArray());
+            string[] shows = Shows(output);
+            Assert.NotNull(Item(shows[0], "GiftboxPanel/Giftbox"));
+            Assert.NotNull(Item(shows[0], "GetItButton"));
+            Assert.Null(Item(shows[0], "StartGamePopup/PlayButton"));
             Assert.StartsWith("\"+10 Bubbles\"", Item(shows[1], "Explain1/Title"));
             Assert.StartsWith("\"A longer aiming line for the whole game.\"", Item(shows[1], "Explain3/Desc"));
-            Assert.Null(Item(shows[1], "GiftboxPanel/NoAds"));
+            Assert.Null(Item(shows[1], "GiftboxPanel/Giftbox"));
             Assert.Null(Item(shows[2], "Explain1/Title"));
-            Assert.NotNull(Item(shows[2], "GiftboxPanel/NoAds"));
+            Assert.NotNull(Item(shows[2], "GiftboxPanel/Giftbox"));
+            // the box gives a booster not bought: its slot shows it taken, and Play comes in place of Get It
+            string free = Item(shows[3], "AwardProp/Prop1/Icon").Split(' ')[0];
+            string slot = new[] { "Booster1", "Booster2", "Booster3" }.Single(b => Item(shows[3], b + "/Icon").StartsWith(free));
+            Assert.NotNull(Item(shows[3], slot + "/Selected"));
+            Assert.NotNull(Item(shows[3], "StartGamePopup/PlayButton"));
+            Assert.Null(Item(shows[3], "GetItButton"));
+            Assert.StartsWith("\"100\"", Item(shows[3], "TopBar/CoinText"));
+            Assert.Contains("GameDataAnalytics.OnUserEvent(event_start_game_open_giftbox)", output);
+            Assert.Contains("ADS:ShowGameAd:===========>order=-1 pageType=GIFT", output);
+            // the seeded draw gives the +8 shots; in play they flew into the shooter (level 1 has 20)
+            Assert.Equal("[Award8]", free);
+            Assert.True(int.Parse(Item(shows[4], "ShotCounter/ShotsLeft").Split('"')[1]) > 20, shows[4]);
         }
 
         [Fact]
@@ -164,7 +178,7 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             string[] shows = Shows(run.Play(ToLevels.Concat(new[] { "tap MapLevel_1", "wait 1", "key Escape", "wait 1", "show",
-                "tap CloseButton", "wait 1", "tap SliderTab", "wait 1", "show", "key Escape", "wait 1", "show",
+                "tap GetItButton", "wait 3", "tap CloseButton", "wait 1", "tap SliderTab", "wait 1", "show", "key Escape", "wait 1", "show",
                 "key Escape", "wait 2", "show" }).ToArray()));
             Assert.StartsWith("LevelScene", shows[0]);
             Assert.NotNull(Item(shows[0], "StartGamePopup/LevelName"));

@@ -15,7 +15,7 @@ namespace Game.Tests
     {
         // From the menu into a level, the first game's task hint tapped away; the shooter is loaded.
         static string[] Play(int level, params string[][] then) =>
-            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/PlayButton", "wait 4", "tap TaskHintBackground", "wait 3" }
+            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" }
                 .Concat(then.SelectMany(c => c)).ToArray();
 
         static string[] Shot(int x, int y) => new[] { "press Turret 360 700", $"drag Turret {x} {y}", $"release Turret {x} {y}", "wait 3" };

@@ -13,7 +13,7 @@ namespace Game.Tests
     public class ResultsTests
     {
         static readonly string[] Start =
-            { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_1", "wait 1", "tap StartGamePopup/PlayButton", "wait 4", "tap TaskHintBackground", "wait 3" };
+            { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_1", "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" };
 
         static string[] Shot(int x, int y) => new[] { "press Turret 360 700", $"drag Turret {x} {y}", $"release Turret {x} {y}", "wait 3" };
 
@@ -54,7 +54,7 @@ namespace Game.Tests
             using var run = new GameRun();
             Directory.CreateDirectory(run.DataDir);
             File.WriteAllText(run.DataFile("CombatHistory.json"), "{\"m_records\": [{\"m_levelName\": 1, \"m_result\": 0}]}");
-            string[] shows = Run(run, Start, OutOfShots, new[] { "wait 4", "show", "tap RetryButton", "wait 2", "show", "tap StartGamePopup/PlayButton", "wait 4", "show" },
+            string[] shows = Run(run, Start, OutOfShots, new[] { "wait 4", "show", "tap RetryButton", "wait 2", "show", "tap StartGamePopup/CloseButton", "wait 4", "show" },
                 Shot(393, 1034), new[] { "show" });
             Assert.Contains("video ad=False 2lose=True", shows[0]);
             // the restart's start logic runs once the lose logic has ended
@@ -96,7 +96,7 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             string[] shows = Run(run, Start, Shot(393, 1034),
-                new[] { "tap PauseButton", "wait 1", "tap RetryButton", "wait 2", "tap StartGamePopup/PlayButton", "wait 4", "show" });
+                new[] { "tap PauseButton", "wait 1", "tap RetryButton", "wait 2", "tap StartGamePopup/CloseButton", "wait 4", "show" });
             Assert.Contains("FailLevel(level-1)", shows[0]);
             Assert.Equal("20", Shown(shows[^1], "ShotsText"));
             Assert.Equal("0/11", Shown(shows[^1], "TargetText"));

@@ -14,7 +14,7 @@ namespace Game.Tests
     public class SoundAdsAnalyticsTests
     {
         // From the menu into level 1, its task hint tapped away.
-        static readonly string[] ToLevel1 = { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_1", "wait 1", "tap StartGamePopup/PlayButton", "wait 4", "tap TaskHintBackground", "wait 3" };
+        static readonly string[] ToLevel1 = { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_1", "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" };
 
         static string[] Shot(int x, int y) => new[] { "press Turret 360 700", $"drag Turret {x} {y}", $"release Turret {x} {y}", "wait 3" };
 

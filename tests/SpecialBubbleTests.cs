@@ -16,7 +16,7 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             run.Unlock(level);
-            return run.Play(new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/PlayButton",
+            return run.Play(new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/CloseButton",
                 "wait 4", "tap TaskHintBackground", "wait 3" }.Concat(then.SelectMany(c => c)).ToArray());
         }
 

@@ -10,7 +10,7 @@ namespace Game.Tests
     {
         // From the menu to the level's start; the first game of a profile opens with the task hint.
         static string[] ToLevel(int level) =>
-            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/PlayButton", "wait 4" };
+            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/CloseButton", "wait 4" };
 
         static string[] Shows(string output) => output.Split("\nscene ").Skip(1).ToArray();
 

@@ -105,7 +105,7 @@ namespace SolneDex.Advertisement
 
 		public bool IsGiftboxAvailable()
 		{
-			return false;
+			return true;
 		}
 
 
