@@ -59,6 +59,7 @@ namespace Host
             Go("Generator", handlers).AddComponent<GeneratorHandler>();
             Go("Ice", handlers).AddComponent<IceHandler>();
             Go("Punishment", handlers).AddComponent<PunishmentHandler>();
+            Go("DragonShield", handlers).AddComponent<DragonShieldHandler>();
             Go("BubblePunishment", handlers.transform.parent).AddComponent<BubblePunishment>();
         }
 

@@ -87,8 +87,10 @@ namespace Game.Tests
         [Fact]
         public void Level15EachDragonShieldBreaksToAShotOfItsColourAndTheCountReachesNought()
         {
-            string[] shows = Run(15, out var run, new[] { "wait 1", "show" }, Shot(196, 1054), Swap, Shot(524, 1054), Won);
-            using (run)
+            using var run = new GameRun();
+            run.Unlock(15);
+            string output = run.Play(Play(15, new[] { "wait 1", "show" }, Shot(196, 1054), Swap, Shot(524, 1054), Won));
+            string[] shows = Shows(output);
             {
                 // the dragon flew to the first shield, which shows a shield of its colour
                 Assert.Equal("{idle}", Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/DragonSeat/Dragon\(Clone\)"));
@@ -101,6 +103,8 @@ namespace Game.Tests
                 Assert.Equal("{idle}", Shown(shows[2], @"Cell_7_3/ShieldBubble\(Clone\)/DragonSeat/Dragon\(Clone\)"));
                 Assert.Equal(Shown(shows[2], @"Cell_7_3/ShieldBubble\(Clone\)/Sprite"), Shown(shows[2], @"SecondSlot/Bubble\(Clone\)/Sprite"));
                 Assert.Contains("\"m_winCount\": 1", Status(run, 15));
+                // the handler chain took each broken shield
+                Assert.DoesNotContain("[error]", output);
             }
         }
 

@@ -207,9 +207,6 @@ namespace SolneDex.Bubble.Play
             m_dragonEntity.Recyle();
             TriggerState(State.Unborn);
             m_dragonEntity = null;
-            this.FindObjectOfTypeInCache<BubbleAnimationManager>().ShowMatchAnimation(bubbleLogic); // the shield pops
-            this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.OnCollectTarget();
-            SpawnDragon(); // a new dragon flies to the next shield (or away when none is left)
         }
 
         #endregion
