@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using SolneDex.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -18,8 +19,22 @@ namespace Host
         GameObject m_dragged;
         bool m_dragging;
         Vector2 m_lastPointer;
+        readonly List<UIPopup> m_openPopups = new List<UIPopup>();
 
-        public Commands(TextWriter output) { m_out = output; }
+        public Commands(TextWriter output)
+        {
+            m_out = output;
+            Engine.AddUpdater(TrackPopups);
+        }
+
+        /// <summary>Each frame: the game's popups that are open, in the order they opened (the last is in front).</summary>
+        void TrackPopups()
+        {
+            m_openPopups.RemoveAll(p => p == null || !p.gameObject.activeInHierarchy);
+            if (!UIManager.HasInstance) return;
+            foreach (var popup in UIManager.Instance.m_popupList)
+                if (popup != null && popup.gameObject.activeInHierarchy && !m_openPopups.Contains(popup)) m_openPopups.Add(popup);
+        }
 
         public bool Run(string line)
         {
@@ -59,12 +74,17 @@ namespace Host
 
         static Vector2 Point(string[] parts) => new Vector2(Number(parts, 2), Number(parts, 3));
 
-        static GameObject Target(string[] parts)
+        /// <summary>The named object; refused when the popup in front covers it, as the popup's panel takes the pointer.</summary>
+        GameObject Target(string[] parts)
         {
             if (parts.Length < 2) throw new CommandException(parts[0] + ": a name is needed");
             var go = Find(parts[1]);
             if (go == null) throw new CommandException(parts[0] + ": no active object " + parts[1]);
-            return go;
+            TrackPopups();
+            if (m_openPopups.Count == 0) return go;
+            var front = m_openPopups[m_openPopups.Count - 1].transform;
+            for (var t = go.transform; t != null; t = t.parent) if (t == front) return go;
+            throw new CommandException(parts[0] + ": " + go.name + " is behind " + front.name);
         }
 
         /// <summary>The active object with that name, or that Parent/Child path; the last made wins a tie.</summary>

@@ -37,8 +37,10 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             run.Unlock(6);
-            string output = run.Play(Play(6, None, "show", "tap BombBooster", "wait 1", "show", "tap BuyButton", "wait 1", "show",
-                "press Turret 360 700", "drag Turret 360 900", "release Turret 360 900", "wait 3", "show",
+            // the buy popup covers the bars and the turret; the bomb's first use shows its tutorial popup, which a tap puts away
+            string output = run.Play(Play(6, None, "show", "tap BombBooster", "wait 1", "show", "tap RainbowBooster", "press Turret 360 700",
+                "tap BuyButton", "wait 1", "show",
+                "press Turret 360 700", "tap TouchPanel", "wait 1", "press Turret 360 700", "drag Turret 360 900", "release Turret 360 900", "wait 3", "show",
                 "tap BombBooster", "wait 1", "tap BuyButton", "tap CloseButton", "wait 1", "show"));
             string[] shows = Shows(output);
             Assert.Equal("+", Shown(shows[0], "BombBooster/CountBg/Count"));
@@ -52,6 +54,9 @@ namespace Game.Tests
             Assert.Equal("30", Shown(shows[3], "ScoreText"));
             Assert.Equal("+", Shown(shows[3], "BombBooster/CountBg/Count"));
             // 20 coins left: the second bomb cannot be bought, and closing buys nothing
+            Assert.Contains("tap: RainbowBooster is behind BuyBoosterPopup", output);
+            Assert.Contains("press: Turret is behind BuyBoosterPopup", output);
+            Assert.Contains("press: Turret is behind Toturial6", output);
             Assert.Contains("tap: BuyButton is not interactable", output);
             Assert.DoesNotContain("BuyBoosterPopup", shows[4]);
             Assert.Contains("\"Inventory_Coin\": 20", Prefs(run));
@@ -86,7 +91,7 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             run.Unlock(6);
-            string[] shows = Shows(run.Play(Play(6, None, "tap ShieldBooster", "wait 1", "tap BuyButton", "wait 1", "show",
+            string[] shows = Shows(run.Play(Play(6, None, "tap ShieldBooster", "wait 1", "tap BuyButton", "wait 1", "tap TouchPanel", "wait 1", "show",
                 "tap ShieldBooster", "show", "tap ShieldBooster", "show",
                 "press Turret 360 700", "drag Turret 200 900", "release Turret 200 900", "wait 3", "show")));
             const string shield = @"FirstSlot/Bubble\(Clone\)/Sprite/Cover";
