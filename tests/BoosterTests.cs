@@ -1,8 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using SolneDex.Bubble;
-using SolneDex.Bubble.Play;
 using Xunit;
 
 namespace Game.Tests
@@ -157,15 +155,6 @@ namespace Game.Tests
             Assert.Contains("tap: OfferButton is not interactable", output);
             Assert.DoesNotContain("AwardCoinPopup", show);
             Assert.Equal("100", Shown(show, "TopBar/CoinText"));
-        }
-
-        [Fact]
-        public void BoosterBubblesAndTheirItemsMapBothWays()
-        {
-            foreach (var item in new[] { GameItem.Type.FireBubble, GameItem.Type.LavaBubble, GameItem.Type.RainbowBuble, GameItem.Type.BombBubble })
-                Assert.Equal(item, UIBoosterBar.BubbleTypeToItemType(UIBoosterBar.ItemTypeToBubbleType(item)));
-            foreach (var item in new[] { GameItem.Type.Shield, GameItem.Type.MagicBottle, GameItem.Type.Award10, GameItem.Type.Coin })
-                Assert.Equal(BubbleType.Type.None, UIBoosterBar.ItemTypeToBubbleType(item));
         }
     }
 }

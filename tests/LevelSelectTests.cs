@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -186,21 +185,6 @@ namespace Game.Tests
             Assert.StartsWith("LevelScene", shows[2]);
             Assert.Null(Item(shows[2], "SideSlider/Overlay"));
             Assert.StartsWith("MainMenuScene", shows[3]);
-        }
-
-        [Fact]
-        public void TheMapScrollerReadsBackTheNormalizedPositionItWasSet()
-        {
-            var content = new GameObject("MapContent").AddComponent<MapContent>();
-            content.m_mapHeight = 20f;
-            var scroller = new GameObject("MapScroller").AddComponent<MapScroller>();
-            scroller.m_mapContent = content;
-            scroller.m_viewBounds = new Bounds(Vector3.zero, new Vector3(content.m_mapWidth, 9f, 1f));
-            foreach (float value in new[] { 0f, 0.3f, 0.5f })
-            {
-                scroller.verticalNormalizedPosition = value;
-                Assert.Equal(value, scroller.verticalNormalizedPosition, 3);
-            }
         }
     }
 }

@@ -7,15 +7,19 @@ namespace Game.Tests
     public class MenuTests
     {
         [Fact]
-        public void PlayLoadsTheLevelSceneWithTheLoadingOverlay()
+        public void TheLogoShowsAtBootAndPlayLoadsTheLevelSceneBehindTheLoadingOverlay()
         {
             using var run = new GameRun();
-            string shown = run.Play("wait 3", "show", "tap PlayButton", "wait 0.3", "show", "wait 2", "show");
+            string shown = run.Play("wait 0.5", "show", "wait 2.5", "show", "tap PlayButton", "wait 0.1", "show", "wait 3", "show");
             string[] shows = shown.Split("\nscene ").Skip(1).ToArray();
-            Assert.StartsWith("MainMenuScene", shows[0]);
-            Assert.DoesNotContain("DevIconButton", shows[0]);
-            Assert.Contains("LoadingUI(Clone)", shows[1]);
-            Assert.StartsWith("LevelScene", shows[2]);
+            Assert.Contains("UIRoot/Logo: [MainLogo]", shows[0]);
+            Assert.StartsWith("MainMenuScene", shows[1]);
+            Assert.DoesNotContain("Logo:", shows[1]);
+            Assert.DoesNotContain("LoadingUI", shows[1]);
+            Assert.DoesNotContain("DevIconButton", shows[1]);
+            Assert.Contains("UIRoot/LoadingUI(Clone)/Spinner: [LoadingSpinner]", shows[2]);
+            Assert.StartsWith("LevelScene", shows[3]);
+            Assert.DoesNotContain("LoadingUI", shows[3]);
         }
 
         [Fact]

@@ -118,35 +118,6 @@ namespace Game.Tests
             Assert.Contains("BucketScore(Clone)/Text: \"10\"", shows[3]);
             Assert.Equal("100", Shown(shows[3], "ScoreText"));
         }
-
-        [Fact]
-        public void OutOfShotsTheLoseLogicStarts()
-        {
-            using var run = new GameRun();
-            var shots = Enumerable.Range(0, 20).Select(i => new[] { "press Turret 360 700", $"release Turret {100 + 520 * (i % 2)} 700", "wait 1.5" }).ToArray();
-            string output = run.Play(Play(1, shots.Append(new[] { "wait 3" }).Append(Show).ToArray()));
-            Assert.Equal("0", Shown(Shows(output)[^1], "ShotsText"));
-            Assert.Contains("[log] isFromMenu = False", output);
-            string status = File.ReadAllText(run.DataFile("LevelStatus/LS_1.bin"));
-            Assert.Contains("\"m_loseCount\": 1", status);
-            Assert.Contains("\"m_lastPlayResult\": 2", status);
-            Assert.Contains("\"m_result\": 0", File.ReadAllText(run.DataFile("CombatHistory.json")));
-        }
-
-        [Fact]
-        public void ClearingTheRoofRowStartsTheWinLogic()
-        {
-            using var run = new GameRun();
-            var aims = new[] { (393, 1034), (262, 1034), (458, 1034), (589, 1034), (131, 1034), (687, 1204), (655, 1147) };
-            string output = run.Play(Play(1, aims.Select(a => Shot(a.Item1, a.Item2)).Append(Show).Append(new[] { "wait 8" }).ToArray()));
-            string show = Shows(output)[^1];
-            Assert.Empty(Board(show));
-            Assert.Equal("11/11", Shown(show, "TargetText"));
-            Assert.Contains("[log] has3Win = False", output);
-            string status = File.ReadAllText(run.DataFile("LevelStatus/LS_1.bin"));
-            Assert.Contains("\"m_winCount\": 1", status);
-            Assert.Contains("\"m_highestStars\": 3", status);
-        }
     }
 
     /// <summary>The rules the play rests on, called directly on a board laid out by hand (no scene).</summary>

@@ -27,12 +27,23 @@ namespace Game.Tests
 
         static string Shown(string show, string path) => Regex.Match(show, "/" + path + @": (""[^""]*""|\S+)").Groups[1].Value.Trim('"', '[', ']');
 
+        static int Count(string log, string line) => Regex.Matches(log, Regex.Escape(line)).Count;
+
         [Fact]
-        public void WinningShowsStarsAndCoinsAndClosingItOpensTheNextLevel()
+        public void ClearingTheRoofWinsWithStarsCoinsAndTheWinAdAndClosingItOpensTheNextLevel()
         {
             using var run = new GameRun();
-            string[] shows = Run(run, Start, Win, new[] { "wait 8", "show", "tap NextButton", "wait 4", "show" });
+            string[] shows = Run(run, Start, Win, new[] { "show", "wait 8", "show", "tap NextButton", "wait 4", "show" });
+            string output = string.Join("\nscene ", shows);
+            // the roof row cleared: the board is empty and every diamond freed; the win logic starts
+            Assert.DoesNotContain("Cell_", shows[^3]);
+            Assert.Equal("11/11", Shown(shows[^3], "TargetText"));
+            Assert.Contains("[log] has3Win = False", output);
+            Assert.Contains("[log] ADS:ShowGameAd:===========>order=0 pageType=SUCCESS\n", output);
+            Assert.DoesNotContain("FailLevel", output);
             string win = shows[^2];
+            // level 1 asks for no rating
+            Assert.DoesNotContain("RatePopup", win);
             Assert.Equal("LEVEL 1", Shown(win, "WinPopup/Level"));
             Assert.Equal(3, Regex.Matches(win, @"WinPopup/Star\d/On").Count);
             string score = Shown(win, "WinPopup/Score");
@@ -45,7 +56,28 @@ namespace Game.Tests
             Assert.Contains("\"m_winCount\": 1", status);
             Assert.Contains("\"m_highestScore\": " + score, status);
             Assert.Contains("\"m_highestStars\": 3", status);
-            Assert.Contains("\"Inventory_Coin\": " + (100 + coins), File.ReadAllText(run.DataFile("PlayerPrefs.json")));
+            string prefs = File.ReadAllText(run.DataFile("PlayerPrefs.json"));
+            Assert.Contains("\"Inventory_Coin\": " + (100 + coins), prefs);
+            Assert.Contains("\"pass_guid_level\": 1", prefs);
+        }
+
+        [Fact]
+        public void AWinOnLevelSixAsksForARatingInFrontOfTheWinPopupAndRatingSavesIt()
+        {
+            using var run = new GameRun();
+            run.Unlock(6);
+            string[] swap = { "tap Turret", "wait 1" };
+            string[] shows = Run(run, Start.Select(c => c == "tap MapLevel_1" ? "tap MapLevel_6" : c).ToArray(),
+                swap, Shot(33, 883), swap, Shot(491, 883), swap, Shot(33, 1110), swap, Shot(360, 883), Shot(393, 1054),
+                new[] { "wait 8", "show", "tap NextButton", "tap RateButton", "wait 2", "show", "tap NextButton", "wait 4", "show" });
+            Assert.Equal("LEVEL 6", Shown(shows[^3], "WinPopup/Level"));
+            // the rating popup is in front: Next waits for it
+            Assert.Contains("PlayCanvas/RatePopup/RateButton", shows[^3]);
+            Assert.Contains("tap: NextButton is behind RatePopup", shows[^3]);
+            Assert.Contains("HtRating: rating requested", shows[^3]);
+            Assert.DoesNotContain("RatePopup", shows[^2]);
+            Assert.StartsWith("LevelScene", shows[^1]);
+            Assert.Contains("\"Player_RatedLevel\": 6", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
         }
 
         [Fact]
@@ -56,7 +88,18 @@ namespace Game.Tests
             File.WriteAllText(run.DataFile("CombatHistory.json"), "{\"m_records\": [{\"m_levelName\": 1, \"m_result\": 0}]}");
             string[] shows = Run(run, Start, OutOfShots, new[] { "wait 4", "show", "tap RetryButton", "wait 2", "show", "tap StartGamePopup/CloseButton", "wait 4", "show" },
                 Shot(393, 1034), new[] { "show" });
+            string output = string.Join("\nscene ", shows);
+            // out of shots: the lose logic starts, records the loss and asks for the lose interstitial
+            Assert.Contains("[log] isFromMenu = False", output);
             Assert.Contains("video ad=False 2lose=True", shows[0]);
+            int fail = output.IndexOf("[log] platform: com.soldevo.main.lib.GameDataAnalytics.FailLevel(level-1)\n");
+            int ad = output.IndexOf("[log] ADS:ShowGameAd:===========>order=0 pageType=FAIL\n");
+            Assert.True(fail > 0 && ad > fail, $"fail {fail}, ad {ad}");
+            string status = File.ReadAllText(run.DataFile("LevelStatus/LS_1.bin"));
+            Assert.Contains("\"m_loseCount\": 1", status);
+            Assert.Contains("\"m_lastPlayResult\": 2", status);
+            Assert.Equal(2, Count(File.ReadAllText(run.DataFile("CombatHistory.json")), "\"m_result\": 0"));
+            Assert.DoesNotContain("pass_guid_level", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
             // the restart's start logic runs once the lose logic has ended
             Assert.DoesNotContain("[error]", string.Join("", shows));
             string lose = shows[^4];
@@ -80,6 +123,12 @@ namespace Game.Tests
             using var run = new GameRun();
             string[] shows = Run(run, Start, new[] { "key Escape", "wait 1", "show", "key Escape", "tap CloseButton", "wait 1", "show" }, Shot(393, 1034),
                 new[] { "tap PauseButton", "wait 1", "tap QuitButton", "wait 3", "show", "tap MenuButton", "wait 4", "show" });
+            // entering the level is reported and plays its music; the pause asks for an interstitial
+            string output = string.Join("\nscene ", shows);
+            int entry = output.IndexOf("[log] platform: com.soldevo.main.lib.GameDataAnalytics.EntryLevel(level-1)\n");
+            int music = output.IndexOf("[log] fabric: Music SetSwitch Music_GamePlay\n");
+            int pause = output.IndexOf("[log] ADS:ShowGameAd:===========>order=0 pageType=PAUSE\n");
+            Assert.True(entry > 0 && music > entry && pause > music, $"entry {entry}, music {music}, pause {pause}");
             Assert.Equal("LEVEL 1", Shown(shows[^4], "PausedPopup/NativePanel/Level"));
             Assert.DoesNotContain("PausedPopup", shows[^3]);
             string lose = shows[^2];

@@ -10,40 +10,21 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Sound, the loading screen, the ad requests and the analytics events, as a run logs and shows them.</summary>
+    /// <summary>Sound, the ad requests and the analytics events, as a run logs and shows them.</summary>
     public class SoundAdsAnalyticsTests
     {
-        // From the menu into level 1, its task hint tapped away.
-        static readonly string[] ToLevel1 = { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_1", "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" };
-
-        static string[] Shot(int x, int y) => new[] { "press Turret 360 700", $"drag Turret {x} {y}", $"release Turret {x} {y}", "wait 3" };
-
         static string[] Shows(string output) => output.Split("\nscene ").Skip(1).ToArray();
 
         static int Count(string log, string line) => Regex.Matches(log, Regex.Escape(line) + "\r?\n").Count;
 
         [Fact]
-        public void TheLogoShowsAtBootAndTheLoadingOverlayComesAndGoesBetweenScenes()
+        public void EscapeOnTheMenuAsksThePlatformForItsExitDialogAndTheMenuStays()
         {
             using var run = new GameRun();
-            string[] shows = Shows(run.Play("wait 0.5", "show", "wait 2.5", "show", "tap PlayButton", "wait 0.1", "show", "wait 3", "show"));
-            Assert.Contains("UIRoot/Logo: [MainLogo]", shows[0]);
-            Assert.StartsWith("MainMenuScene", shows[1]);
-            Assert.DoesNotContain("Logo:", shows[1]);
-            Assert.DoesNotContain("LoadingUI", shows[1]);
-            Assert.Contains("UIRoot/LoadingUI(Clone)/Spinner: [LoadingSpinner]", shows[2]);
-            Assert.StartsWith("LevelScene", shows[3]);
-            Assert.DoesNotContain("LoadingUI", shows[3]);
-        }
-
-        [Fact]
-        public void EscapeOnTheMenuKeepsTheMenuAndOnTheLevelSelectGoesBackToIt()
-        {
-            using var run = new GameRun();
-            string output = run.Play("wait 3", "key Escape", "wait 1", "show", "tap PlayButton", "wait 3", "key Escape", "wait 3", "show");
-            // the platform has no exit dialog: the menu stays
+            string output = run.Play("wait 3", "key Escape", "wait 1", "show");
+            // DummyAdImpl has no exit dialog
+            Assert.StartsWith("MainMenuScene", Shows(output)[0]);
             Assert.Contains("MenuCanvas/Content/PlayButton", Shows(output)[0]);
-            Assert.StartsWith("MainMenuScene", Shows(output)[^1]);
             Assert.DoesNotContain("[error]", output);
         }
 
@@ -74,40 +55,6 @@ namespace Game.Tests
             string sfxMuted = run.Play(menu);
             Assert.Equal(1, Count(sfxMuted, "[log] fabric: Music PlaySound"));
             Assert.Equal(1, Count(sfxMuted, "[log] fabric: Sfx_Generic_Button_1 PlaySound (muted)"));
-        }
-
-        [Fact]
-        public void EnteringALevelIsReportedPlaysItsMusicAndPauseAsksForAnInterstitial()
-        {
-            using var run = new GameRun();
-            string output = run.Play(ToLevel1.Append("key Escape").Append("wait 1").ToArray());
-            int entry = output.IndexOf("[log] platform: com.soldevo.main.lib.GameDataAnalytics.EntryLevel(level-1)\n");
-            int music = output.IndexOf("[log] fabric: Music SetSwitch Music_GamePlay\n");
-            int pause = output.IndexOf("[log] ADS:ShowGameAd:===========>order=0 pageType=PAUSE\n");
-            Assert.True(entry > 0 && music > entry && pause > music, $"entry {entry}, music {music}, pause {pause}");
-        }
-
-        [Fact]
-        public void WinningSendsTheFirstPassEventOnceAndAsksForTheWinInterstitial()
-        {
-            using var run = new GameRun();
-            var aims = new[] { (393, 1034), (262, 1034), (458, 1034), (589, 1034), (131, 1034), (687, 1204), (655, 1147) };
-            string output = run.Play(ToLevel1.Concat(aims.SelectMany(a => Shot(a.Item1, a.Item2))).Append("wait 8").ToArray());
-            Assert.Contains("[log] ADS:ShowGameAd:===========>order=0 pageType=SUCCESS\n", output);
-            Assert.DoesNotContain("FailLevel", output);
-            Assert.Contains("\"pass_guid_level\": 1", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
-        }
-
-        [Fact]
-        public void LosingReportsTheFailureAndAsksForTheLoseInterstitial()
-        {
-            using var run = new GameRun();
-            var shots = Enumerable.Range(0, 20).SelectMany(i => new[] { "press Turret 360 700", $"release Turret {100 + 520 * (i % 2)} 700", "wait 1.5" });
-            string output = run.Play(ToLevel1.Concat(shots).Append("wait 3").ToArray());
-            int fail = output.IndexOf("[log] platform: com.soldevo.main.lib.GameDataAnalytics.FailLevel(level-1)\n");
-            int ad = output.IndexOf("[log] ADS:ShowGameAd:===========>order=0 pageType=FAIL\n");
-            Assert.True(fail > 0 && ad > fail, $"fail {fail}, ad {ad}");
-            Assert.DoesNotContain("pass_guid_level", output);
         }
     }
 

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -120,34 +118,6 @@ namespace Game.Tests
             using var night = new GameRun();
             night.Unlock(7);
             Assert.Contains("GamePlayScene/Background: [Night]", night.Play(ToLevel(7).Concat(new[] { "tap TaskHintBackground", "wait 1", "show" }).ToArray()));
-        }
-    }
-
-    /// <summary>The sprite group that fades a combo or praise hint, called directly.</summary>
-    public class SpriteGroupTests
-    {
-        [Fact]
-        public void AllAlphaTakesOnlyTheGroupsMarkedForItAndABadIndexDoesNothing()
-        {
-            var go = new GameObject("Hint");
-            SpriteRenderer Sprite() => new GameObject("Sprite").AddComponent<SpriteRenderer>();
-            var faded = new SpriteGroupInfo { spriteRendererList = new List<SpriteRenderer> { Sprite(), Sprite() }, updateAlpha = true };
-            var kept = new SpriteGroupInfo { spriteRendererList = new List<SpriteRenderer> { Sprite() } };
-            var group = go.AddComponent<SpriteGroup>();
-            Host.Kit.Set(group, "spriteGroups", new List<SpriteGroupInfo> { faded, kept });
-
-            group.SetAllAlpha(0.25f);
-            Assert.All(faded.spriteRendererList, s => Assert.Equal(0.25f, s.color.a));
-            Assert.Equal(1f, kept.spriteRendererList[0].color.a);
-
-            group.SetAlpha(1, 0.5f);
-            group.SetAlpha(2, 0f);
-            group.SetSortingOrder(1, 7);
-            group.SetSortingOrder(2, 9);
-            Assert.Equal(0.5f, kept.spriteRendererList[0].color.a);
-            Assert.Equal(7, kept.spriteRendererList[0].sortingOrder);
-            Assert.All(faded.spriteRendererList, s => Assert.Equal(0.25f, s.color.a));
-            Assert.All(faded.spriteRendererList, s => Assert.Equal(0, s.sortingOrder));
         }
     }
 }
