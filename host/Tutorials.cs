@@ -1,7 +1,6 @@
-// Tutorials and the cut scene: the story cut scene over the main menu, the play scene's tutorial manager with its root
-// and highlight root, the booster tutorial popups (Toturial3..7), and the tutorial prefabs it loads from
-// Resources/GamePlay/Tutorials (FirstStart: the finger hint);
-// and the sprite group that fades a combo or praise hint.
+// Tutorials and the cut scene: the story cut scene over the main menu, the play scene's tutorial manager with its root,
+// the booster tutorial popups (Toturial3..7), and the tutorial prefab it loads from Resources/GamePlay/Tutorials
+// (FirstStart: the finger hint); and the sprite group that fades a combo or praise hint.
 using System.Collections.Generic;
 using SolneDex.Bubble;
 using SolneDex.Bubble.Play;
