@@ -91,21 +91,19 @@ namespace Game.Tests
             run.Unlock(15);
             string output = run.Play(Play(15, new[] { "wait 1", "show" }, Shot(196, 1054), Swap, Shot(524, 1054), Won));
             string[] shows = Shows(output);
-            {
-                // the dragon flew to the first shield, which shows a shield of its colour
-                Assert.Equal("{idle}", Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/DragonSeat/Dragon\(Clone\)"));
-                string color = Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/Sprite");
-                Assert.Equal("Shield_" + color, Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/Shield"));
-                Assert.Equal(color, Shown(shows[1], @"FirstSlot/Bubble\(Clone\)/Sprite"));
-                Assert.Equal(new[] { "2/2", "1/2", "0/2" }, shows.Skip(1).Select(s => Shown(s, "TargetText")));
-                // a new dragon took the other shield
-                Assert.DoesNotContain("Cell_2_3", shows[2]);
-                Assert.Equal("{idle}", Shown(shows[2], @"Cell_7_3/ShieldBubble\(Clone\)/DragonSeat/Dragon\(Clone\)"));
-                Assert.Equal(Shown(shows[2], @"Cell_7_3/ShieldBubble\(Clone\)/Sprite"), Shown(shows[2], @"SecondSlot/Bubble\(Clone\)/Sprite"));
-                Assert.Contains("\"m_winCount\": 1", Status(run, 15));
-                // the handler chain took each broken shield
-                Assert.DoesNotContain("[error]", output);
-            }
+            // the dragon flew to the first shield, which shows a shield of its colour
+            Assert.Equal("{idle}", Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/DragonSeat/Dragon\(Clone\)"));
+            string color = Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/Sprite");
+            Assert.Equal("Shield_" + color, Shown(shows[1], @"Cell_2_3/ShieldBubble\(Clone\)/Shield"));
+            Assert.Equal(color, Shown(shows[1], @"FirstSlot/Bubble\(Clone\)/Sprite"));
+            Assert.Equal(new[] { "2/2", "1/2", "0/2" }, shows.Skip(1).Select(s => Shown(s, "TargetText")));
+            // a new dragon took the other shield
+            Assert.DoesNotContain("Cell_2_3", shows[2]);
+            Assert.Equal("{idle}", Shown(shows[2], @"Cell_7_3/ShieldBubble\(Clone\)/DragonSeat/Dragon\(Clone\)"));
+            Assert.Equal(Shown(shows[2], @"Cell_7_3/ShieldBubble\(Clone\)/Sprite"), Shown(shows[2], @"SecondSlot/Bubble\(Clone\)/Sprite"));
+            Assert.Contains("\"m_winCount\": 1", Status(run, 15));
+            // the handler chain took each broken shield
+            Assert.DoesNotContain("[error]", output);
         }
 
         [Fact]

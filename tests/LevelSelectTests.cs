@@ -144,17 +144,17 @@ namespace Game.Tests
             Assert.Null(Item(shows[1], "GiftboxPanel/Giftbox"));
             Assert.Null(Item(shows[2], "Explain1/Title"));
             Assert.NotNull(Item(shows[2], "GiftboxPanel/Giftbox"));
-            // the box gives a booster not bought: its slot shows it taken, and Play comes in place of Get It
-            string free = Item(shows[3], "AwardProp/Prop1/Icon").Split(' ')[0];
-            string slot = new[] { "Booster1", "Booster2", "Booster3" }.Single(b => Item(shows[3], b + "/Icon").StartsWith(free));
-            Assert.NotNull(Item(shows[3], slot + "/Selected"));
+            // the box gives a booster not bought (the seeded draw: the +8 shots of Booster2): its slot shows it taken,
+            // and Play comes in place of Get It
+            Assert.StartsWith("[Award8]", Item(shows[3], "AwardProp/Prop1/Icon"));
+            Assert.StartsWith("[Award8]", Item(shows[3], "Booster2/Icon"));
+            Assert.NotNull(Item(shows[3], "Booster2/Selected"));
             Assert.NotNull(Item(shows[3], "StartGamePopup/PlayButton"));
             Assert.Null(Item(shows[3], "GetItButton"));
             Assert.StartsWith("\"100\"", Item(shows[3], "TopBar/CoinText"));
             Assert.Contains("GameDataAnalytics.OnUserEvent(event_start_game_open_giftbox)", output);
             Assert.Contains("ADS:ShowGameAd:===========>order=-1 pageType=GIFT", output);
-            // the seeded draw gives the +8 shots; in play they flew into the shooter (level 1 has 20)
-            Assert.Equal("[Award8]", free);
+            // in play the free shots flew into the shooter (level 1 has 20)
             Assert.True(int.Parse(Item(shows[4], "ShotCounter/ShotsLeft").Split('"')[1]) > 20, shows[4]);
         }
 

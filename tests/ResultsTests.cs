@@ -12,8 +12,10 @@ namespace Game.Tests
     /// <summary>The end of a level, typed as a person plays it: win, lose and retry, pause.</summary>
     public class ResultsTests
     {
-        static readonly string[] Start =
-            { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_1", "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" };
+        static string[] StartAt(int level) =>
+            new[] { "wait 3", "tap PlayButton", "wait 3", "tap MapLevel_" + level, "wait 1", "tap StartGamePopup/CloseButton", "wait 4", "tap TaskHintBackground", "wait 3" };
+
+        static readonly string[] Start = StartAt(1);
 
         static string[] Shot(int x, int y) => new[] { "press Turret 360 700", $"drag Turret {x} {y}", $"release Turret {x} {y}", "wait 3" };
 
@@ -26,8 +28,6 @@ namespace Game.Tests
         static string[] Run(GameRun run, params string[][] commands) => run.Play(commands.SelectMany(c => c).ToArray()).Split("\nscene ");
 
         static string Shown(string show, string path) => Regex.Match(show, "/" + path + @": (""[^""]*""|\S+)").Groups[1].Value.Trim('"', '[', ']');
-
-        static int Count(string log, string line) => Regex.Matches(log, Regex.Escape(line)).Count;
 
         [Fact]
         public void ClearingTheRoofWinsWithStarsCoinsAndTheWinAdAndClosingItOpensTheNextLevel()
@@ -67,7 +67,7 @@ namespace Game.Tests
             using var run = new GameRun();
             run.Unlock(6);
             string[] swap = { "tap Turret", "wait 1" };
-            string[] shows = Run(run, Start.Select(c => c == "tap MapLevel_1" ? "tap MapLevel_6" : c).ToArray(),
+            string[] shows = Run(run, StartAt(6),
                 swap, Shot(33, 883), swap, Shot(491, 883), swap, Shot(33, 1110), swap, Shot(360, 883), Shot(393, 1054),
                 new[] { "wait 8", "show", "tap NextButton", "tap RateButton", "wait 2", "show", "tap NextButton", "wait 4", "show" });
             Assert.Equal("LEVEL 6", Shown(shows[^3], "WinPopup/Level"));
@@ -98,7 +98,7 @@ namespace Game.Tests
             string status = File.ReadAllText(run.DataFile("LevelStatus/LS_1.bin"));
             Assert.Contains("\"m_loseCount\": 1", status);
             Assert.Contains("\"m_lastPlayResult\": 2", status);
-            Assert.Equal(2, Count(File.ReadAllText(run.DataFile("CombatHistory.json")), "\"m_result\": 0"));
+            Assert.Equal(2, Regex.Matches(File.ReadAllText(run.DataFile("CombatHistory.json")), "\"m_result\": 0").Count);
             Assert.DoesNotContain("pass_guid_level", File.ReadAllText(run.DataFile("PlayerPrefs.json")));
             // the restart's start logic runs once the lose logic has ended
             Assert.DoesNotContain("[error]", string.Join("", shows));
