@@ -29,5 +29,19 @@ namespace Game.Tests
             Assert.True(grid.Replace(3, 0, "new"));
             Assert.Equal("new", grid.GetCell(3, 0));
         }
+
+        [Fact]
+        public void RowsAWholeBufferApartShareASlotWithoutOverflowOrHang()
+        {
+            var grid = new GridList<string>();
+            Assert.True(grid.SetCell(3, 0, "roof"));
+            Assert.False(grid.SetCell(1, -500, "far"));
+            Assert.Null(grid.GetCell(1, 0));
+
+            var ring = new GridList2<string>();
+            ring.ConfigSize(3, 5);
+            Assert.True(ring.SetCell(1, -5, "wrapped"));
+            Assert.Equal("wrapped", ring.GetCell(1, 0));
+        }
     }
 }

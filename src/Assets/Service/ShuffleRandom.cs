@@ -61,9 +61,9 @@ namespace SolneDex.Bubble
 
         public T NextItem()
         {
-            int r = UnityEngine.Random.Range(0, m_probabilites.Count);
+            float r = UnityEngine.Random.Range(0f, m_probabilites.Sum(p => p.probability));
 
-            RandomInfo info = m_probabilites[r];
+            RandomInfo info = m_probabilites.FirstOrDefault(p => (r -= p.probability) < 0) ?? m_probabilites[m_probabilites.Count - 1];
 
             return info.userItem;
         }

@@ -111,6 +111,7 @@ namespace SolneDex.Bubble
 
             CanvasGroup group = loadingUI.GetComponent<CanvasGroup>();
 
+            m_isInDestroy = true;
             group.DOFade(0, fadeoutSpeed).OnComplete(()=>
             {
                 if (!Singleton<Player>.Instance.IsNoAdMode())

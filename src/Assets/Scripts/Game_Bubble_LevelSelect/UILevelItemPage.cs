@@ -98,6 +98,7 @@ namespace SolneDex.Bubble.LevelSelect {
             }
 
             float duration = 0.6f;
+            float endTime = 0;
 
             for (int i=0, imax = m_itemList.Count; i<imax; i++) {
                 UILevelItem levelItem = m_itemList[i];
@@ -106,11 +107,15 @@ namespace SolneDex.Bubble.LevelSelect {
                 }
 
                 levelItem.m_rootRectTransform.anchoredPosition = new Vector2(0, 100);
-                int row = i / 4;
-                int column = i % 4;
+                int row = i / m_columnCount;
+                int column = i % m_columnCount;
                 float delayRow = duration * row;
                 levelItem.m_rootRectTransform.DOAnchorPosY(0, duration).SetEase(Ease.OutBounce).SetDelay((delayRow+column * duration)/m_animFactor+m_animDelay);
+                endTime = Mathf.Max(endTime, (delayRow+column * duration)/m_animFactor+m_animDelay+duration);
             }
+
+            yield return new WaitForSeconds(endTime);
+            onCompleteCallback?.Invoke();
         }
 
 

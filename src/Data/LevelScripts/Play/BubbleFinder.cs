@@ -689,6 +689,7 @@ namespace SolneDex.Bubble.Play
                 while (openNodes.Count != 0)
                 {
                     var cur = openNodes.Pop();
+                    neighborList.Clear();
                     GetNeighborItem(cur, neighborList, false);
                     neighborList.Shuffle();
                     for (int i = 0; i < neighborList.Count; i++)

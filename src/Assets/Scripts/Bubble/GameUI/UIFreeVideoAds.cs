@@ -51,6 +51,12 @@ namespace SolneDex.Bubble.GameUI
             var curDateTime       = DateTime.Now;
             var lastDateTime      = curDateTime;
             DateTime.TryParse(lastPlayTime, out lastDateTime);
+            if (lastDateTime.Date != curDateTime.Date)
+            {
+                playCountInOneDay = 0;
+                GameDataManager.Instance.SetInt(ONE_DAY_PLAY_COUNT, 0);
+            }
+            m_lastPlayTimesOneDay = playCountInOneDay;
             var timeInterval      = (int)curDateTime.Subtract(lastDateTime).TotalSeconds;
             var hasVideo          = AdvertisementManager.Instance.IsVideoAdAvailable();
             var isRight           = playCountInOneDay < 2 && timeInterval >= FREE_BUTTON_INTERVAL && hasVideo;

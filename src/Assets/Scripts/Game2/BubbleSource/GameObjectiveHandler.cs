@@ -284,6 +284,13 @@ namespace SolneDex.Bubble.Play
             m_playScene.m_gameLevel.m_onRemoveBubbleEvent -= OnRemoveBubble;
             m_playScene.m_gameLevel.m_onAddBubbleEvent += OnAddBubble;
             m_playScene.m_gameLevel.m_onRemoveBubbleEvent += OnRemoveBubble;
+            if (m_isTargetAcquired)
+            {
+                // the last game's completion released the target: it shows and counts again
+                m_isTargetAcquired = false;
+                IsVisible = true;
+                CachedMonoBehavior<GridSpaceVisibilityManager>.Instance.m_onVisibleRangeChangedEvent += OnVisibleRangeUpdate;
+            }
 
             int totalCollectionCount = 11;
             var m_targetLineHexStart = m_playScene.m_gameLevel.m_roofPoint;

@@ -41,6 +41,7 @@ namespace SolneDex.Bubble.Play
 
         public override void GadgetExit(Vector2 exitLocalPosition, float speed = -1)
         {
+            m_spriteRenderer_highlight.DOKill();
             this.FindObjectOfTypeInCache<GadgetManager>().m_pool.Put(this);
 
         }
@@ -133,7 +134,7 @@ namespace SolneDex.Bubble.Play
             var fadeOut = m_spriteRenderer_highlight.DOFade(0, 1f);
             var fadeIn = m_spriteRenderer_highlight.DOFade(1, 1f);
             sq.Append(fadeIn).Append(fadeOut);
-            sq.SetLoops(-1, LoopType.Yoyo);
+            sq.SetLoops(-1, LoopType.Yoyo).SetTarget(m_spriteRenderer_highlight);
 
 
         }

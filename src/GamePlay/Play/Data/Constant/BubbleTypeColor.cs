@@ -34,7 +34,7 @@ namespace SolneDex.Bubble
 		{
 			UInt16 r = (UInt16)type;
 			UInt16 g = (UInt16)color;
-			int id = r + (g + BubbleType.MAX_BUBBLE_TYPE);
+			int id = r + (g * BubbleType.MAX_BUBBLE_TYPE);
 			return id;
 		}
 

@@ -10,7 +10,7 @@ namespace SolneDex.Bubble.GameUI {
         [SerializeField] TextMeshProUGUI m_coinText;
 
         public void Show(bool instant) {
-            if (m_topBarAnim.IsAnimating(UIAnimationType.In) || m_topBarAnim.gameObject.activeInHierarchy) {
+            if (m_topBarAnim.IsAnimating(UIAnimationType.In) || (m_topBarAnim.gameObject.activeInHierarchy && !m_topBarAnim.IsAnimating(UIAnimationType.Out))) {
                 return;
             }
 

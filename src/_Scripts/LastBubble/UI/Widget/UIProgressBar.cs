@@ -57,7 +57,7 @@ namespace SolneDex.Bubble.Widget
             float min = 0f;
             float preferred = _backgroundImage.preferredHeight;
             float flexible = 0f;
-            SetLayoutInputForAxis(min, preferred, flexible, 0);
+            SetLayoutInputForAxis(min, preferred, flexible, 1);
         }
 
         public override void SetLayoutHorizontal()

@@ -76,7 +76,6 @@ namespace SolneDex.Bubble.Play.Handler
                 return;
             }
             
-            bool isDamagedByHit = false;
             var neighborList = ListPool<BubbleEntity>.Get();
             finder.GetNeighborItem(bubble, neighborList);
             var hitResults = ListPool<BubbleHitResult>.Get();
@@ -84,6 +83,7 @@ namespace SolneDex.Bubble.Play.Handler
             {
                 if(neighbor.m_isAlive)
                 {
+                    bool isDamagedByHit = false;
                     int oldHitCount = neighbor.m_hitCount;
                     neighbor.OnPlayerBubbleAttached(bubble);
                     if(neighbor.m_hitCount != oldHitCount)

@@ -400,7 +400,7 @@ namespace SolneDex.UI.InOut
 		{
 			var animTransform = m_rectTransform;
 			Vector3 targetPos = animTransform.localPosition;
-			var canvasTransform = animTransform.parent.GetComponent<RectTransform>();
+			var canvasTransform = GetRootCanvasTransform(animTransform);
 			switch (animInfo.moveType)
 			{
 				case MoveType.ParentPosition:

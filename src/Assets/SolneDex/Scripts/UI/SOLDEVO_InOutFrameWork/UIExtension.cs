@@ -226,10 +226,11 @@ namespace SolneDex.UI.InOut
             {
                 ButtonAnimationInfo animInfo = animSet.m_animations[i];
 
-                if (animInfo.tween != null)
+                while (animInfo.tween != null)
                 {
-                    animInfo.tween.Kill(complete);
+                    Tween tween = animInfo.tween;
                     animInfo.tween = null;
+                    tween.Kill(complete);
                 }
             }
         }
@@ -578,7 +579,7 @@ namespace SolneDex.UI.InOut
             Vector3 targetValue = animInfo.targetValue;
             float totalTime = animInfo.time;
             float delay = animInfo.delay;
-            Vector3 scaleStart = targetValue;
+            Vector3 scaleStart = m_initialData.startScale;
             Vector3 scaleEnd = animInfo.targetValue;
             m_rectTransform.localScale = scaleStart;
 

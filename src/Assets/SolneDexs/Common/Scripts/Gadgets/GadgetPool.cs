@@ -25,7 +25,7 @@ namespace SolneDex.Bubble.Play
 
 		public GadgetEntity Get()
 		{
-			return m_pool.Pop();
+			return m_pool.Count > 0 ? m_pool.Pop() : Instantiate(m_prefab);
 		}
 
 		public void Put(GadgetEntity gadget)

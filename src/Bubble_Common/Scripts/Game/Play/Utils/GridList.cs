@@ -130,7 +130,7 @@ namespace SolneDex
             if (y >= 0)
                 y = y % m_bufferHeight;
             else
-                y = y % m_bufferHeight + m_bufferHeight;
+                y = (y % m_bufferHeight + m_bufferHeight) % m_bufferHeight;
 
             return y;
         }
@@ -192,14 +192,14 @@ namespace SolneDex
             {
                 GridListRow<TCell> cells = m_cellRowsList.Last.Value;
                 if (cells.Y <= y) break;
-                AppendLast(cells.Y - 1);
+                if (AppendLast(cells.Y - 1) == null) break;
             }
 
             while (m_cellRowsList.First != null)
             {
                 GridListRow<TCell> cells = m_cellRowsList.First.Value;
                 if (cells.Y >= y) break;
-                AppendFirst(cells.Y + 1);
+                if (AppendFirst(cells.Y + 1) == null) break;
             }
         }
 
@@ -247,7 +247,7 @@ namespace SolneDex
         {
             EnsureIncludeHeight(y);
             GridListRow<TCell> row = m_buffer[WrayHeight(y)];
-            if (row != null)
+            if (row != null && row.Y == y)
             {
                 bool ret = row.Insert(x, cell);
                 EnsureUnusedRowDelete();

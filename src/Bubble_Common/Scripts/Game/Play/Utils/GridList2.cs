@@ -34,7 +34,7 @@ public class GridList2<TCell>
         if (y >= 0)
             y = y % m_height;
         else
-            y = y % m_height + m_height;
+            y = (y % m_height + m_height) % m_height;
 
         return y;
     }

@@ -746,7 +746,7 @@ namespace SolneDex.Bubble.Play
         public void UnLockThirdSlot()
         {
             if (!m_thirdSlotIsLocked) return;
-            m_thirdSlotIsLocked = true;
+            m_thirdSlotIsLocked = false;
         }
 
         public int GetBubbleQueueCount()

@@ -18,6 +18,11 @@ namespace SolneDex.Bubble.Play
             GameEvent.m_onPlayerBubbleAttachedEvent += OnPlayerBubbleAttachedEvent;
         }
 
+        void OnDestroy()
+        {
+            GameEvent.m_onPlayerBubbleAttachedEvent -= OnPlayerBubbleAttachedEvent;
+        }
+
         private void OnPlayerBubbleAttachedEvent(BubbleEntity newBubble)
         {
             m_lastPos = newBubble.GetRootTransform().position;
@@ -25,7 +30,7 @@ namespace SolneDex.Bubble.Play
 
         public void AddCombo()
         {
-            SetCombo(++m_comboCount);
+            SetCombo(m_comboCount + 1);
 
             if (m_comboCount >= 3)
             {

@@ -53,6 +53,7 @@ namespace SolneDex.Bubble.Play
             if (m_dragonEntity != null)
             {
                 m_dragonEntity.Recyle();
+                m_dragonEntity = null;
             }
         }
 
