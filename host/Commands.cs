@@ -51,7 +51,8 @@ namespace Host
                     case "drag": Drag(Target(parts), Point(parts)); break;
                     case "release": Release(Target(parts), Point(parts)); break;
                     case "key":
-                        Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true));
+                        if (parts.Length < 2 || !Enum.TryParse(parts[1], true, out KeyCode key)) throw new CommandException("key: a key name is needed");
+                        Input.PressKey(key);
                         Engine.Step();
                         Engine.Step();
                         break;

@@ -303,7 +303,7 @@ namespace Host
             explainPanel.SetActive(false);
 
             var giftPanel = Ui("GiftboxPanel", go.transform, 0, -150, 600, 360).gameObject;
-            var giftbox = Image("Giftbox", giftPanel.transform, null, 0, 0, 200, 200).gameObject;
+            var giftbox = Ui("Giftbox", giftPanel.transform, 0, 0, 200, 200).gameObject;
             giftbox.AddComponent<SkeletonGraphic>();
             var giftboxCtrl = giftbox.AddComponent<UIGiftboxAnimControler>();
             giftboxCtrl.m_animation = giftbox.GetComponent<SkeletonGraphic>();
