@@ -163,7 +163,7 @@ namespace Host
             var manager = gadgets.AddComponent<GadgetManager>();
             manager.m_pool = dragonflyPool;
             manager.m_colliderBox1 = box;
-            // room for a falling bubble between the left wall and a dragonfly: the push off a dragonfly never goes right
+            // room for a falling bubble to pass between the left wall and a dragonfly
             manager.rightLeftPadding = 0.9f;
 
             var rescue = Go("RescueEntityManager", root);

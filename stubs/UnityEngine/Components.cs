@@ -76,6 +76,8 @@ namespace UnityEngine
     /// <summary>Nothing is drawn, so no shader property is kept.</summary>
     public class Material : Object
     {
+        public Material() { }
+        public Material(Material source) { }
         public void SetFloat(int nameID, float value) { }
     }
 

@@ -96,7 +96,7 @@ namespace SolneDex.Bubble.Play
             }
 
             var gameState = ObjectExtension.FindObjectOfTypeInCache<GameState>(this);
-            if (gameState.m_resultType == GameResultType.None && itemList.Count == 0)
+            if (fireRunOutEvent && gameState.m_resultType == GameResultType.None && itemList.Count == 0)
             {// 是否触发游戏结束
                 CurrentEventManager.Publish<OnBubbleTypeRunOutEvent>(new OnBubbleTypeRunOutEvent { typeColor = itemInfo.m_typeColor });
             }

@@ -89,6 +89,7 @@ namespace SolneDex.UI
                 return;
             }
 
+            m_mainAnimation.StopAllAnimation(false);
             var animSet = m_mainAnimation.GetAnimationSet(UIAnimationType.In);
             animSet.m_onAnimtionStartEvent.Invoke(animSet, true);
             animSet.m_onAnimtionCompleteEvent.Invoke(animSet, true);

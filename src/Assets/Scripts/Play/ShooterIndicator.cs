@@ -232,9 +232,12 @@ namespace SolneDex.Bubble.Play
                     Vector2 hitPoint = d.point + d.normal * radius;
 
                     //force point to be in the intended dir to prevent roundoff error
-                    float slope = (d.centroid.y - _castStartPoint.y) / (d.centroid.x - _castStartPoint.x);
-                    float intercept = _castStartPoint.y - (slope * _castStartPoint.x);
-                    hitPoint.y = (hitPoint.x * slope) + intercept;
+                    if (d.centroid.x != _castStartPoint.x)
+                    {
+                        float slope = (d.centroid.y - _castStartPoint.y) / (d.centroid.x - _castStartPoint.x);
+                        float intercept = _castStartPoint.y - (slope * _castStartPoint.x);
+                        hitPoint.y = (hitPoint.x * slope) + intercept;
+                    }
 
 
                     keyPoint.Add(hitPoint);

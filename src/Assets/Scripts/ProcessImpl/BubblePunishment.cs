@@ -105,8 +105,8 @@ namespace SolneDex.Bubble.Play
                     }
                     ammoBubble = bubble;
                 }
-                curShootCount++;
                 Vector3 position = curSpawnPoint[curShootCount];
+                curShootCount++;
                 position.z = 3f;
                 ammoBubble.SetSpawnReason(BubbleSpawnSourceType.Punishment);
                 shootManager.ShootBubble(ammoBubble, direction, 10, position,false);

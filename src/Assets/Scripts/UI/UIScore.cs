@@ -92,6 +92,7 @@ namespace SolneDex.Bubble.Play
                 if(Time.timeScale == 0f)
                 {
                     yield return null;
+                    continue;
                 }
 
                 int max = _score - _curDisplayScore;
@@ -100,7 +101,7 @@ namespace SolneDex.Bubble.Play
                 int offset = (int)(_curSpeed * Time.deltaTime * Mathf.Sign(max));
                 
                 //接近目标的时候使用目标
-                if (Mathf.Abs(max) <= offset || offset == 0)
+                if (Mathf.Abs(max) <= Mathf.Abs(offset) || offset == 0)
                 {
                     offset = max;
                 }

@@ -15,6 +15,10 @@ public class UIGrayScaleImage : MonoBehaviour
             m_image = GetComponent<Image>();
         }
         m_effectAmountID = Shader.PropertyToID("_EffectAmount");
+        if (m_grayScaleMaterial != null)
+        {
+            m_grayScaleMaterial = new Material(m_grayScaleMaterial);
+        }
     }
 
     public void SetLevel(float amount)

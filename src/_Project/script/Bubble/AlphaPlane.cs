@@ -40,7 +40,7 @@ namespace SolneDex.Bubble
             Tweener fadeOutTween = m_spriteRender.DOFade(0f, _fadeOutDuration * scale);
 
             Sequence seq = DOTween.Sequence();
-            seq.Join(fadeInTween).AppendInterval(_stayDuration * scale).Append(fadeOutTween).OnComplete(OnAnimComplete);
+            seq.Join(fadeInTween).AppendInterval(_stayDuration * scale).Append(fadeOutTween).OnComplete(OnAnimComplete).SetTarget(m_spriteRender);
         }
 
         public void PlayShowAnim(float scale = 1f)

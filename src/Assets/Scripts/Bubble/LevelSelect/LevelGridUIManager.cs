@@ -94,7 +94,7 @@ namespace SolneDex.Bubble.LevelSelect
         public IEnumerator LoadBackground()
         {
             string path = GameUtil.GetStreamAssetFullPath("LevelSelect", "Bg.jpg");
-            WWW www = new WWW(path);
+            using WWW www = new WWW(path);
 
             yield return www;
 

@@ -247,7 +247,7 @@ public class MapScroller: MonoBehaviour, IInitializePotentialDragHandler, IBegin
             position.y = prevPosition.y;
         }
         if (position != prevPosition) {
-            m_mapContent.m_cacheTr.localPosition = position;
+            m_mapContent.m_cacheTr.localPosition = new Vector3(position.x, position.y, m_mapContent.m_cacheTr.localPosition.z);
             UpdateBounds();
             UpdateContentVisibleBounds();
         }

@@ -94,7 +94,7 @@ namespace SolneDex.Bubble.Play
 
             if (col.rigidbody.velocity.sqrMagnitude < 4)
             {                
-                col.rigidbody.AddForce(new Vector2(UnityEngine.Random.Range(-1, 1), 1) * 5f, ForceMode2D.Impulse);
+                col.rigidbody.AddForce(new Vector2(UnityEngine.Random.Range(-1f, 1f), 1) * 5f, ForceMode2D.Impulse);
 
             }
         }

@@ -34,14 +34,17 @@ namespace SolneDex.Bubble.GameUI {
         }
 
         void Start() {
-            GameEvent.m_onkernelLoadedEvent += () => {
-                OnGameItemChange(GameItem.Type.Coin, Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin));
-                Player.Instance.m_inventory.m_onGameItemChangeEvent += OnGameItemChange;
-            };
+            GameEvent.m_onkernelLoadedEvent += OnKernelLoaded;
+        }
+
+        void OnKernelLoaded() {
+            OnGameItemChange(GameItem.Type.Coin, Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin));
+            Player.Instance.m_inventory.m_onGameItemChangeEvent += OnGameItemChange;
         }
 
         void OnDestroy()
         {
+            GameEvent.m_onkernelLoadedEvent -= OnKernelLoaded;
             if (Player.HasInstance)
             {
                 Player.Instance.m_inventory.m_onGameItemChangeEvent -= OnGameItemChange;

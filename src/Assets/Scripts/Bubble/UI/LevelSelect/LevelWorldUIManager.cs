@@ -95,7 +95,7 @@ namespace SolneDex.Bubble.LevelSelect
         {
             string path = GameUtil.GetStreamAssetFullPath( "LevelScene", "Bg.jpg" );
 
-            WWW www = new WWW( path );
+            using WWW www = new WWW( path );
             yield return www;
 
             Texture2D tex = www.texture;

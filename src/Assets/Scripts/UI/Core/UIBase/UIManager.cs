@@ -208,7 +208,7 @@ namespace SolneDex.UI
 		{
 			while (m_popupStack.Count > 0)
 			{
-				var popup = m_popupStack.Last.Value;
+				var popup = m_popupStack.First.Value;
 				HidePopup(popup, instant);
 			}
 		}

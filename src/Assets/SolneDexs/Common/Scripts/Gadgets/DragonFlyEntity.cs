@@ -89,7 +89,7 @@ namespace SolneDex.Bubble.Play
 			}
 			if (col.rigidbody.velocity.sqrMagnitude < 4f)
 			{
-				col.rigidbody.AddForce(new Vector2(Random.Range(-1, 1), 1f) * 5f, ForceMode2D.Impulse);
+				col.rigidbody.AddForce(new Vector2(Random.Range(-1f, 1f), 1f) * 5f, ForceMode2D.Impulse);
 			}
 		}
 

@@ -81,7 +81,10 @@ namespace SolneDex.Bubble.Audio
         public void PlaySound(SfxSoundType type, GameObject fromObject = null)
         {
             var name = SfxSoundTypeToEventName(type);
-            fromObject = CachedMonoBehavior<MainAudioListener>.Instance.gameObject;
+            if (fromObject == null)
+            {
+                fromObject = CachedMonoBehavior<MainAudioListener>.Instance.gameObject;
+            }
             Fabric.EventManager.Instance.PostEvent(name, fromObject);
         }
 

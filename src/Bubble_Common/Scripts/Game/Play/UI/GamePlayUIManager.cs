@@ -139,6 +139,7 @@ namespace SolneDex.Bubble.Play
             m_uiProgressBar.starsList[1].SetReached(true);
             m_uiProgressBar.starsList[2].SetStarImageOn(true);
             m_uiProgressBar.starsList[2].SetReached(true);
+            m_uiProgressBar.OnStarStateChangedEvent -= OnProgressStarChange;
             m_uiProgressBar.OnStarStateChangedEvent += OnProgressStarChange;
             m_uiProgressBar.RequestUpdate();
         }

@@ -56,6 +56,9 @@ namespace SolneDex.Bubble.Play {
 
         void OnDestroy() {
             GameEvent.m_onComboChangedEvent -= OnComboChange;
+            if(m_gameState != null) {
+                m_gameState.m_resultTypeChangedEvent -= this.OnPlayResultChanged;
+            }
             CurrentEventManager.Unsubscribe<OnGameStartEvent>(OnGameStartEvent);
         }
 

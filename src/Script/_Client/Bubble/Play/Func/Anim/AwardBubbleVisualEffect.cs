@@ -101,7 +101,7 @@ namespace SolneDex.Bubble.Play
             //第二个点 在目的地下方
             float tmpY = m_destinationPosition.y + (m_spawnPosition.y - m_destinationPosition.y) / 3;
             Vector3 secondPoin;
-            if (m_spawnPosition.x - m_destinationPosition.x < 1.5f)
+            if (Mathf.Abs(m_spawnPosition.x - m_destinationPosition.x) < 1.5f)
             {
                 //强制向左或右二分
                 float pX = Mathf.Sign(m_spawnPosition.x) * 1.5f;

@@ -30,7 +30,7 @@ namespace SolneDex.Bubble.Play
 
         public void AddCombo()
         {
-            SetCombo(m_comboCount + 1);
+            SetCombo(++m_comboCount);
 
             if (m_comboCount >= 3)
             {

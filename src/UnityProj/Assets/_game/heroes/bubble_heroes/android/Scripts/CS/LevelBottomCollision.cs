@@ -17,7 +17,7 @@ public class LevelBottomCollision : MonoBehaviour
                 bool needStopPhysics = true;
                 if (onHitLevelBottom != null)
                 {
-                    needStopPhysics |= onHitLevelBottom(other);
+                    needStopPhysics &= onHitLevelBottom(other);
                 }
 
                 if (needStopPhysics)
