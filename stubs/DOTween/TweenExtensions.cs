@@ -21,8 +21,9 @@ namespace DG.Tweening
         }
         /// <summary>The end value is added to the start value.</summary>
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.m_relative = isRelative; return t; }
-        /// <summary>The duration given is a speed in units a second.</summary>
+        /// <summary>The object that DOKill on it finds the tween by.</summary>
         public static T SetTarget<T>(this T t, object target) where T : Tween { t.m_target = target; return t; }
+        /// <summary>The duration given is a speed in units a second.</summary>
         public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { t.m_speedBased = isSpeedBased; return t; }
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.m_onStart = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_onComplete = action; return t; }

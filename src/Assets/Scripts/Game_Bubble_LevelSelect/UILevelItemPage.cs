@@ -110,8 +110,9 @@ namespace SolneDex.Bubble.LevelSelect {
                 int row = i / m_columnCount;
                 int column = i % m_columnCount;
                 float delayRow = duration * row;
-                levelItem.m_rootRectTransform.DOAnchorPosY(0, duration).SetEase(Ease.OutBounce).SetDelay((delayRow+column * duration)/m_animFactor+m_animDelay);
-                endTime = Mathf.Max(endTime, (delayRow+column * duration)/m_animFactor+m_animDelay+duration);
+                float delay = (delayRow+column * duration)/m_animFactor+m_animDelay;
+                levelItem.m_rootRectTransform.DOAnchorPosY(0, duration).SetEase(Ease.OutBounce).SetDelay(delay);
+                endTime = Mathf.Max(endTime, delay+duration);
             }
 
             yield return new WaitForSeconds(endTime);
