@@ -60,7 +60,7 @@ namespace SolneDex.Bubble.Play
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            if (other.gameObject.layer != 9)
+            if (other.gameObject.layer != BubbleLayer.HangLayerIndex)
                 return;
 
             var collectable = other.GetComponentInParent<ICollectable>();

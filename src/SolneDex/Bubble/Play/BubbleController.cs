@@ -195,7 +195,7 @@ namespace SolneDex.Bubble.Play
             rb2d.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
             rb2d.drag = 0.1f;
             rb2d.gravityScale = 1;
-            graphic.m_colliderGameObject.layer = 9;
+            graphic.m_colliderGameObject.layer = BubbleLayer.HangLayerIndex;
             graphic.EnableCollider(true);
         }
 
@@ -452,7 +452,7 @@ namespace SolneDex.Bubble.Play
 
             this.FindObjectOfTypeInCache<GameMode>().OnShootBubble(bubble, dir, magnitude);
 
-            ammoUI.m_colliderGameObject.layer = 8;
+            ammoUI.m_colliderGameObject.layer = BubbleLayer.AmmoLayerIndex;
             ammoUI.m_movement = ammoUI.gameObject.AddComponent<StandardBubbleAmmoMovement>();
 
             ammoUI.m_movement.Shoot(dir, magnitude);
