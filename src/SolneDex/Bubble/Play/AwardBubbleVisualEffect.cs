@@ -88,7 +88,7 @@ namespace SolneDex.Bubble.Play
             {
                 var awardEntity = _playScene.m_prefabFactory.CreateEntity<AwardEffectEntity>(PrefabName.AwardEffect);
                 awardEntity.transform.SetParent(root, false);
-                awardEntity.splineLenght = curLenght;
+                awardEntity.splineLength = curLenght;
                 curLenght -= awardRadius * 2f;
                 awardEntity.gameObject.SetActive(true);
                 

@@ -11,7 +11,7 @@ namespace SolneDex.Bubble.Play
         [SerializeField]
         private Animation m_animation;
 
-        public float splineLenght { get; set; }
+        public float splineLength { get; set; }
 
         public override void OnSpawn()
         {

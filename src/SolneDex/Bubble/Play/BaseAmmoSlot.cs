@@ -22,7 +22,7 @@ namespace SolneDex.Bubble.Play
         public BubbleEntity m_bubble { get; private set; }
 
         /// <summary>The bubble on its way into the slot.</summary>
-        public BubbleEntity m_dropingBubble { get; private set; }
+        public BubbleEntity m_droppingBubble { get; private set; }
 
         public event Action<BaseAmmoSlot> m_onHasBubbleEvent;
 
@@ -33,7 +33,7 @@ namespace SolneDex.Bubble.Play
 
         public bool IsBusy
         {
-            get { return m_dropingBubble != null; }
+            get { return m_droppingBubble != null; }
         }
 
         float m_moveTime;
@@ -72,7 +72,7 @@ namespace SolneDex.Bubble.Play
             {
                 return;
             }
-            if (m_bubble != null || m_dropingBubble != null)
+            if (m_bubble != null || m_droppingBubble != null)
             {
                 Debug.LogError("FillSlot: slot " + m_order + " is not empty");
             }
@@ -90,7 +90,7 @@ namespace SolneDex.Bubble.Play
                 Arrive(bubble);
                 return;
             }
-            m_dropingBubble = bubble;
+            m_droppingBubble = bubble;
             m_moveTime = 0f;
             m_curMoveDuration = duration;
             m_moveFrom = graphic.m_cachedTr.position;
@@ -113,14 +113,14 @@ namespace SolneDex.Bubble.Play
 
         void Update()
         {
-            BubbleEntity bubble = m_dropingBubble;
+            BubbleEntity bubble = m_droppingBubble;
             if (bubble == null)
             {
                 return;
             }
             if (bubble.m_isDestroyed || bubble.m_bubbleGraphic == null)
             {
-                m_dropingBubble = null;
+                m_droppingBubble = null;
                 return;
             }
             m_moveTime += Time.deltaTime;
@@ -130,7 +130,7 @@ namespace SolneDex.Bubble.Play
             tr.localScale = Vector3.Lerp(m_scaleFrom, Vector3.one, t);
             if (t >= 1f)
             {
-                m_dropingBubble = null;
+                m_droppingBubble = null;
                 Arrive(bubble);
             }
         }

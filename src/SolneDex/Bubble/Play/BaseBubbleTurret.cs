@@ -10,7 +10,7 @@ namespace SolneDex.Bubble.Play
         public float m_shooterAngle { get; protected set; }
         public Vector2 m_shooterDir { get { return _shooterDir; } }
         protected Vector2 _shooterDir = Vector2.up;
-        public bool m_isDraging { get; protected set; }
+        public bool m_isDragging { get; protected set; }
         protected bool _isTouchSwapArea1 = false;
         protected bool _isTouchSwapArea2 = false;
         public abstract Bounds GetLocalBounds();

@@ -31,7 +31,7 @@ namespace SolneDex.Bubble.Play
 
         private void OnTurretDragStateChange(BaseBubbleTurret obj)
         {
-            bool draging = obj.m_isDraging;
+            bool draging = obj.m_isDragging;
             if (draging)
             {
                 HideAllBoosterBar();
@@ -45,7 +45,7 @@ namespace SolneDex.Bubble.Play
         /// <summary>
         /// 初始化所有道具
         /// </summary>
-        public void InitALlBoosterBar()
+        public void InitAllBoosterBar()
         {
             if (m_rightBoosterBar != null)
                 m_rightBoosterBar.InitBooster();

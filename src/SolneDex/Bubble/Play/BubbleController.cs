@@ -623,7 +623,7 @@ namespace SolneDex.Bubble.Play
             bubbleUI.Despawn();
         }
 
-        public void OnAttachedAndVisiblityBecameVisible(BubbleEntity bubble)
+        public void OnAttachedAndVisibilityBecameVisible(BubbleEntity bubble)
         {
             if (m_recordVisibleBubble && bubble.m_gridSpace.IsGroupHead)
             {

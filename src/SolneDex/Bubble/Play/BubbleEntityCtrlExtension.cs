@@ -112,9 +112,9 @@ namespace SolneDex.Bubble.Play
             bubble.m_bubbleCtrl.RemoveBubbleGraphic(bubble);
         }
 
-        public static void OnAttachedAndVisiblityBecameVisible(this BubbleEntity bubble)
+        public static void OnAttachedAndVisibilityBecameVisible(this BubbleEntity bubble)
         {
-            bubble.m_bubbleCtrl.OnAttachedAndVisiblityBecameVisible(bubble);
+            bubble.m_bubbleCtrl.OnAttachedAndVisibilityBecameVisible(bubble);
         }
 
         public static void OnAttachedAndVisibilityBecameInvisible(this BubbleEntity bubble)

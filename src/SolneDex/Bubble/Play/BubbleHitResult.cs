@@ -6,7 +6,7 @@ namespace SolneDex.Bubble.Play
     public class BubbleHitResult
     {
         public BubbleEntity bubble;
-        public bool isDamgedByHit;
+        public bool isDamagedByHit;
         public bool isKilledByHit;
     }
 }

@@ -139,7 +139,7 @@ namespace SolneDex.Bubble.Play
         }
 
         //Booster item
-        void ToogleShieldToFrontBubble()
+        void ToggleShieldToFrontBubble()
         {
             BubbleEntity front = GetBubbleAmmoInSlot(BubbleSlotName.First);
             if (front == null || front.m_bubbleType != BubbleType.Type.RegularBubble) return;
@@ -157,7 +157,7 @@ namespace SolneDex.Bubble.Play
         {
             if (gameItem == GameItem.Type.Shield)
             {
-                ToogleShieldToFrontBubble();
+                ToggleShieldToFrontBubble();
                 return;
             }
             if (bubbleType == BubbleType.Type.None) return;
@@ -187,7 +187,7 @@ namespace SolneDex.Bubble.Play
             var bubble = slot.m_bubble;
             if (bubble == null)
             {
-                bubble = slot.m_dropingBubble;
+                bubble = slot.m_droppingBubble;
             }
             if (bubble == null)
             {
@@ -755,11 +755,11 @@ namespace SolneDex.Bubble.Play
 
             var firstSlot = GetBubbleAmmoSlot(BubbleSlotName.First);
             var secondSlot = GetBubbleAmmoSlot(BubbleSlotName.Second);
-            if (firstSlot.m_bubble != null || firstSlot.m_dropingBubble != null)
+            if (firstSlot.m_bubble != null || firstSlot.m_droppingBubble != null)
             {
                 count += 1;
             }
-            if (secondSlot.m_bubble != null || secondSlot.m_dropingBubble != null)
+            if (secondSlot.m_bubble != null || secondSlot.m_droppingBubble != null)
             {
                 count += 1;
             }

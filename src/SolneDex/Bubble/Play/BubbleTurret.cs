@@ -112,7 +112,7 @@ namespace SolneDex.Bubble.Play
 
         #region Help Methods
 
-        private void CaculateDirection(BaseEventData baseEventData)
+        private void CalculateDirection(BaseEventData baseEventData)
         {
             var firstSlot = m_shooterManager.GetBubbleAmmoSlot(BubbleSlotName.First);
             // 泡泡坐标
@@ -178,7 +178,7 @@ namespace SolneDex.Bubble.Play
             PointerEventData pointerEventData = baseEventData as PointerEventData;
             m_touchPos = Camera.main.ScreenToWorldPoint(pointerEventData.position);
             Vector3 touchPosition3 = new Vector3(m_touchPos.x, m_touchPos.y);
-            m_isDraging = pointerEventData.dragging;
+            m_isDragging = pointerEventData.dragging;
             _isTouchSwapArea1 = false;
             _isTouchSwapArea2 = false;
             _isSupplementMovesAreas = false;
@@ -214,7 +214,7 @@ namespace SolneDex.Bubble.Play
                         && m_shooterManager.GetBubbleQueueCount() > 0
                     && !_isSupplementMovesAreas;
 
-            if (isValidTouch && !m_isDraging)
+            if (isValidTouch && !m_isDragging)
             {
                 if (_isTouchSwapArea2)
                 {
@@ -248,7 +248,7 @@ namespace SolneDex.Bubble.Play
 
             UpdateTouchState(baseEventData);
 
-            CaculateDirection(baseEventData);
+            CalculateDirection(baseEventData);
 
             UpdateTouchEvent();
 
@@ -306,7 +306,7 @@ namespace SolneDex.Bubble.Play
 
             Vector3 touchPosition3 = new Vector3(touchPos.x, touchPos.y);
 
-            if (!m_isDraging && _boundsSupplementMovesCollider.OverlapPoint(touchPosition3))
+            if (!m_isDragging && _boundsSupplementMovesCollider.OverlapPoint(touchPosition3))
             {
                 m_shooterManager.m_supplementMoves.OnPointerDown();
             }
@@ -323,7 +323,7 @@ namespace SolneDex.Bubble.Play
             }
 
             m_isTouchDown = true;
-            m_isDraging = false;
+            m_isDragging = false;
             m_isValidDrag = false;
             _isTouchSwapArea1 = false;
             _isSupplementMovesAreas = false;
@@ -344,7 +344,7 @@ namespace SolneDex.Bubble.Play
 
             Vector3 touchPosition3 = new Vector3(touchPos.x, touchPos.y);
 
-            if (!m_isDraging && _boundsSupplementMovesCollider.OverlapPoint(touchPosition3))
+            if (!m_isDragging && _boundsSupplementMovesCollider.OverlapPoint(touchPosition3))
             {
                 m_shooterManager.m_supplementMoves.OnPointerUp();
             }
@@ -365,11 +365,11 @@ namespace SolneDex.Bubble.Play
             }
             else
             {
-                if ((_isTouchSwapArea1 || _isTouchSwapArea2) && !m_isDraging)
+                if ((_isTouchSwapArea1 || _isTouchSwapArea2) && !m_isDragging)
                 {
                     m_shooterManager.SwapBubble();
                 }
-                else if (_isSupplementMovesAreas && !m_isDraging)
+                else if (_isSupplementMovesAreas && !m_isDragging)
                 {
                     m_shooterManager.m_supplementMoves.OnPointerClick();
                 }
@@ -379,7 +379,7 @@ namespace SolneDex.Bubble.Play
                 m_isValidDrag = false;
 
             m_isTouchDown = false;
-            m_isDraging = false;
+            m_isDragging = false;
 
             GameEvent.OnTurretDragStateChange(this);
         }

@@ -72,7 +72,7 @@ namespace SolneDex.Bubble.Play {
 
         void OnComboChange(int oldCombo, int newCombo) {
             if(oldCombo == 3 && newCombo == 3) {
-                PlayExcitedyAnim();
+                PlayExcitedAnim();
             }
         }
 
@@ -104,7 +104,7 @@ namespace SolneDex.Bubble.Play {
         public void PlayFail2Anim() {
         }
 
-        public void PlayExcitedyAnim() {
+        public void PlayExcitedAnim() {
         }
 
         public override void PlayWinAnim() {

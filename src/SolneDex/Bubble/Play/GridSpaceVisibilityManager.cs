@@ -155,7 +155,7 @@ namespace SolneDex.Bubble.Play
                 if (bubble != null && bubble.m_isAttachedToGrid)
                 {
                     ShowBubbleGraphic(container, bubble);
-                    bubble.OnAttachedAndVisiblityBecameVisible();
+                    bubble.OnAttachedAndVisibilityBecameVisible();
                 }
             }
             else

@@ -93,7 +93,7 @@ namespace SolneDex.Bubble.Play.Handler
                     hitResults.Add(new BubbleHitResult()
                     {
                         bubble = neighbor,
-                        isDamgedByHit = isDamagedByHit,
+                        isDamagedByHit = isDamagedByHit,
                         isKilledByHit = !neighbor.m_isAlive,
                     });
                 }

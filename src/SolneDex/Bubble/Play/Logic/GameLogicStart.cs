@@ -112,7 +112,7 @@ namespace SolneDex.Bubble.Play.Logic
 			// Init boosterBar
 			BoosterBarManager boosterBarManager = this.FindObjectOfTypeInCache<BoosterBarManager>();
 			if(boosterBarManager != null){
-				boosterBarManager.InitALlBoosterBar();
+				boosterBarManager.InitAllBoosterBar();
 			}
 			
 			// Scroll level, disable env collision
