@@ -82,14 +82,14 @@ namespace SolneDex.Bubble.Play
             //道具的半径
             float awardRadius = 0.3f;
             //当前弧线长度
-            float curLenght = 0;
+            float curLength = 0;
             
             for (int i = 0; i < m_awardCount; i++)
             {
                 var awardEntity = _playScene.m_prefabFactory.CreateEntity<AwardEffectEntity>(PrefabName.AwardEffect);
                 awardEntity.transform.SetParent(root, false);
-                awardEntity.splineLength = curLenght;
-                curLenght -= awardRadius * 2f;
+                awardEntity.splineLength = curLength;
+                curLength -= awardRadius * 2f;
                 awardEntity.gameObject.SetActive(true);
                 
                 Vector2 tmp = Rand.Instance.InCircle(m_spawnRadius) + m_spawnPosition;
@@ -100,23 +100,23 @@ namespace SolneDex.Bubble.Play
             
             //第二个点 在目的地下方
             float tmpY = m_destinationPosition.y + (m_spawnPosition.y - m_destinationPosition.y) / 3;
-            Vector3 secondPoin;
+            Vector3 secondPoint;
             if (Mathf.Abs(m_spawnPosition.x - m_destinationPosition.x) < 1.5f)
             {
                 //强制向左或右二分
                 float pX = Mathf.Sign(m_spawnPosition.x) * 1.5f;
-                secondPoin = new Vector3(pX, tmpY, z);
+                secondPoint = new Vector3(pX, tmpY, z);
             }
             else
             {
-                secondPoin = new Vector3(m_spawnPosition.x, tmpY, z);
+                secondPoint = new Vector3(m_spawnPosition.x, tmpY, z);
             }
             
             for (int i = 0; i < _awardEntityList.Count; i++)
             {
                 var entity = _awardEntityList[i];
                 var firstPoint = entity.transform.position;
-                Vector3[] paths = new Vector3[] {firstPoint, secondPoin, m_destinationPosition};
+                Vector3[] paths = new Vector3[] {firstPoint, secondPoint, m_destinationPosition};
                 PlayPathAnim(entity, paths);
             }
             

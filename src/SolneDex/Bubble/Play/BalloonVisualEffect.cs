@@ -26,25 +26,25 @@ namespace SolneDex.Bubble.Play
         private IEnumerator Do()
         {
             GameFactory entityFactory = CachedMonoBehavior<GameFactory>.Instance;
-            BalloonEntity ballonBlue = entityFactory.CreateEntity<BalloonEntity>(PrefabName.Balloon);
-            ballonBlue.SetColor(BalloonEntity.Color.Blue);
-            ballonBlue.transform.SetParent(m_parent, false);
-            ballonBlue.transform.position = m_spawnPosition;
-            BalloonEntity ballonGreen = entityFactory.CreateEntity<BalloonEntity>(PrefabName.Balloon);
-            ballonGreen.SetColor(BalloonEntity.Color.Green);
-            ballonGreen.transform.SetParent(m_parent, false);
-            ballonGreen.transform.position = m_spawnPosition;
-            BalloonEntity ballonYellow = entityFactory.CreateEntity<BalloonEntity>(PrefabName.Balloon);
-            ballonYellow.SetColor(BalloonEntity.Color.Yellow);
-            ballonYellow.transform.SetParent(m_parent, false);
-            ballonYellow.transform.position = m_spawnPosition;
+            BalloonEntity balloonBlue = entityFactory.CreateEntity<BalloonEntity>(PrefabName.Balloon);
+            balloonBlue.SetColor(BalloonEntity.Color.Blue);
+            balloonBlue.transform.SetParent(m_parent, false);
+            balloonBlue.transform.position = m_spawnPosition;
+            BalloonEntity balloonGreen = entityFactory.CreateEntity<BalloonEntity>(PrefabName.Balloon);
+            balloonGreen.SetColor(BalloonEntity.Color.Green);
+            balloonGreen.transform.SetParent(m_parent, false);
+            balloonGreen.transform.position = m_spawnPosition;
+            BalloonEntity balloonYellow = entityFactory.CreateEntity<BalloonEntity>(PrefabName.Balloon);
+            balloonYellow.SetColor(BalloonEntity.Color.Yellow);
+            balloonYellow.transform.SetParent(m_parent, false);
+            balloonYellow.transform.position = m_spawnPosition;
             
-            ballonBlue.ReleaseBalloon();
-            ballonGreen.ReleaseBalloon();
-            ballonYellow.ReleaseBalloon();
-            ballonBlue.m_rigidBody2d.AddRelativeForce(new Vector2(-2, 1).normalized * 1,ForceMode2D.Impulse);
-            ballonGreen.m_rigidBody2d.AddRelativeForce(new Vector2(0, 1).normalized * 1,ForceMode2D.Impulse);
-            ballonYellow.m_rigidBody2d.AddRelativeForce(new Vector2(2, 1).normalized * 1,ForceMode2D.Impulse);
+            balloonBlue.ReleaseBalloon();
+            balloonGreen.ReleaseBalloon();
+            balloonYellow.ReleaseBalloon();
+            balloonBlue.m_rigidBody2d.AddRelativeForce(new Vector2(-2, 1).normalized * 1,ForceMode2D.Impulse);
+            balloonGreen.m_rigidBody2d.AddRelativeForce(new Vector2(0, 1).normalized * 1,ForceMode2D.Impulse);
+            balloonYellow.m_rigidBody2d.AddRelativeForce(new Vector2(2, 1).normalized * 1,ForceMode2D.Impulse);
 
             OnComplete();
 

@@ -260,15 +260,15 @@ namespace SolneDex.Bubble.Play
 
         public void ShowTintAnimation(BubbleEntity bubble)
         {
-            Transform poolTransfrom = bubble.GetRootTransform();
+            Transform rootTr = bubble.GetRootTransform();
 
-            if (poolTransfrom == null)
+            if (rootTr == null)
                 return;
 
             ParticleEntity particle = m_bubbleFactory.m_particleTintPrefab.SpawnEntity<ParticleEntity>();
             particle.transform.SetParent(m_particleRootTr, false);
 
-            Vector3 bubbleLocalPos = poolTransfrom.localPosition;
+            Vector3 bubbleLocalPos = rootTr.localPosition;
             particle.transform.localPosition = new Vector3(bubbleLocalPos.x, bubbleLocalPos.y, bubbleLocalPos.z - 1f);
         }
 
@@ -288,15 +288,15 @@ namespace SolneDex.Bubble.Play
 
         public void ShowCloudOffAnimation(BubbleEntity bubble)
         {
-            Transform poolTransfrom = bubble.GetRootTransform();
+            Transform rootTr = bubble.GetRootTransform();
 
-            if (poolTransfrom == null)
+            if (rootTr == null)
                 return;
 
             ParticleEntity particle = m_bubbleFactory.m_particleCloudOffPrefab.SpawnEntity<ParticleEntity>();
             particle.transform.SetParent(m_particleRootTr, false);
 
-            Vector3 bubbleLocalPos = poolTransfrom.localPosition;
+            Vector3 bubbleLocalPos = rootTr.localPosition;
             particle.transform.localPosition = new Vector3(bubbleLocalPos.x, bubbleLocalPos.y, bubbleLocalPos.z - 1f);
         }
     }

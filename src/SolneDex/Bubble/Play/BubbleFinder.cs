@@ -628,7 +628,7 @@ namespace SolneDex.Bubble.Play
         }
         
         internal void FindBubbleCanbeLava(
-            BubbleEntity lavalBubble, BubbleEntity nextBubble,
+            BubbleEntity lavaBubble, BubbleEntity nextBubble,
             List<BubbleEntity> matchList, int maxCount, bool requireActive)
         {
             var openNodes = m_tmpStack_bubble;
@@ -637,7 +637,7 @@ namespace SolneDex.Bubble.Play
                 openNodes.Clear();
             }
 
-            lavalBubble.m_gridSpace.m_lastSearchId = ++m_markSearchId;
+            lavaBubble.m_gridSpace.m_lastSearchId = ++m_markSearchId;
 
             System.Func<BubbleEntity, bool> matchRule = logic =>
             {
@@ -680,7 +680,7 @@ namespace SolneDex.Bubble.Play
             }
             else
             {
-                openNodes.Push(lavalBubble);
+                openNodes.Push(lavaBubble);
             }
 
             var neighborList = ListPool<BubbleEntity>.Get();

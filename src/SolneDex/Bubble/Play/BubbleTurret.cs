@@ -402,15 +402,15 @@ namespace SolneDex.Bubble.Play
         private void AddCollision()
         {
             float scale = this.transform.localScale.x;
-            Rect lauchRect = m_gameLevel.m_playArea;
-            lauchRect.yMin = ObjectExtension.FindObjectOfTypeInCache<GamePlayUIManager>(this).m_gameCameraRect.yMin;
-            lauchRect.position = transform.InverseTransformPoint(lauchRect.position);
-            lauchRect.size = lauchRect.size / scale;
+            Rect launchRect = m_gameLevel.m_playArea;
+            launchRect.yMin = ObjectExtension.FindObjectOfTypeInCache<GamePlayUIManager>(this).m_gameCameraRect.yMin;
+            launchRect.position = transform.InverseTransformPoint(launchRect.position);
+            launchRect.size = launchRect.size / scale;
             var boxCollider = base.GetComponent<BoxCollider2D>();
             boxCollider = boxCollider == null ? base.gameObject.AddComponent<BoxCollider2D>() : boxCollider;
 
-            boxCollider.offset = lauchRect.center;
-            boxCollider.size = lauchRect.size;
+            boxCollider.offset = launchRect.center;
+            boxCollider.size = launchRect.size;
         }
 
         public override void PlayShootAnim()
