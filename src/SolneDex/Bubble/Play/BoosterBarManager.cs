@@ -24,14 +24,14 @@ namespace SolneDex.Bubble.Play
             }
         }
 
-        public void OnInventoryCountChange(GameItem.Type name, int c)
+        public void OnInventoryCountChange(GameItem.Type itemType, int count)
         {
             UpdateAllBoosterBarUI();
         }
 
-        private void OnTurretDragStateChange(BaseBubbleTurret obj)
+        private void OnTurretDragStateChange(BaseBubbleTurret turret)
         {
-            bool draging = obj.m_isDragging;
+            bool draging = turret.m_isDragging;
             if (draging)
             {
                 HideAllBoosterBar();

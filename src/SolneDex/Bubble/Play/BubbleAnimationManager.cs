@@ -65,8 +65,8 @@ namespace SolneDex.Bubble.Play
             {
                 color = bubble.m_bubbleColor;
             }
-            GamePlayResource see = this.FindObjectOfTypeInCache<GamePlayResource>();
-            var material = see.GetColorMaterial(color);
+            GamePlayResource gamePlayResource = this.FindObjectOfTypeInCache<GamePlayResource>();
+            var material = gamePlayResource.GetColorMaterial(color);
             particleEntity.SetMainParticleMaterialTexture(material);
         }
 
@@ -246,8 +246,8 @@ namespace SolneDex.Bubble.Play
         public void ShowPlayingParseEffect(Vector3 pos, int matchedCount)
         {
             bool isInSuperMode = this.FindObjectOfTypeInCache<ComboTracker>().m_isSuperMode;
-            int score = UIPraise.GetPraseLevelByMatchedCount(matchedCount);
-            if (score == 0 || isInSuperMode == false)
+            int praiseLevel = UIPraise.GetPraseLevelByMatchedCount(matchedCount);
+            if (praiseLevel == 0 || isInSuperMode == false)
             {
                 return;
             }

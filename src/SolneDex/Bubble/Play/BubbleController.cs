@@ -102,9 +102,9 @@ namespace SolneDex.Bubble.Play
 
             if (bubble.HasAttr(BubbleAttrFlagType.AttachedAnimal))
             {
-                var v = TriggerAnimalRescuedEvent(bubble);
+                var rescued = TriggerAnimalRescuedEvent(bubble);
 
-                if (v)
+                if (rescued)
                 {
                     return;
                 }

@@ -23,7 +23,7 @@ namespace SolneDex.Bubble.Play
         
         private Stack<GridSpaceDef> m_tmpStack_gridspace = new Stack<GridSpaceDef>(256);
         private Stack<BubbleEntity> m_tmpStack_bubble = new Stack<BubbleEntity>(256);
-        private List<BubbleEntity> _tmpStack_MagicBubble = new List<BubbleEntity>(128);
+        private List<BubbleEntity> m_tmpHangBubbleList = new List<BubbleEntity>(128);
         private HashSet<int> m_tmpIntHashSet = new HashSet<int>();
         
         private void Start()
@@ -48,7 +48,7 @@ namespace SolneDex.Bubble.Play
             
             m_tmpStack_gridspace.Clear();
             m_tmpStack_bubble.Clear();
-            _tmpStack_MagicBubble.Clear();
+            m_tmpHangBubbleList.Clear();
             m_tmpIntHashSet.Clear();
         }
 
@@ -283,7 +283,7 @@ namespace SolneDex.Bubble.Play
                 }
             }
 
-            var needHangBubbleList = _tmpStack_MagicBubble;
+            var needHangBubbleList = m_tmpHangBubbleList;
             if (needHangBubbleList.Count > 0)
             {
                 needHangBubbleList.Clear();
@@ -298,25 +298,25 @@ namespace SolneDex.Bubble.Play
                 var item = row.Value;
                 for (int ii = item.BufferStart; ii < item.BufferEnd; ii++)
                 {
-                    var bubble = item.RowData[ii];
-                    if (bubble == null)
+                    var gridSpace = item.RowData[ii];
+                    if (gridSpace == null)
                     {
                         continue;
                     }
 
-                    if (!bubble.IsGroupHead)
+                    if (!gridSpace.IsGroupHead)
                     {
                         continue;
                     }
 
-                    if (bubble.m_lastSearchId == m_markSearchId)
+                    if (gridSpace.m_lastSearchId == m_markSearchId)
                     {
                         continue;
                     }
 
-                    bubble.m_lastSearchId = m_markSearchId;
+                    gridSpace.m_lastSearchId = m_markSearchId;
 
-                    var bubbleEntity = bubble.GetBubbleEntity();
+                    var bubbleEntity = gridSpace.GetBubbleEntity();
                     if (bubbleEntity == null || !bubbleEntity.m_isAlive ||
                         !bubbleEntity.m_isAttachedToGrid)
                     {
@@ -369,8 +369,8 @@ namespace SolneDex.Bubble.Play
                     }
 
                     closeSet.Add(newHexPointHash);
-                    var newBubble = levelData.GetItem(newHexPoint);
-                    if (newBubble == null)
+                    var newGridSpace = levelData.GetItem(newHexPoint);
+                    if (newGridSpace == null)
                     {
                         continue;
                     }
@@ -380,20 +380,20 @@ namespace SolneDex.Bubble.Play
                         foundNeighbor = true;
                     }
                     
-                    if (newBubble.m_lastSearchId == m_markSearchId)
+                    if (newGridSpace.m_lastSearchId == m_markSearchId)
                     {
                         continue;
                     }
 
-                    newBubble.m_lastSearchId = m_markSearchId;
+                    newGridSpace.m_lastSearchId = m_markSearchId;
 
                     // NOTE：从startBubble深度搜到此已经是low depth，不用继续往下搜了
-                    if (newBubble.m_hexPoint.Y > minCheckHeight)
+                    if (newGridSpace.m_hexPoint.Y > minCheckHeight)
                     {
                         continue;
                     }
 
-                    openSet.Push(newBubble);
+                    openSet.Push(newGridSpace);
                 }
             }
             m_tmpIntHashSet.Clear();

@@ -55,8 +55,8 @@ namespace SolneDex.Bubble.Play {
 		protected virtual void OnInit () {
 		}
 
-		public void AttachEntity ( BubbleEntity logic ) {
-			m_bubbleEntity = logic;
+		public void AttachEntity ( BubbleEntity bubble ) {
+			m_bubbleEntity = bubble;
 		}
 
 		public bool DetachEntity () {

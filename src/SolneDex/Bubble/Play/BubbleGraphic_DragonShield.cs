@@ -28,9 +28,9 @@ namespace SolneDex.Bubble.Play
 		}
 
 		public DragonActorEntity RemoveDragonAndKeepUI () {
-			var d = m_dragon;
+			var dragon = m_dragon;
 			m_dragon = null;
-			return d;
+			return dragon;
 		}
 
 		public override void OnChangeColor (BubbleColor.Color newColor , bool withAnim ) {

@@ -22,8 +22,8 @@ namespace SolneDex.Bubble.Play
             var tweenMv = textMesh.transform.DOLocalMoveY(textMesh.transform.localPosition.y + yDelta, duration);
             var tweenTransparent = DOVirtual.Float(1, targetAlpha, duration, (value) =>
             {
-                var temp = textMesh.color;
-                textMesh.color = new Color(temp.r, temp.g, temp.b, value);
+                var color = textMesh.color;
+                textMesh.color = new Color(color.r, color.g, color.b, value);
             }).SetEase(Ease.OutSine);
             var tweenScale = textMesh.transform.DOScale(new Vector3(0.5f, 0.5f, 1), duration);
             DG.Tweening.Sequence seq = DOTween.Sequence();

@@ -26,26 +26,26 @@ namespace SolneDex.Bubble.Play
 
         public int m_stockBubbleCount { get { return _stockBubbleCount; } }
 
-        internal void OnAddBubbleItem(BubbleEntity itemInfo)
+        internal void OnAddBubbleItem(BubbleEntity bubble)
         {
-            AddBubbleToStockmap(itemInfo);
+            AddBubbleToStockmap(bubble);
         }
 
-        internal void OnRemoveBubbleItem(BubbleEntity itemInfo)
+        internal void OnRemoveBubbleItem(BubbleEntity bubble)
         {
-            RemoveBubbleFromStockmap(itemInfo);
+            RemoveBubbleFromStockmap(bubble);
         }
 
-        public int AddBubbleToStockmap(BubbleEntity itemInfo)
+        public int AddBubbleToStockmap(BubbleEntity bubble)
         {
-            int index = GetIndex(itemInfo.m_typeColor);
+            int index = GetIndex(bubble.m_typeColor);
             var itemList = m_bubbleStockMap[index];
             if (itemList == null)
             {
                 itemList = new LinkedList<BubbleEntity>();
                 m_bubbleStockMap[index] = itemList;
             }
-            itemList.AddLast(itemInfo.m_trackerNode);
+            itemList.AddLast(bubble.m_trackerNode);
             _stockBubbleCount++;
 
             return itemList.Count;
@@ -63,15 +63,15 @@ namespace SolneDex.Bubble.Play
             }
         }
 
-        public void RemoveBubbleFromStockmap(BubbleEntity itemInfo, bool fireRunOutEvent = true)
+        public void RemoveBubbleFromStockmap(BubbleEntity bubble, bool fireRunOutEvent = true)
         {
-            if (itemInfo.m_trackerNode.List == null)
+            if (bubble.m_trackerNode.List == null)
             {
                 Debug.LogError("no tracknode in bubble");
                 return;
             }
 
-            var index = GetIndex(itemInfo.m_typeColor);
+            var index = GetIndex(bubble.m_typeColor);
             var itemList = m_bubbleStockMap[index];
             if (itemList == null || itemList.Count == 0)
             {
@@ -88,7 +88,7 @@ namespace SolneDex.Bubble.Play
             _stockBubbleCount--;
             try
             {
-                itemList.Remove(itemInfo.m_trackerNode);
+                itemList.Remove(bubble.m_trackerNode);
             }
             catch (System.Exception e)
             {
@@ -98,7 +98,7 @@ namespace SolneDex.Bubble.Play
             var gameState = ObjectExtension.FindObjectOfTypeInCache<GameState>(this);
             if (fireRunOutEvent && gameState.m_resultType == GameResultType.None && itemList.Count == 0)
             {// 是否触发游戏结束
-                CurrentEventManager.Publish<OnBubbleTypeRunOutEvent>(new OnBubbleTypeRunOutEvent { typeColor = itemInfo.m_typeColor });
+                CurrentEventManager.Publish<OnBubbleTypeRunOutEvent>(new OnBubbleTypeRunOutEvent { typeColor = bubble.m_typeColor });
             }
         }
 

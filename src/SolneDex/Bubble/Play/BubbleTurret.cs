@@ -129,19 +129,19 @@ namespace SolneDex.Bubble.Play
             m_touchAngle = touchAngle;
             m_shooterAngle = m_shooterManager.ClampAngle(m_touchAngle);
 
-            float duijiao;
+            float angleFromXAxis;
             if (touchAngle < 180)
             {
-                duijiao = touchAngle + 90;
+                angleFromXAxis = touchAngle + 90;
             }
             else
             {
-                duijiao = touchAngle - 180 - 90;
+                angleFromXAxis = touchAngle - 180 - 90;
             }
 
-            if (duijiao != 90)
+            if (angleFromXAxis != 90)
             {
-                float tanAngle = Mathf.Tan(duijiao * Mathf.Deg2Rad);
+                float tanAngle = Mathf.Tan(angleFromXAxis * Mathf.Deg2Rad);
                 _shooterDir = new Vector2(Mathf.Sign(dir.x), Mathf.Sign(dir.x) * tanAngle).normalized;
             }
             else
@@ -168,9 +168,9 @@ namespace SolneDex.Bubble.Play
 
             Gizmos.color = Color.red;
 
-            var v = m_shooterManager.GetBubbleAmmoSlot(BubbleSlotName.Second).m_position;
+            var secondSlotPos = m_shooterManager.GetBubbleAmmoSlot(BubbleSlotName.Second).m_position;
 
-            Gizmos.DrawSphere(v, 0.5f);
+            Gizmos.DrawSphere(secondSlotPos, 0.5f);
         }
 
         private void UpdateTouchState(BaseEventData baseEventData)
@@ -192,8 +192,8 @@ namespace SolneDex.Bubble.Play
             }
             else
             {
-                var v = m_shooterManager.GetBubbleAmmoSlot(BubbleSlotName.Second).m_position;
-                if (Vector2.Distance(v, touchPosition3) <= 0.5f)
+                var secondSlotPos = m_shooterManager.GetBubbleAmmoSlot(BubbleSlotName.Second).m_position;
+                if (Vector2.Distance(secondSlotPos, touchPosition3) <= 0.5f)
                 {
                     _isTouchSwapArea2 = true;
                 }

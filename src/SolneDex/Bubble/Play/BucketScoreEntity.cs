@@ -61,8 +61,8 @@ namespace SolneDex.Bubble.Play
 
             m_tweenFadeOut = DOVirtual.Float(1, fadeOutTargetAlpha, fadeOutDuration, (value) =>
             {
-                var temp = textMesh.color;
-                textMesh.color = new Color(temp.r, temp.g, temp.b, value);
+                var color = textMesh.color;
+                textMesh.color = new Color(color.r, color.g, color.b, value);
             }).OnComplete(() =>
             {
                 if (m_onScoreDespawnEvent != null)

@@ -62,10 +62,10 @@ namespace SolneDex.Bubble.Play {
             CurrentEventManager.Unsubscribe<OnGameStartEvent>(OnGameStartEvent);
         }
 
-        void OnGameStartEvent(OnGameStartEvent isRestartE) {
+        void OnGameStartEvent(OnGameStartEvent e) {
             _startDelayWinAnim = false;
             _curPressDownTotalTime = 0f;
-            if(isRestartE.isRestart) {
+            if(e.isRestart) {
                 PlayIdleAnim();
             }
         }
@@ -120,18 +120,18 @@ namespace SolneDex.Bubble.Play {
         }
 
         void OnAnimationComplete(Spine.AnimationState state, int trackIndex, int loopCount) {
-            string name = m_idleAnimationName;
+            string nextAnimName = m_idleAnimationName;
             bool isLoop = true;
             string animName = state.GetCurrent(trackIndex).Animation.Name;
             if(animName == m_idleToShootAnimationName) {
-                name = m_shootIdleAnimationName;
+                nextAnimName = m_shootIdleAnimationName;
             }
             else if(animName == m_idleToWinAnimationName) {
-                name = m_winAnimationName;
+                nextAnimName = m_winAnimationName;
                 _startDelayWinAnim = true;
             }
             m_animation.state.ClearTrack(1);
-            m_animation.state.SetAnimation(0, name, isLoop);
+            m_animation.state.SetAnimation(0, nextAnimName, isLoop);
         }
 
         void FixedUpdate() {
