@@ -33,7 +33,7 @@ namespace SolneDex.Bubble.Play
             m_spawnPosition = new Vector2(0, playScene.m_gameLevel.m_playArea.yMax - 2);
             
             transform.position = new Vector3(m_spawnPosition.x, m_spawnPosition.y, -3.2f);
-            _spriteRender_10.transform.localScale = (Vector2)new Vector2(0.5f, 0.5f);
+            _spriteRender_10.transform.localScale = new Vector2(0.5f, 0.5f);
             var scaleUp = _spriteRender_10.transform.DOScale(1.4f, 1f);
             var scaleDown = _spriteRender_10.transform.DOScale(0, 0.5f).SetEase(Ease.InSine);
             DOTween.Sequence().Append(scaleUp).AppendInterval(0.5f).Append(scaleDown);

@@ -31,8 +31,7 @@ namespace SolneDex.Bubble.Play
 
         private void OnTurretDragStateChange(BaseBubbleTurret turret)
         {
-            bool draging = turret.m_isDragging;
-            if (draging)
+            if (turret.m_isDragging)
             {
                 HideAllBoosterBar();
             }

@@ -231,10 +231,9 @@ namespace SolneDex.Bubble.Play
                 if (!isWheelLevel && searchFromTopRow != null)
                 {
                     var row =  searchFromTopRow;
-                    var next = row;
-                    for (int ii = next.BufferStart; ii < next.BufferEnd; ii++)
+                    for (int ii = row.BufferStart; ii < row.BufferEnd; ii++)
                     {
-                        var bubble = next.RowData[ii].GetBubbleEntity();
+                        var bubble = row.RowData[ii].GetBubbleEntity();
                         if (bubble == null)
                         {
                             continue;
@@ -639,9 +638,8 @@ namespace SolneDex.Bubble.Play
 
             lavaBubble.m_gridSpace.m_lastSearchId = ++m_markSearchId;
 
-            System.Func<BubbleEntity, bool> matchRule = logic =>
+            System.Func<BubbleEntity, bool> matchRule = bubble =>
             {
-                var bubble = logic;
                 if (bubble.m_gridSpace.m_lastSearchId == m_markSearchId)
                 {
                     return false;
@@ -651,7 +649,7 @@ namespace SolneDex.Bubble.Play
 
                 if (requireActive)
                 {
-                    if (!logic.IsAttachedAndVisible)
+                    if (!bubble.IsAttachedAndVisible)
                     {
                         return false;
                     }

@@ -351,8 +351,7 @@ namespace SolneDex.Bubble.Play
 
         BubbleEntity SpawnBubbleAmmo(BubbleType.Type type, BubbleColor.Color color)
         {
-            BubbleEntity instance = this.FindObjectOfTypeInCache<GameFactory>().CreateBubbleAmmo(type, color, BubbleAttrFlagType.None);
-            return instance;
+            return this.FindObjectOfTypeInCache<GameFactory>().CreateBubbleAmmo(type, color, BubbleAttrFlagType.None);
         }
 
         public BubbleEntity InstanceBubbleAmmo(BubbleTypeColor typeColor)
@@ -380,9 +379,7 @@ namespace SolneDex.Bubble.Play
 
         internal BaseAmmoSlot GetBubbleAmmoSlot(BubbleSlotName order)
         {
-            var intOrder = (int)order;
-            var result = _ammoSlots[intOrder];
-            return result;
+            return _ammoSlots[(int)order];
         }
 
         internal BubbleEntity GetBubbleAmmoInSlot(BubbleSlotName order)
@@ -656,9 +653,8 @@ namespace SolneDex.Bubble.Play
                 OnBubbleAmmoSwitch(BubbleSlotName.First, null);
             }
 
-            var bubbleEntity = bubbleAmmo;
             DebugUtils.Log("dir "+m_bubbleTurret.m_shooterDir);
-            bubbleEntity.Shoot(dir, forceLength);
+            bubbleAmmo.Shoot(dir, forceLength);
 
             if (GetBubbleQueueCount() == 0)
             {
@@ -965,8 +961,7 @@ namespace SolneDex.Bubble.Play
                     Debug.LogError("m_typeColorRandom is 0");
                     return BubbleTypeColor.None;
                 }
-                var color = m_typeColorRandom.NextItem();
-                return color;
+                return m_typeColorRandom.NextItem();
             }
         }
 

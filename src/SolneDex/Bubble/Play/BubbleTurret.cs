@@ -116,7 +116,7 @@ namespace SolneDex.Bubble.Play
         {
             var firstSlot = m_shooterManager.GetBubbleAmmoSlot(BubbleSlotName.First);
             // 泡泡坐标
-            Vector2 shooterPos = (Vector2)firstSlot.m_position;
+            Vector2 shooterPos = firstSlot.m_position;
             // 点击方向
             Vector2 dir = (m_touchPos - shooterPos).normalized;
             // 点击的近似角度
@@ -301,8 +301,7 @@ namespace SolneDex.Bubble.Play
         public void OnPointerDown(PointerEventData baseEventData)
         {
             _touchTime = DateTime.Now;
-            PointerEventData pointerEventData = baseEventData;
-            Vector3 touchPos = Camera.main.ScreenToWorldPoint(pointerEventData.position);
+            Vector3 touchPos = Camera.main.ScreenToWorldPoint(baseEventData.position);
 
             Vector3 touchPosition3 = new Vector3(touchPos.x, touchPos.y);
 
@@ -339,8 +338,7 @@ namespace SolneDex.Bubble.Play
         public void OnPointerUp(PointerEventData baseEventData)
         {
             _touchTime = DateTime.Now;
-            PointerEventData pointerEventData = baseEventData as PointerEventData;
-            Vector3 touchPos = Camera.main.ScreenToWorldPoint(pointerEventData.position);
+            Vector3 touchPos = Camera.main.ScreenToWorldPoint(baseEventData.position);
 
             Vector3 touchPosition3 = new Vector3(touchPos.x, touchPos.y);
 
@@ -395,8 +393,7 @@ namespace SolneDex.Bubble.Play
 
         public override Bounds GetWorldBounds()
         {
-            var bounds = m_turrentSpriteRenderer.bounds;
-            return bounds;
+            return m_turrentSpriteRenderer.bounds;
         }
 
         private void AddCollision()
