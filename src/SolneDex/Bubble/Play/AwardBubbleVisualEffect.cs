@@ -92,24 +92,24 @@ namespace SolneDex.Bubble.Play
                 curLength -= awardRadius * 2f;
                 awardEntity.gameObject.SetActive(true);
                 
-                Vector2 tmp = Rand.Instance.InCircle(m_spawnRadius) + m_spawnPosition;
-                awardEntity.transform.position = new Vector3(tmp.x, tmp.y, z);
+                Vector2 spawnPoint = Rand.Instance.InCircle(m_spawnRadius) + m_spawnPosition;
+                awardEntity.transform.position = new Vector3(spawnPoint.x, spawnPoint.y, z);
 				
                 _awardEntityList.Add(awardEntity);
             }
             
             //第二个点 在目的地下方
-            float tmpY = m_destinationPosition.y + (m_spawnPosition.y - m_destinationPosition.y) / 3;
+            float secondPointY = m_destinationPosition.y + (m_spawnPosition.y - m_destinationPosition.y) / 3;
             Vector3 secondPoint;
             if (Mathf.Abs(m_spawnPosition.x - m_destinationPosition.x) < 1.5f)
             {
                 //强制向左或右二分
                 float pX = Mathf.Sign(m_spawnPosition.x) * 1.5f;
-                secondPoint = new Vector3(pX, tmpY, z);
+                secondPoint = new Vector3(pX, secondPointY, z);
             }
             else
             {
-                secondPoint = new Vector3(m_spawnPosition.x, tmpY, z);
+                secondPoint = new Vector3(m_spawnPosition.x, secondPointY, z);
             }
             
             for (int i = 0; i < _awardEntityList.Count; i++)

@@ -161,10 +161,10 @@ namespace SolneDex.Bubble.Play
             GameEnv gameEnv = this.FindObjectOfTypeInCache<GameEnv>();
 
             bubbleUI.m_cachedTr.SetParent(gameEnv.m_hangRootTr, true);
-            var v3 = bubbleUI.m_cachedTr.localPosition;
-            v3.z = 0;
+            var localPos = bubbleUI.m_cachedTr.localPosition;
+            localPos.z = 0;
 
-            bubbleUI.m_cachedTr.localPosition = v3;
+            bubbleUI.m_cachedTr.localPosition = localPos;
 
             if (bubbleUI.m_rigidbody2D != null)
             {

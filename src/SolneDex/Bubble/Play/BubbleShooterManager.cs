@@ -553,12 +553,12 @@ namespace SolneDex.Bubble.Play
 
                 if (bubbleAmmo.m_bubbleType == BubbleType.Type.FireBubble)
                 {
-                    var gTailParticle = bubbleAmmo.m_bubbleGraphic.GetComponentInChildren<TailParticle>();
-                    if (gTailParticle != null)
+                    var tailParticle = bubbleAmmo.m_bubbleGraphic.GetComponentInChildren<TailParticle>();
+                    if (tailParticle != null)
                     {
-                        gTailParticle.m_cachedTr.SetParent(this.FindObjectOfTypeInCache<GameEnv>().m_effectRootTr);
-                        gTailParticle.gameObject.SetActive(false);
-                        gTailParticle.Despawn();
+                        tailParticle.m_cachedTr.SetParent(this.FindObjectOfTypeInCache<GameEnv>().m_effectRootTr);
+                        tailParticle.gameObject.SetActive(false);
+                        tailParticle.Despawn();
                     }
                 }
 
@@ -853,16 +853,16 @@ namespace SolneDex.Bubble.Play
             });
         }
 
-        internal void SetAmmoSwitchDuration(float d)
+        internal void SetAmmoSwitchDuration(float duration)
         {
-            _ammoSwitchDuration = d;
+            _ammoSwitchDuration = duration;
 
             for (int i = 0; i < _ammoSlots.Length; i++)
             {
                 var slot = _ammoSlots[i];
                 if (slot != null)
                 {
-                    slot.m_moveDuration = d;
+                    slot.m_moveDuration = duration;
                 }
             }
         }
