@@ -24,7 +24,7 @@ namespace SolneDex.Bubble.Play
         public void DropToBucket()
         {
             m_rigidBody.isKinematic = false;
-            this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.IncreateTargetIsOnGoing();
+            this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.IncreaseTargetIsOnGoing();
         }
 
         public void OnCollected()
@@ -40,7 +40,7 @@ namespace SolneDex.Bubble.Play
         public void GotoTargetAndCollect()
         {
             m_rigidBody.isKinematic = true;
-            this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.IncreateTargetIsOnGoing();
+            this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.IncreaseTargetIsOnGoing();
             GamePlayUIManager gui = this.FindObjectOfTypeInCache<GamePlayUIManager>();
             Vector3 targetPos = gui.m_targetPosition;
             targetPos.z = m_cachedTr.position.z;

@@ -132,7 +132,7 @@ namespace SolneDex.Bubble.Play
             StartCoroutine(_HideBehavior());
         }
 
-        internal void Recyle()
+        internal void Recycle()
         {
             m_targetBubble = null;
             this.Despawn();

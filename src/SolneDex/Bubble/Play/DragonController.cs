@@ -52,7 +52,7 @@ namespace SolneDex.Bubble.Play
         {
             if (m_dragonEntity != null)
             {
-                m_dragonEntity.Recyle();
+                m_dragonEntity.Recycle();
                 m_dragonEntity = null;
             }
         }
@@ -205,7 +205,7 @@ namespace SolneDex.Bubble.Play
         {
             Transform parentTr = this.FindObjectOfTypeInCache<GameEnv>().m_objectRootTr;
             m_dragonEntity.m_cachedTr.SetParent(parentTr, true);
-            m_dragonEntity.Recyle();
+            m_dragonEntity.Recycle();
             TriggerState(State.Unborn);
             m_dragonEntity = null;
         }

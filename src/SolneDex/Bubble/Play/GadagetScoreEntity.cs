@@ -38,7 +38,7 @@ namespace SolneDex.Bubble.Play
             UpdateTimer();
         }
 
-        public void OnGadageExit()
+        public void OnGadgetExit()
         {
             Transform parent = this.FindObjectOfTypeInCache<GameEnv>().m_objectRootTr;
             this.transform.SetParent(parent, true);

@@ -92,7 +92,7 @@ namespace SolneDex.Bubble.Play
 			CurrentEventManager.Subscribe<OnGameStartEvent>(OnGameStart);
 			CurrentEventManager.Subscribe<OnSetupGadageRegionEvent>(UpdateRegion);
 			GameEvent.m_despawnGadgetEvent += OnDespawnGadget;
-			GameEvent.m_spawnGadgetEvent += OnSpawnGadage;
+			GameEvent.m_spawnGadgetEvent += OnSpawnGadget;
 		}
 
 		private void OnDestroy()
@@ -100,7 +100,7 @@ namespace SolneDex.Bubble.Play
 			CurrentEventManager.Unsubscribe<OnGameStartEvent>(OnGameStart);
 			CurrentEventManager.Unsubscribe<OnSetupGadageRegionEvent>(UpdateRegion);
 			GameEvent.m_despawnGadgetEvent -= OnDespawnGadget;
-			GameEvent.m_spawnGadgetEvent -= OnSpawnGadage;
+			GameEvent.m_spawnGadgetEvent -= OnSpawnGadget;
 		}
 
 		private void OnDespawnGadget()
@@ -164,7 +164,7 @@ namespace SolneDex.Bubble.Play
 			m_usedPositionList.Add(vector);
 			Vector3 spawnLocalPoint = base.transform.InverseTransformPoint(vector);
 			gadgetEntity.transform.SetParent(base.transform, false);
-			gadgetEntity.m_onCollision += OnGadageCollision;
+			gadgetEntity.m_onCollision += OnGadgetCollision;
 			m_entityList.Add(gadgetEntity);
 			gadgetEntity.GadgetEnter(fromLocalPosition, spawnLocalPoint);
 			return gadgetEntity;
@@ -193,7 +193,7 @@ namespace SolneDex.Bubble.Play
 			Vector2 randomPosition = GetRandomPosition();
 			randomPosition = base.transform.InverseTransformPoint(randomPosition);
 			gadgetEntity.GadgetExit(randomPosition, speed);
-			gadgetEntity.m_onCollision -= OnGadageCollision;
+			gadgetEntity.m_onCollision -= OnGadgetCollision;
 		}
 
 		private void OnDrawGizmos()
@@ -209,7 +209,7 @@ namespace SolneDex.Bubble.Play
 			}
 		}
 
-		private GadgetEntity PickLowestLevelBubble()
+		private GadgetEntity PickLowestLevelGadget()
 		{
 			if (m_entityList.Count == 0)
 			{
@@ -219,11 +219,11 @@ namespace SolneDex.Bubble.Play
 			return m_entityList[0];
 		}
 
-		private void OnSpawnGadage(UnityEngine.Vector3 fromPos, bool fromRandomPos)
+		private void OnSpawnGadget(UnityEngine.Vector3 fromPos, bool fromRandomPos)
 		{
 			if (m_gadgetCount >= 4 || m_spawnPositionList.Count == 0)
 			{
-				GadgetEntity gadgetEntity = PickLowestLevelBubble();
+				GadgetEntity gadgetEntity = PickLowestLevelGadget();
 				if ((bool)gadgetEntity)
 				{
 					gadgetEntity.LevelUp();
@@ -233,7 +233,7 @@ namespace SolneDex.Bubble.Play
 			SpawnRandomFrom(fromPos, fromRandomPos);
 		}
 
-		private void OnGadageCollision(GadgetEntity gadgetEntity)
+		private void OnGadgetCollision(GadgetEntity gadgetEntity)
 		{
 			PlayBounceSound(gadgetEntity);
 		}

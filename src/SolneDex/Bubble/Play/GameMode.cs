@@ -301,7 +301,7 @@ namespace SolneDex.Bubble.Play {
 
 		protected virtual void FixedUpdate() {
 			if (m_gameState.m_state == GameState.State.Running && m_levelScroll.m_state == LevelScroll.State.Normal && m_gameState.m_resultType == GameResultType.None) {
-				m_playScene.m_bubbleMananger.TickBubbleFixedUpdate(Time.fixedDeltaTime);
+				m_playScene.m_bubbleManager.TickBubbleFixedUpdate(Time.fixedDeltaTime);
 			}
 		}
 

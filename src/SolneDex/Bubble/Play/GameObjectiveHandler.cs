@@ -39,7 +39,7 @@ namespace SolneDex.Bubble.Play
 
         public int m_curCollectionCount { get; protected set; }
 
-        public void IncreateTargetIsOnGoing()
+        public void IncreaseTargetIsOnGoing()
         {
             m_targetIsOnGoingNum++;
         }

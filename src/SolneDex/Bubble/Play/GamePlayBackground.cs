@@ -65,7 +65,7 @@ namespace SolneDex.Bubble.Play {
 			(GetComponent<FX_Fire> ().enabled) = isSuperMode;
 		}
 
-		private string GetBackgrondTextPath(string fileName) {
+		private string GetBackgroundTexturePath(string fileName) {
 			string path = Path.Combine (Application.streamingAssetsPath, "GamePlay/BG/");
 			path = Path.Combine (path, fileName);
 
@@ -118,7 +118,7 @@ namespace SolneDex.Bubble.Play {
 			index = Mathf.Clamp (index, 0, m_episodeFileName.Length - 1);
             string fileName = m_episodeFileName[index];
 
-            return GetBackgrondTextPath(fileName);
+            return GetBackgroundTexturePath(fileName);
 		}
 
 		private void LoadBackground() {

@@ -29,7 +29,7 @@ namespace SolneDex.Bubble.Play
             }
         }
 
-        public BubbleManager m_bubbleMananger
+        public BubbleManager m_bubbleManager
         {
             get
             {

@@ -208,12 +208,12 @@ namespace SolneDex.Bubble.Play
             });
         }
 
-        void LayoutGadageRegion()
+        void LayoutGadgetRegion()
         {
             CurrentEventManager.Publish(new OnSetupGadageRegionEvent());
         }
 
-        void RebuiltUiCanvas()
+        void RebuildUiCanvas()
         {
             LayoutRebuilder.MarkLayoutForRebuild(m_uiCanvas.GetComponent<RectTransform>());
 
@@ -312,14 +312,14 @@ namespace SolneDex.Bubble.Play
             InitGameCamera();
 
             LayoutBackground();
-            RebuiltUiCanvas();
+            RebuildUiCanvas();
 
             yield return null;
 
             LayoutBucket();
             LayoutShooter();
             UpdatePlayArea();
-            LayoutGadageRegion();
+            LayoutGadgetRegion();
             SetupTargetPosition();
 
             m_isLayouting = false;
