@@ -20,10 +20,10 @@ namespace SolneDex.Bubble.Play
         public void ShowCollectionAnim()
         {
             GameUtil.SetGameObjectLayer(gameObject, LayerMask.NameToLayer("UI"));
-            Vector3 targetPositon = gamePlay.m_guiManager.m_targetPosition;
+            Vector3 targetPosition = gamePlay.m_guiManager.m_targetPosition;
 
             var startPos = transform.position;
-            startPos.z = targetPositon.z;
+            startPos.z = targetPosition.z;
 
             float startScale = 2f;
 
@@ -32,15 +32,15 @@ namespace SolneDex.Bubble.Play
 
             var controlPos = startPos;
             controlPos.y -= gamePlay.m_gameLevel.m_bubbleCellRadius * 2;
-            controlPos.x = (targetPositon.x - startPos.x) / 2 + startPos.x;
+            controlPos.x = (targetPosition.x - startPos.x) / 2 + startPos.x;
 
             float duration = 1.5f;
-            Vector3[] IceOutRoad = new Vector3[]{
+            Vector3[] path = new Vector3[]{
             startPos,
              controlPos,
-            targetPositon
+            targetPosition
             };
-            var animate = transform.DOPath(IceOutRoad, duration, PathType.CatmullRom).SetEase(Ease.OutQuad);
+            var animate = transform.DOPath(path, duration, PathType.CatmullRom).SetEase(Ease.OutQuad);
 
             var scaleToTarget = transform.DOScale(gameTarget.TargetDefaultScale, duration);
 

@@ -167,13 +167,13 @@ namespace SolneDex.Bubble.Play
 
         internal void OnReachTargetBubble()
         {
-            BubbleGraphic_DragonShield bg = m_dragonEntity.m_targetBubble.m_bubbleGraphic as BubbleGraphic_DragonShield;
-            if (bg == null)
+            BubbleGraphic_DragonShield shieldGraphic = m_dragonEntity.m_targetBubble.m_bubbleGraphic as BubbleGraphic_DragonShield;
+            if (shieldGraphic == null)
             {
                 Debug.LogError("Target bubble is not dragon shield");
                 return;
             }
-            bg.AddDragon(m_dragonEntity);
+            shieldGraphic.AddDragon(m_dragonEntity);
             TriggerState(State.Idle);
         }
 

@@ -44,9 +44,9 @@ namespace SolneDex.Bubble.Play
             CurrentEventManager.Unsubscribe<Play.Event.OnGameStartEvent>(OnGameStartEvent);
         }
 
-        void OnGameStartEvent(Play.Event.OnGameStartEvent isRestartE)
+        void OnGameStartEvent(Play.Event.OnGameStartEvent e)
         {
-            if (isRestartE.isRestart)
+            if (e.isRestart)
             {
                 PlayIdleAnim();
             }

@@ -78,8 +78,8 @@ namespace SolneDex.Bubble.Play
 			}
 			foreach (Rect region in m_regionList)
 			{
-				List<Vector2> collection = new PoissonDiskSampler(Rand.Instance, region.min, region.max, outerSize).Sample();
-				m_spawnPositionList.AddRange(collection);
+				List<Vector2> samples = new PoissonDiskSampler(Rand.Instance, region.min, region.max, outerSize).Sample();
+				m_spawnPositionList.AddRange(samples);
 			}
 		}
 
@@ -159,10 +159,10 @@ namespace SolneDex.Bubble.Play
 			gadgetEntity.gameObject.SetActive(true);
 			gadgetEntity.InitGadget();
 			int index = Rand.Instance.NextInt(m_spawnPositionList.Count);
-			Vector2 vector = m_spawnPositionList[index];
+			Vector2 spawnPosition = m_spawnPositionList[index];
 			m_spawnPositionList.RemoveAt(index);
-			m_usedPositionList.Add(vector);
-			Vector3 spawnLocalPoint = base.transform.InverseTransformPoint(vector);
+			m_usedPositionList.Add(spawnPosition);
+			Vector3 spawnLocalPoint = base.transform.InverseTransformPoint(spawnPosition);
 			gadgetEntity.transform.SetParent(base.transform, false);
 			gadgetEntity.m_onCollision += OnGadgetCollision;
 			m_entityList.Add(gadgetEntity);
@@ -188,8 +188,8 @@ namespace SolneDex.Bubble.Play
 			int index = Rand.Instance.NextInt(m_entityList.Count);
 			GadgetEntity gadgetEntity = m_entityList[index];
 			m_entityList.RemoveAt(index);
-			Vector2 item = base.transform.TransformPoint(gadgetEntity.m_spawnLocalPosition);
-			m_spawnPositionList.Add(item);
+			Vector2 spawnPosition = base.transform.TransformPoint(gadgetEntity.m_spawnLocalPosition);
+			m_spawnPositionList.Add(spawnPosition);
 			Vector2 randomPosition = GetRandomPosition();
 			randomPosition = base.transform.InverseTransformPoint(randomPosition);
 			gadgetEntity.GadgetExit(randomPosition, speed);
@@ -259,17 +259,17 @@ namespace SolneDex.Bubble.Play
 
 		private Vector2 GetRandomPosition()
 		{
-			float num = m_guiManager.m_gameCamera.orthographicSize * m_guiManager.m_gameCamera.aspect;
-			float num2 = 1f;
-			float num3 = Rand.Instance.NextFloat(0f - num2, num2);
+			float halfWidth = m_guiManager.m_gameCamera.orthographicSize * m_guiManager.m_gameCamera.aspect;
+			float yRange = 1f;
+			float y = Rand.Instance.NextFloat(0f - yRange, yRange);
 			Vector2 result;
 			if (base.transform.localPosition.x < 0f)
 			{
-				result = new Vector3(0f - num, num3);
+				result = new Vector3(0f - halfWidth, y);
 			}
 			else
 			{
-				result = new Vector3(num, num3);
+				result = new Vector3(halfWidth, y);
 			}
 			return result;
 		}

@@ -394,9 +394,9 @@ namespace SolneDex.Bubble.Play {
 
 		#region Flow Strategy
 		public void StartGame() {
-			StartCoroutine(StartCoroutine());
+			StartCoroutine(StartGameCoroutine());
 		}
-		private IEnumerator StartCoroutine() {
+		private IEnumerator StartGameCoroutine() {
 			m_guiManager.StartLayout();
 			yield return null;
 			while (m_guiManager.m_isLayouting) {

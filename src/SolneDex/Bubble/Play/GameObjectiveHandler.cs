@@ -293,7 +293,7 @@ namespace SolneDex.Bubble.Play
             }
 
             int totalCollectionCount = 11;
-            var m_targetLineHexStart = m_playScene.m_gameLevel.m_roofPoint;
+            var roofPoint = m_playScene.m_gameLevel.m_roofPoint;
 
             m_collectionCount = totalCollectionCount;
 
@@ -302,7 +302,7 @@ namespace SolneDex.Bubble.Play
                 var collectionEntity =
                     m_playScene.m_prefabFactory.CreateEntity<CollectionEntity>(PrefabName.CollectionDiamond);
                 collectionEntity.Init(this, m_playScene);
-                HexPoint point = GameUtil.OffsetPointToHexPoint(i, m_targetLineHexStart.Y);
+                HexPoint point = GameUtil.OffsetPointToHexPoint(i, roofPoint.Y);
                 Vector2 pos = m_playScene.m_gameLevel.CubicToBubblesObjectPosition(point);
                 collectionEntity.transform.SetParent(transform, true);
                 collectionEntity.transform.localScale = new Vector3(TargetDefaultScale, TargetDefaultScale, 1);
@@ -386,8 +386,8 @@ namespace SolneDex.Bubble.Play
         public override void SetupTarget()
         {
             base.SetupTarget();
-            int animalCount = m_playScene.bubbleTracker.GetCount(BubbleType.Type.GhostBubble);
-            SetMaxCollectionCount(animalCount);
+            int ghostCount = m_playScene.bubbleTracker.GetCount(BubbleType.Type.GhostBubble);
+            SetMaxCollectionCount(ghostCount);
             SetCurCollectionCount(0);
         }
 

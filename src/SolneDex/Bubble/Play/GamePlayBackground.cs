@@ -88,20 +88,20 @@ namespace SolneDex.Bubble.Play {
 			float leftWallX = envColliderMgr.leftWall.transform.position.x;
 			float rightWallX = envColliderMgr.rightWall.transform.position.x;
 
-			Bounds bounds = _leftTransRender.bounds;
+			Bounds leftBounds = _leftTransRender.bounds;
 
-			Vector3 pos = _leftTransRender.transform.position;
-			pos.x = leftWallX - bounds.size.x / 2;
-			_leftTransRender.transform.position = pos;
-			Debug.Log ("OnEnvColliderSetup, left = " + pos);
+			Vector3 leftPos = _leftTransRender.transform.position;
+			leftPos.x = leftWallX - leftBounds.size.x / 2;
+			_leftTransRender.transform.position = leftPos;
+			Debug.Log ("OnEnvColliderSetup, left = " + leftPos);
 
 
-			Bounds bounds1 = _rightTransRender.bounds;
+			Bounds rightBounds = _rightTransRender.bounds;
 
-			Vector3 pos1 = _rightTransRender.transform.position;
-			pos1.x = rightWallX + bounds1.size.x / 2;
-			_rightTransRender.transform.position = pos1;
-			Debug.Log ("OnEnvColliderSetup, right = " + pos1);
+			Vector3 rightPos = _rightTransRender.transform.position;
+			rightPos.x = rightWallX + rightBounds.size.x / 2;
+			_rightTransRender.transform.position = rightPos;
+			Debug.Log ("OnEnvColliderSetup, right = " + rightPos);
 
 
 			Debug.Log ("OnEnvColliderSetup, left = "+ leftWallX + " right = " + rightWallX);

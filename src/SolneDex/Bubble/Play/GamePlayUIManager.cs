@@ -272,8 +272,8 @@ namespace SolneDex.Bubble.Play
             float cameraAspect = m_gameCamera.aspect;
             m_designAspect = Mathf.Clamp(cameraAspect, m_minAspect, m_maxAspect);
 
-            float camAspect = (float)Screen.width / (float)Screen.height;
-            bool orthoExpanding = camAspect <= 1f;
+            float screenAspect = (float)Screen.width / (float)Screen.height;
+            bool orthoExpanding = screenAspect <= 1f;
 
             float topBarWorldHeight = 10.8f - topBarHeight;
             float width = 10.8f * m_designAspect;

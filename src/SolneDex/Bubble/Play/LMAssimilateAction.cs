@@ -28,10 +28,10 @@ namespace SolneDex.Bubble.Play
                 else
                     maxRowCount--;
 
-                var nextNode = dataNode;
+                var curNode = dataNode;
                 dataNode = dataNode.Previous;
 
-                var row = nextNode.Value;
+                var row = curNode.Value;
                 for (int i = row.BufferStart; i < row.BufferEnd; i++)
                 {
                     var bubbleEntity = row.RowData[i].GetBubbleEntity();

@@ -15,9 +15,9 @@ namespace SolneDex.Bubble.Play
             var node = list.First;
             while (node != null)
             {
-                var nextNode = node;
+                var curNode = node;
                 node = node.Next;
-                var bubbleEntity = nextNode.Value;
+                var bubbleEntity = curNode.Value;
                 if (bubbleEntity.m_isAlive)
                     bubbleEntity.OnBubbleHang();
             }

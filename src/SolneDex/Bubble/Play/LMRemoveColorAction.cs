@@ -19,16 +19,16 @@ namespace SolneDex.Bubble.Play
 
         public override void DoAction()
         {
-            var grdiSpaceVisibilityManager = CachedMonoBehavior<GridSpaceVisibilityManager>.Instance;
+            var gridSpaceVisibilityManager = CachedMonoBehavior<GridSpaceVisibilityManager>.Instance;
             matchList = ListPool<BubbleEntity>.Get();
 
-            var node = grdiSpaceVisibilityManager.m_visibleGridSpaceUIList.First;
+            var node = gridSpaceVisibilityManager.m_visibleGridSpaceUIList.First;
             while(node != null)
             {
-                var nextNode = node;
+                var curNode = node;
                 node = node.Next;
 
-                var bubble = nextNode.Value.m_bubbleEntity;
+                var bubble = curNode.Value.m_bubbleEntity;
                 if (bubble.m_bubbleType != BubbleType.Type.RegularBubble)
                     continue;
 
