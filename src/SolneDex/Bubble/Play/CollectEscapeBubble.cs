@@ -6,7 +6,7 @@ namespace SolneDex.Bubble.Play
     {
         private void OnTriggerEnter2D(Collider2D other)
         {
-            if (other.gameObject.layer != 9)
+            if (other.gameObject.layer != BubbleLayer.HangLayerIndex)
             {
                 Debug.LogError("Bug here");
                 return;

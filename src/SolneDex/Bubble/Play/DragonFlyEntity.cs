@@ -83,7 +83,7 @@ namespace SolneDex.Bubble.Play
 
 		private void OnCollisionStay2D(Collision2D col)
 		{
-			if (col.collider.gameObject.layer != 9)
+			if (col.collider.gameObject.layer != BubbleLayer.HangLayerIndex)
 			{
 				return;
 			}

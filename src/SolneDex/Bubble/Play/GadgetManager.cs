@@ -19,7 +19,7 @@ namespace SolneDex.Bubble.Play
 
 		private const int m_maxGadgetCount = 4;
 
-		private List<GadgetEntity> m_entityList = new List<GadgetEntity>(4);
+		private List<GadgetEntity> m_entityList = new List<GadgetEntity>(m_maxGadgetCount);
 
 		public GadgetPool m_pool;
 
@@ -61,7 +61,7 @@ namespace SolneDex.Bubble.Play
 			}
 			if((bool)m_pool)
 			{
-				m_pool.CreatePool(4);
+				m_pool.CreatePool(m_maxGadgetCount);
 			}
 			m_regionList = new List<Rect>();
 		}
@@ -221,7 +221,7 @@ namespace SolneDex.Bubble.Play
 
 		private void OnSpawnGadget(UnityEngine.Vector3 fromPos, bool fromRandomPos)
 		{
-			if (m_gadgetCount >= 4 || m_spawnPositionList.Count == 0)
+			if (m_gadgetCount >= m_maxGadgetCount || m_spawnPositionList.Count == 0)
 			{
 				GadgetEntity gadgetEntity = PickLowestLevelGadget();
 				if ((bool)gadgetEntity)

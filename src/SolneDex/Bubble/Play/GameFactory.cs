@@ -160,7 +160,7 @@ namespace SolneDex.Bubble.Play
 
         void SetupBubbleController()
         {
-            m_bubbleControllers = new BubbleController[105];
+            m_bubbleControllers = new BubbleController[(int)BubbleType.Type.End];
 
             var controllerList = CachedMonoBehavior<BubbleControllerManager>.Instance.GetComponentsInChildren<BubbleController>();
             foreach (BubbleController controller in controllerList)

@@ -318,7 +318,7 @@ namespace SolneDex.Bubble.Play
                 }
             }
             SetCurCollectionCount(m_collectionCount);
-            SetMaxCollectionCount(11);
+            SetMaxCollectionCount(totalCollectionCount);
         }
     }
 
