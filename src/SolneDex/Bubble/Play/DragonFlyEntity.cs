@@ -64,8 +64,7 @@ namespace SolneDex.Bubble.Play
 
 		private void ShowScore()
 		{
-			BubbleScoreManager scoreManager = m_scoreManager;
-			scoreManager.AddScore(100);
+			m_scoreManager.AddScore(100);
 		}
 
 		private void OnCollisionEnter2D(Collision2D col)

@@ -59,7 +59,7 @@ namespace SolneDex.Bubble.Play
 			{
 				m_pool = GetComponent<GadgetPool>();
 			}
-			if((bool)m_pool)
+			if(m_pool)
 			{
 				m_pool.CreatePool(m_maxGadgetCount);
 			}
@@ -114,8 +114,7 @@ namespace SolneDex.Bubble.Play
 			Rect playArea = ObjectExtension.FindObjectOfTypeInCache<GameLevel>(this).m_playArea;
 			Vector3 max = bounds.max;
 			Vector3 min = bounds.min;
-			float x = playArea.min.x + this.rightLeftPadding;
-			min.x = x;
+			min.x = playArea.min.x + this.rightLeftPadding;
 			bounds = new Bounds(min, Vector3.zero);
 			bounds.Encapsulate(max);
 			m_colliderBox1.size = bounds.size;
@@ -126,11 +125,10 @@ namespace SolneDex.Bubble.Play
 		{
 			TuneRegion();
 			Bounds bounds = m_colliderBox1.bounds;
-			Rect item;
-			item = new Rect();
-			item.position = bounds.min;
-			item.size = bounds.size;
-			m_regionList.Add(item);
+			Rect region = new Rect();
+			region.position = bounds.min;
+			region.size = bounds.size;
+			m_regionList.Add(region);
 			CreateSpawnPoint();
 		}
 
@@ -224,7 +222,7 @@ namespace SolneDex.Bubble.Play
 			if (m_gadgetCount >= m_maxGadgetCount || m_spawnPositionList.Count == 0)
 			{
 				GadgetEntity gadgetEntity = PickLowestLevelGadget();
-				if ((bool)gadgetEntity)
+				if (gadgetEntity)
 				{
 					gadgetEntity.LevelUp();
 				}

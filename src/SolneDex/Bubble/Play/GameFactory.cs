@@ -108,9 +108,7 @@ namespace SolneDex.Bubble.Play
 
         public BubbleGraphic CreateBubbleGraphic(BubbleEntity entity)
         {
-            BubbleGraphic graphic = null;
-            graphic = PoolExtensions.SpawnEntity(entity.m_bubbleCtrl.m_bubbleGraphPrefab);
-            return graphic;
+            return PoolExtensions.SpawnEntity(entity.m_bubbleCtrl.m_bubbleGraphPrefab);
         }
 
         public BubbleEntity CreateBubbleEntity(BubbleType.Type bubbleType, BubbleColor.Color color, BubbleAttrFlagType flagType)
@@ -143,8 +141,7 @@ namespace SolneDex.Bubble.Play
             }
 
             EntityBase newEntity = PoolExtensions.SpawnEntity(prefab);
-            T component = newEntity.GetComponent<T>();
-            return component;
+            return newEntity.GetComponent<T>();
         }
 
         internal EntityBase CreateEntity(PrefabName entityType)
@@ -154,8 +151,7 @@ namespace SolneDex.Bubble.Play
 
         public BubbleController GetBubbleControllerByBubbleType(BubbleType.Type type)
         {
-            var controller = m_bubbleControllers[(int)type];
-            return controller;
+            return m_bubbleControllers[(int)type];
         }
 
         void SetupBubbleController()

@@ -13,8 +13,7 @@ namespace SolneDex.Bubble.Play
     {
         public static int GetAnimalCount()
         {
-            BubbleTracker mBubbleTracker = GameApp.FindObjectOfTypeInCache<BubbleTracker>();
-            return mBubbleTracker.m_animalBubbleList.Count;
+            return GameApp.FindObjectOfTypeInCache<BubbleTracker>().m_animalBubbleList.Count;
         }
     }
 

@@ -231,8 +231,7 @@ namespace SolneDex.Bubble.Play
 
         void LayoutShooter()
         {
-            BubbleShooterManager shooterManager = this.m_shooterManager;
-            shooterManager.DoLayout();
+            m_shooterManager.DoLayout();
         }
 
         void UpdatePlayArea()

@@ -62,8 +62,7 @@ namespace SolneDex.Bubble.Play
 
         public static LMAssimilateAction Create()
         {
-            LMAssimilateAction action = new LMAssimilateAction();
-            return action;
+            return new LMAssimilateAction();
         }
     }
 }

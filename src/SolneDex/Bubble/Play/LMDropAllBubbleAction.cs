@@ -26,8 +26,7 @@ namespace SolneDex.Bubble.Play
 
         public static LMDropAllBubbleAction Create()
         {
-            LMDropAllBubbleAction action = new LMDropAllBubbleAction();
-            return action;
+            return new LMDropAllBubbleAction();
         }
     }
 }

@@ -54,12 +54,11 @@ namespace SolneDex.Bubble.Play
 
         public static LMIceAction Create(BubbleEntity bubbleAttached, int maxBubbleCount)
         {
-            LMIceAction action = new LMIceAction()
+            return new LMIceAction()
             {
                 m_bubbleLogic = bubbleAttached,
                 MatchRequiredNum = maxBubbleCount
             };
-            return action;
         }
     }
 }

@@ -21,11 +21,10 @@ namespace SolneDex.Bubble.Play
 
         public static LMKillAction Create(BubbleGraphic magicBubble)
         {
-            LMKillAction action = new LMKillAction()
+            return new LMKillAction()
             {
                 magicBubble = magicBubble
             };
-            return action;
         }
     }
 }

@@ -70,11 +70,10 @@ namespace SolneDex.Bubble.Play
 
         public static LMRemoveColorAction Create(BubbleColor.Color color)
         {
-            LMRemoveColorAction action = new LMRemoveColorAction()
+            return new LMRemoveColorAction()
             {
                 m_targetColor = color
             };
-            return action;
         }
     }
 }
