@@ -51,7 +51,7 @@ namespace SolneDex.Bubble.Play
 		{
 			base.InitGadget();
 			m_onCollision = null;
-			m_scoreManager = ObjectExtension.FindObjectOfTypeInCache<BubbleScoreManager>(this);
+			m_scoreManager = this.FindObjectOfTypeInCache<BubbleScoreManager>();
 			skeletonAnimation.state.ClearTracks();
 			GotoState(State.Entering);
 		}
@@ -97,19 +97,19 @@ namespace SolneDex.Bubble.Play
 		{
 			if (m_moveToTween != null)
 			{
-				DG.Tweening.TweenExtensions.Kill(m_moveToTween, true);
+				m_moveToTween.Kill(true);
 			}
 			if (speed == 0f)
 			{
 				GotoState(State.Sleep);
-				ObjectExtension.FindObjectOfTypeInCache<GadgetManager>(this).m_pool.Put(this);
+				this.FindObjectOfTypeInCache<GadgetManager>().m_pool.Put(this);
 				return;
 			}
 			m_moveToTween = base.transform.DOLocalMove(exitLocalPosition, flySpeed).SetSpeedBased().OnComplete(delegate
 			{
 				m_moveToTween = null;
 				GotoState(State.Sleep);
-				ObjectExtension.FindObjectOfTypeInCache<GadgetManager>(this).m_pool.Put(this);
+				this.FindObjectOfTypeInCache<GadgetManager>().m_pool.Put(this);
 			});
 			GotoState(State.Exiting);
 		}

@@ -111,7 +111,7 @@ namespace SolneDex.Bubble.Play
 		private void TuneRegion()
 		{
 			Bounds bounds = m_colliderBox1.bounds;
-			Rect playArea = ObjectExtension.FindObjectOfTypeInCache<GameLevel>(this).m_playArea;
+			Rect playArea = this.FindObjectOfTypeInCache<GameLevel>().m_playArea;
 			Vector3 max = bounds.max;
 			Vector3 min = bounds.min;
 			min.x = playArea.min.x + this.rightLeftPadding;

@@ -65,10 +65,10 @@ namespace SolneDex.Bubble.Play
 		{
 			if (m_moveToTween != null)
 			{
-				DG.Tweening.TweenExtensions.Kill(m_moveToTween, true);
+				m_moveToTween.Kill(true);
 			}
 			skeletonAnimation.enabled = false;
-			ObjectExtension.FindObjectOfTypeInCache<RescueEntityManager>(this).m_pool.Put(this);
+			this.FindObjectOfTypeInCache<RescueEntityManager>().m_pool.Put(this);
 		}
 
 		private void playAnimMoveTo(Vector3 from)
@@ -104,8 +104,8 @@ namespace SolneDex.Bubble.Play
 			if(animName == m_touchFloorAnimationName)
 			{
 				GotoState(State.SitdownIdle);
-				ObjectExtension.FindObjectOfTypeInCache<GameMode>(this).m_gameTarget.DecreaseTargetIsOnGoing();
-				ObjectExtension.FindObjectOfTypeInCache<GameMode>(this).m_gameTarget.OnCollectTarget();
+				this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.DecreaseTargetIsOnGoing();
+				this.FindObjectOfTypeInCache<GameMode>().m_gameTarget.OnCollectTarget();
 			}
         }
 
