@@ -160,29 +160,29 @@ namespace SolneDex.Bubble.Play
 				this.skeletonAnimation = entity.skeletonAnimation;
 			}
 
-			private new void Entering_OnEnter()
+			private void Entering_OnEnter()
 			{
 				entity._rigidBody.simulated = false;
 				skeletonAnimation.state.SetAnimation(0, entity.flyAnimation, true);
 				skeletonAnimation.state.ClearTrack(1);
 			}
 
-			private new void Entering_OnExit()
+			private void Entering_OnExit()
 			{
 			}
 
-			private new void Entering_OnUpdate()
+			private void Entering_OnUpdate()
 			{
 			}
 
-			private new void Idle_OnEnter()
+			private void Idle_OnEnter()
 			{
 				entity._rigidBody.simulated = true;
 				lastBlinkTime = 0f;
 				nextBlinkTime = 0f;
 			}
 
-			private new void Idle_OnUpdate()
+			private void Idle_OnUpdate()
 			{
 				if (skeletonAnimation.state.GetCurrent(1) == null)
 				{
@@ -203,12 +203,12 @@ namespace SolneDex.Bubble.Play
 				}
 			}
 
-			private new void Idle_OnExit()
+			private void Idle_OnExit()
 			{
 				skeletonAnimation.state.ClearTrack(1);
 			}
 
-			private new void Exiting_OnUpdate()
+			private void Exiting_OnUpdate()
 			{
 				if (skeletonAnimation.state.GetCurrent(0) == null)
 				{

@@ -133,24 +133,24 @@ namespace SolneDex.Bubble.Play
 				this.skeletonAnimation = entity.skeletonAnimation;
 			}
 
-			private new void Droping_OnEnter()
+			private void Droping_OnEnter()
 			{
 				skeletonAnimation.state.SetAnimation(0, entity.m_startDropAnimationName, false);
 			}
 
-			private new void Droping_OnExit()
+			private void Droping_OnExit()
 			{
 			}
-            private new void  FallOffGround_OnEnter()
+            private void  FallOffGround_OnEnter()
 			{
                 skeletonAnimation.state.SetAnimation(0, entity.m_touchFloorAnimationName, false).Complete += entity.OnAnimationComplete;
             }
 
-            private new void FallOffGround_OnExit()
+            private void FallOffGround_OnExit()
 			{
 			}
 
-            private new void SitdownIdle_OnEnter()
+            private void SitdownIdle_OnEnter()
 			{
 				lastBlinkTime = 0f;
                 nextBlinkTime = 0f;
@@ -158,7 +158,7 @@ namespace SolneDex.Bubble.Play
                 skeletonAnimation.state.ClearTrack(1);
             }
 
-            private new void SitdownIdle_OnUpdate()
+            private void SitdownIdle_OnUpdate()
 			{
                 if (skeletonAnimation.state.GetCurrent(1) == null)
                 {
@@ -179,7 +179,7 @@ namespace SolneDex.Bubble.Play
                 }
             }
 
-            private new void SitdownIdle_OnExit()
+            private void SitdownIdle_OnExit()
 			{
                 skeletonAnimation.state.ClearTrack(1);
             }
