@@ -52,7 +52,7 @@ namespace SolneDex.Bubble.Play
         {
             if (m_dragonEntity != null)
             {
-                m_dragonEntity.Recyle();
+                m_dragonEntity.Recycle();
                 m_dragonEntity = null;
             }
         }
@@ -167,13 +167,13 @@ namespace SolneDex.Bubble.Play
 
         internal void OnReachTargetBubble()
         {
-            BubbleGraphic_DragonShield bg = m_dragonEntity.m_targetBubble.m_bubbleGraphic as BubbleGraphic_DragonShield;
-            if (bg == null)
+            BubbleGraphic_DragonShield shieldGraphic = m_dragonEntity.m_targetBubble.m_bubbleGraphic as BubbleGraphic_DragonShield;
+            if (shieldGraphic == null)
             {
                 Debug.LogError("Target bubble is not dragon shield");
                 return;
             }
-            bg.AddDragon(m_dragonEntity);
+            shieldGraphic.AddDragon(m_dragonEntity);
             TriggerState(State.Idle);
         }
 
@@ -205,7 +205,7 @@ namespace SolneDex.Bubble.Play
         {
             Transform parentTr = this.FindObjectOfTypeInCache<GameEnv>().m_objectRootTr;
             m_dragonEntity.m_cachedTr.SetParent(parentTr, true);
-            m_dragonEntity.Recyle();
+            m_dragonEntity.Recycle();
             TriggerState(State.Unborn);
             m_dragonEntity = null;
         }

@@ -51,7 +51,7 @@ namespace SolneDex.Bubble.Play
 		{
 			base.InitGadget();
 			m_onCollision = null;
-			m_scoreManager = ObjectExtension.FindObjectOfTypeInCache<BubbleScoreManager>(this);
+			m_scoreManager = this.FindObjectOfTypeInCache<BubbleScoreManager>();
 			skeletonAnimation.state.ClearTracks();
 			GotoState(State.Entering);
 		}
@@ -64,8 +64,7 @@ namespace SolneDex.Bubble.Play
 
 		private void ShowScore()
 		{
-			BubbleScoreManager scoreManager = m_scoreManager;
-			scoreManager.AddScore(100);
+			m_scoreManager.AddScore(100);
 		}
 
 		private void OnCollisionEnter2D(Collision2D col)
@@ -83,7 +82,7 @@ namespace SolneDex.Bubble.Play
 
 		private void OnCollisionStay2D(Collision2D col)
 		{
-			if (col.collider.gameObject.layer != 9)
+			if (col.collider.gameObject.layer != BubbleLayer.HangLayerIndex)
 			{
 				return;
 			}
@@ -98,19 +97,19 @@ namespace SolneDex.Bubble.Play
 		{
 			if (m_moveToTween != null)
 			{
-				DG.Tweening.TweenExtensions.Kill(m_moveToTween, true);
+				m_moveToTween.Kill(true);
 			}
 			if (speed == 0f)
 			{
 				GotoState(State.Sleep);
-				ObjectExtension.FindObjectOfTypeInCache<GadgetManager>(this).m_pool.Put(this);
+				this.FindObjectOfTypeInCache<GadgetManager>().m_pool.Put(this);
 				return;
 			}
 			m_moveToTween = base.transform.DOLocalMove(exitLocalPosition, flySpeed).SetSpeedBased().OnComplete(delegate
 			{
 				m_moveToTween = null;
 				GotoState(State.Sleep);
-				ObjectExtension.FindObjectOfTypeInCache<GadgetManager>(this).m_pool.Put(this);
+				this.FindObjectOfTypeInCache<GadgetManager>().m_pool.Put(this);
 			});
 			GotoState(State.Exiting);
 		}
@@ -161,29 +160,29 @@ namespace SolneDex.Bubble.Play
 				this.skeletonAnimation = entity.skeletonAnimation;
 			}
 
-			private new void Entering_OnEnter()
+			private void Entering_OnEnter()
 			{
 				entity._rigidBody.simulated = false;
 				skeletonAnimation.state.SetAnimation(0, entity.flyAnimation, true);
 				skeletonAnimation.state.ClearTrack(1);
 			}
 
-			private new void Entering_OnExit()
+			private void Entering_OnExit()
 			{
 			}
 
-			private new void Entering_OnUpdate()
+			private void Entering_OnUpdate()
 			{
 			}
 
-			private new void Idle_OnEnter()
+			private void Idle_OnEnter()
 			{
 				entity._rigidBody.simulated = true;
 				lastBlinkTime = 0f;
 				nextBlinkTime = 0f;
 			}
 
-			private new void Idle_OnUpdate()
+			private void Idle_OnUpdate()
 			{
 				if (skeletonAnimation.state.GetCurrent(1) == null)
 				{
@@ -204,12 +203,12 @@ namespace SolneDex.Bubble.Play
 				}
 			}
 
-			private new void Idle_OnExit()
+			private void Idle_OnExit()
 			{
 				skeletonAnimation.state.ClearTrack(1);
 			}
 
-			private new void Exiting_OnUpdate()
+			private void Exiting_OnUpdate()
 			{
 				if (skeletonAnimation.state.GetCurrent(0) == null)
 				{

@@ -19,7 +19,7 @@ namespace SolneDex.Bubble.Play
 
 		private const int m_maxGadgetCount = 4;
 
-		private List<GadgetEntity> m_entityList = new List<GadgetEntity>(4);
+		private List<GadgetEntity> m_entityList = new List<GadgetEntity>(m_maxGadgetCount);
 
 		public GadgetPool m_pool;
 
@@ -59,9 +59,9 @@ namespace SolneDex.Bubble.Play
 			{
 				m_pool = GetComponent<GadgetPool>();
 			}
-			if((bool)m_pool)
+			if(m_pool)
 			{
-				m_pool.CreatePool(4);
+				m_pool.CreatePool(m_maxGadgetCount);
 			}
 			m_regionList = new List<Rect>();
 		}
@@ -78,8 +78,8 @@ namespace SolneDex.Bubble.Play
 			}
 			foreach (Rect region in m_regionList)
 			{
-				List<Vector2> collection = new PoissonDiskSampler(Rand.Instance, region.min, region.max, outerSize).Sample();
-				m_spawnPositionList.AddRange(collection);
+				List<Vector2> samples = new PoissonDiskSampler(Rand.Instance, region.min, region.max, outerSize).Sample();
+				m_spawnPositionList.AddRange(samples);
 			}
 		}
 
@@ -92,7 +92,7 @@ namespace SolneDex.Bubble.Play
 			CurrentEventManager.Subscribe<OnGameStartEvent>(OnGameStart);
 			CurrentEventManager.Subscribe<OnSetupGadageRegionEvent>(UpdateRegion);
 			GameEvent.m_despawnGadgetEvent += OnDespawnGadget;
-			GameEvent.m_spawnGadgetEvent += OnSpawnGadage;
+			GameEvent.m_spawnGadgetEvent += OnSpawnGadget;
 		}
 
 		private void OnDestroy()
@@ -100,7 +100,7 @@ namespace SolneDex.Bubble.Play
 			CurrentEventManager.Unsubscribe<OnGameStartEvent>(OnGameStart);
 			CurrentEventManager.Unsubscribe<OnSetupGadageRegionEvent>(UpdateRegion);
 			GameEvent.m_despawnGadgetEvent -= OnDespawnGadget;
-			GameEvent.m_spawnGadgetEvent -= OnSpawnGadage;
+			GameEvent.m_spawnGadgetEvent -= OnSpawnGadget;
 		}
 
 		private void OnDespawnGadget()
@@ -111,11 +111,10 @@ namespace SolneDex.Bubble.Play
 		private void TuneRegion()
 		{
 			Bounds bounds = m_colliderBox1.bounds;
-			Rect playArea = ObjectExtension.FindObjectOfTypeInCache<GameLevel>(this).m_playArea;
+			Rect playArea = this.FindObjectOfTypeInCache<GameLevel>().m_playArea;
 			Vector3 max = bounds.max;
 			Vector3 min = bounds.min;
-			float x = playArea.min.x + this.rightLeftPadding;
-			min.x = x;
+			min.x = playArea.min.x + this.rightLeftPadding;
 			bounds = new Bounds(min, Vector3.zero);
 			bounds.Encapsulate(max);
 			m_colliderBox1.size = bounds.size;
@@ -126,11 +125,10 @@ namespace SolneDex.Bubble.Play
 		{
 			TuneRegion();
 			Bounds bounds = m_colliderBox1.bounds;
-			Rect item;
-			item = new Rect();
-			item.position = bounds.min;
-			item.size = bounds.size;
-			m_regionList.Add(item);
+			Rect region = new Rect();
+			region.position = bounds.min;
+			region.size = bounds.size;
+			m_regionList.Add(region);
 			CreateSpawnPoint();
 		}
 
@@ -159,12 +157,12 @@ namespace SolneDex.Bubble.Play
 			gadgetEntity.gameObject.SetActive(true);
 			gadgetEntity.InitGadget();
 			int index = Rand.Instance.NextInt(m_spawnPositionList.Count);
-			Vector2 vector = m_spawnPositionList[index];
+			Vector2 spawnPosition = m_spawnPositionList[index];
 			m_spawnPositionList.RemoveAt(index);
-			m_usedPositionList.Add(vector);
-			Vector3 spawnLocalPoint = base.transform.InverseTransformPoint(vector);
+			m_usedPositionList.Add(spawnPosition);
+			Vector3 spawnLocalPoint = base.transform.InverseTransformPoint(spawnPosition);
 			gadgetEntity.transform.SetParent(base.transform, false);
-			gadgetEntity.m_onCollision += OnGadageCollision;
+			gadgetEntity.m_onCollision += OnGadgetCollision;
 			m_entityList.Add(gadgetEntity);
 			gadgetEntity.GadgetEnter(fromLocalPosition, spawnLocalPoint);
 			return gadgetEntity;
@@ -188,12 +186,12 @@ namespace SolneDex.Bubble.Play
 			int index = Rand.Instance.NextInt(m_entityList.Count);
 			GadgetEntity gadgetEntity = m_entityList[index];
 			m_entityList.RemoveAt(index);
-			Vector2 item = base.transform.TransformPoint(gadgetEntity.m_spawnLocalPosition);
-			m_spawnPositionList.Add(item);
+			Vector2 spawnPosition = base.transform.TransformPoint(gadgetEntity.m_spawnLocalPosition);
+			m_spawnPositionList.Add(spawnPosition);
 			Vector2 randomPosition = GetRandomPosition();
 			randomPosition = base.transform.InverseTransformPoint(randomPosition);
 			gadgetEntity.GadgetExit(randomPosition, speed);
-			gadgetEntity.m_onCollision -= OnGadageCollision;
+			gadgetEntity.m_onCollision -= OnGadgetCollision;
 		}
 
 		private void OnDrawGizmos()
@@ -209,7 +207,7 @@ namespace SolneDex.Bubble.Play
 			}
 		}
 
-		private GadgetEntity PickLowestLevelBubble()
+		private GadgetEntity PickLowestLevelGadget()
 		{
 			if (m_entityList.Count == 0)
 			{
@@ -219,12 +217,12 @@ namespace SolneDex.Bubble.Play
 			return m_entityList[0];
 		}
 
-		private void OnSpawnGadage(UnityEngine.Vector3 fromPos, bool fromRandomPos)
+		private void OnSpawnGadget(UnityEngine.Vector3 fromPos, bool fromRandomPos)
 		{
-			if (m_gadgetCount >= 4 || m_spawnPositionList.Count == 0)
+			if (m_gadgetCount >= m_maxGadgetCount || m_spawnPositionList.Count == 0)
 			{
-				GadgetEntity gadgetEntity = PickLowestLevelBubble();
-				if ((bool)gadgetEntity)
+				GadgetEntity gadgetEntity = PickLowestLevelGadget();
+				if (gadgetEntity)
 				{
 					gadgetEntity.LevelUp();
 				}
@@ -233,7 +231,7 @@ namespace SolneDex.Bubble.Play
 			SpawnRandomFrom(fromPos, fromRandomPos);
 		}
 
-		private void OnGadageCollision(GadgetEntity gadgetEntity)
+		private void OnGadgetCollision(GadgetEntity gadgetEntity)
 		{
 			PlayBounceSound(gadgetEntity);
 		}
@@ -259,17 +257,17 @@ namespace SolneDex.Bubble.Play
 
 		private Vector2 GetRandomPosition()
 		{
-			float num = m_guiManager.m_gameCamera.orthographicSize * m_guiManager.m_gameCamera.aspect;
-			float num2 = 1f;
-			float num3 = Rand.Instance.NextFloat(0f - num2, num2);
+			float halfWidth = m_guiManager.m_gameCamera.orthographicSize * m_guiManager.m_gameCamera.aspect;
+			float yRange = 1f;
+			float y = Rand.Instance.NextFloat(0f - yRange, yRange);
 			Vector2 result;
 			if (base.transform.localPosition.x < 0f)
 			{
-				result = new Vector3(0f - num, num3);
+				result = new Vector3(0f - halfWidth, y);
 			}
 			else
 			{
-				result = new Vector3(num, num3);
+				result = new Vector3(halfWidth, y);
 			}
 			return result;
 		}

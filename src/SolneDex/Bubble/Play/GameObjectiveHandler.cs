@@ -13,8 +13,7 @@ namespace SolneDex.Bubble.Play
     {
         public static int GetAnimalCount()
         {
-            BubbleTracker mBubbleTracker = GameApp.FindObjectOfTypeInCache<BubbleTracker>();
-            return mBubbleTracker.m_animalBubbleList.Count;
+            return GameApp.FindObjectOfTypeInCache<BubbleTracker>().m_animalBubbleList.Count;
         }
     }
 
@@ -39,7 +38,7 @@ namespace SolneDex.Bubble.Play
 
         public int m_curCollectionCount { get; protected set; }
 
-        public void IncreateTargetIsOnGoing()
+        public void IncreaseTargetIsOnGoing()
         {
             m_targetIsOnGoingNum++;
         }
@@ -293,7 +292,7 @@ namespace SolneDex.Bubble.Play
             }
 
             int totalCollectionCount = 11;
-            var m_targetLineHexStart = m_playScene.m_gameLevel.m_roofPoint;
+            var roofPoint = m_playScene.m_gameLevel.m_roofPoint;
 
             m_collectionCount = totalCollectionCount;
 
@@ -302,7 +301,7 @@ namespace SolneDex.Bubble.Play
                 var collectionEntity =
                     m_playScene.m_prefabFactory.CreateEntity<CollectionEntity>(PrefabName.CollectionDiamond);
                 collectionEntity.Init(this, m_playScene);
-                HexPoint point = GameUtil.OffsetPointToHexPoint(i, m_targetLineHexStart.Y);
+                HexPoint point = GameUtil.OffsetPointToHexPoint(i, roofPoint.Y);
                 Vector2 pos = m_playScene.m_gameLevel.CubicToBubblesObjectPosition(point);
                 collectionEntity.transform.SetParent(transform, true);
                 collectionEntity.transform.localScale = new Vector3(TargetDefaultScale, TargetDefaultScale, 1);
@@ -318,7 +317,7 @@ namespace SolneDex.Bubble.Play
                 }
             }
             SetCurCollectionCount(m_collectionCount);
-            SetMaxCollectionCount(11);
+            SetMaxCollectionCount(totalCollectionCount);
         }
     }
 
@@ -386,8 +385,8 @@ namespace SolneDex.Bubble.Play
         public override void SetupTarget()
         {
             base.SetupTarget();
-            int animalCount = m_playScene.bubbleTracker.GetCount(BubbleType.Type.GhostBubble);
-            SetMaxCollectionCount(animalCount);
+            int ghostCount = m_playScene.bubbleTracker.GetCount(BubbleType.Type.GhostBubble);
+            SetMaxCollectionCount(ghostCount);
             SetCurCollectionCount(0);
         }
 

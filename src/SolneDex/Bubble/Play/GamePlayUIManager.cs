@@ -208,12 +208,12 @@ namespace SolneDex.Bubble.Play
             });
         }
 
-        void LayoutGadageRegion()
+        void LayoutGadgetRegion()
         {
             CurrentEventManager.Publish(new OnSetupGadageRegionEvent());
         }
 
-        void RebuiltUiCanvas()
+        void RebuildUiCanvas()
         {
             LayoutRebuilder.MarkLayoutForRebuild(m_uiCanvas.GetComponent<RectTransform>());
 
@@ -231,8 +231,7 @@ namespace SolneDex.Bubble.Play
 
         void LayoutShooter()
         {
-            BubbleShooterManager shooterManager = this.m_shooterManager;
-            shooterManager.DoLayout();
+            m_shooterManager.DoLayout();
         }
 
         void UpdatePlayArea()
@@ -272,8 +271,8 @@ namespace SolneDex.Bubble.Play
             float cameraAspect = m_gameCamera.aspect;
             m_designAspect = Mathf.Clamp(cameraAspect, m_minAspect, m_maxAspect);
 
-            float camAspect = (float)Screen.width / (float)Screen.height;
-            bool orthoExpanding = camAspect <= 1f;
+            float screenAspect = (float)Screen.width / (float)Screen.height;
+            bool orthoExpanding = screenAspect <= 1f;
 
             float topBarWorldHeight = 10.8f - topBarHeight;
             float width = 10.8f * m_designAspect;
@@ -312,14 +311,14 @@ namespace SolneDex.Bubble.Play
             InitGameCamera();
 
             LayoutBackground();
-            RebuiltUiCanvas();
+            RebuildUiCanvas();
 
             yield return null;
 
             LayoutBucket();
             LayoutShooter();
             UpdatePlayArea();
-            LayoutGadageRegion();
+            LayoutGadgetRegion();
             SetupTargetPosition();
 
             m_isLayouting = false;
