@@ -44,7 +44,7 @@ namespace SolneDex.Bubble.Play
             enabled = false;
             _hasAngleClamp = false;
             _maxBufferUsed = 0;
-            m_mask = BubbleLayer.GetAttachedLayerMask() | 1 << 9;
+            m_mask = BubbleLayer.GetAttachedLayerMask() | 1 << BubbleLayer.HangLayerIndex;
         }
 
         #endregion
@@ -103,7 +103,7 @@ namespace SolneDex.Bubble.Play
                 var collider2d = colliders[i];
                 // Apply force
                 if (BubbleLayer.IsAttachedLayer(collider2d.gameObject.layer) ||
-                    collider2d.gameObject.layer == 9)
+                    collider2d.gameObject.layer == BubbleLayer.HangLayerIndex)
                 {
                     var ba = collider2d.GetComponentInParent<BubbleGraphic>();
                     if (ba == null) continue;

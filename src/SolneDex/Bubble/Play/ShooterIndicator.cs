@@ -224,7 +224,7 @@ namespace SolneDex.Bubble.Play
                     keyPoint.Add(end);
                     break;
                 }
-                else if (hittingLayer == 20) // wall layer
+                else if (hittingLayer == BubbleLayer.WallLayerIndex)
                 {
                     WallEntity wall = d.collider.GetComponent<WallEntity>();
 

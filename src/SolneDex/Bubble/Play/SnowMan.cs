@@ -87,7 +87,7 @@ namespace SolneDex.Bubble.Play
 
         void TryPushObject(Collision2D col)
         {
-            if (col.collider.gameObject.layer != 9)
+            if (col.collider.gameObject.layer != BubbleLayer.HangLayerIndex)
             {
                 return;
             }

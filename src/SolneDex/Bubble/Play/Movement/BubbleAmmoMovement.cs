@@ -45,7 +45,7 @@ namespace SolneDex.Bubble.Play.Movement
 			m_bubbleEntity = GetComponent<BubbleGraphic>().m_bubbleEntity;
 			m_targetTransform = m_bubbleEntity.GetRootTransform();
 			m_mask = new LayerMask();
-			m_mask.value = (1 << 20) | BubbleLayer.GetAttachedLayerMask();
+			m_mask.value = (1 << BubbleLayer.WallLayerIndex) | BubbleLayer.GetAttachedLayerMask();
 
 			m_gameLevel = CachedMonoBehavior<GameLevel>.Instance;
 			m_gridSpaceUIVisibilityManager = CachedMonoBehavior<GridSpaceVisibilityManager>.Instance;
@@ -223,7 +223,7 @@ namespace SolneDex.Bubble.Play.Movement
 						m_hitBubbleList.Add(bubbleEntity);
 					}
 				}
-				else if (layer == 20) {
+				else if (layer == BubbleLayer.WallLayerIndex) {
 					if (m_hitWall == null && m_hitBubble == null) {
 						m_hitWall = raycast.collider.gameObject.GetComponent<WallEntity>();
 						m_hitRay = raycast;
