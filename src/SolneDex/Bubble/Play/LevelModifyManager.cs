@@ -107,7 +107,7 @@ namespace SolneDex.Bubble.Play
             return false;
         }
 
-        bool DoLevelScollRequest()
+        bool DoLevelScrollRequest()
         {
             var dt = Time.deltaTime;
 
@@ -142,7 +142,7 @@ namespace SolneDex.Bubble.Play
 
         public void UpdateLevelScroll()
         {
-            DoLevelScollRequest();
+            DoLevelScrollRequest();
         }
 
         public void RequestUpdateHangBubble(float delay)

@@ -38,8 +38,8 @@ namespace SolneDex.Bubble.Play
         List<GadgetEntity> m_entityList = new List<GadgetEntity>(m_maxGadgetCount);
 
         private bool isStarted = false;
-        private bool isAwakeed = false;
-        private bool isDestoryed = false;
+        private bool isAwake = false;
+        private bool isDestroyed = false;
 
 
 

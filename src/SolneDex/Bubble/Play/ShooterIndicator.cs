@@ -101,7 +101,7 @@ namespace SolneDex.Bubble.Play
             }
             else
             {
-                HideInidcator();
+                HideIndicator();
             }
         }
 
@@ -150,7 +150,7 @@ namespace SolneDex.Bubble.Play
             }
         }
 
-        public void HideInidcator()
+        public void HideIndicator()
         {
             if (!isShow)
             {

@@ -8,6 +8,6 @@ namespace SolneDex.Bubble.Play
 
         public abstract bool HideTutorial();
 
-        public abstract UIBaseBooster HighlightItem(GameItem.Type type, bool hightLight);
+        public abstract UIBaseBooster HighlightItem(GameItem.Type type, bool highlight);
     }
 }

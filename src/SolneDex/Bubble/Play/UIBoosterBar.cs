@@ -16,7 +16,7 @@ namespace SolneDex.Bubble.Play
 {
     public class UIBoosterBar : UIBaseBoosterBar
     {
-        UIBooster[] m_bootserList;
+        UIBooster[] m_boosterList;
 
         [SerializeField]
         CanvasGroup canvasGroup;
@@ -41,10 +41,10 @@ namespace SolneDex.Bubble.Play
 
         private void InitBoosters()
         {
-            m_bootserList = GetComponentsInChildren<UIBooster>(true);
-            for (int i = 0; i < m_bootserList.Length; i++)
+            m_boosterList = GetComponentsInChildren<UIBooster>(true);
+            for (int i = 0; i < m_boosterList.Length; i++)
             {
-                var item = m_bootserList[i];
+                var item = m_boosterList[i];
                 item.m_button.onClick.AddListener(() => { OnBoosterClick(item); });
             }
 
@@ -187,9 +187,9 @@ namespace SolneDex.Bubble.Play
 
         void UpdateBooster(bool clearBlock = false)
         {
-            for (int i = 0; i < m_bootserList.Length; i++)
+            for (int i = 0; i < m_boosterList.Length; i++)
             {
-                var item = m_bootserList[i];
+                var item = m_boosterList[i];
                 if (item == null)
                 {
                     continue;
@@ -205,9 +205,9 @@ namespace SolneDex.Bubble.Play
 
         public UIBooster GetUIBoosterByGameItemType(GameItem.Type type)
         {
-            for (int i = 0; i < m_bootserList.Length; i++)
+            for (int i = 0; i < m_boosterList.Length; i++)
             {
-                var item = m_bootserList[i];
+                var item = m_boosterList[i];
                 if (item == null)
                 {
                     continue;
@@ -292,9 +292,9 @@ namespace SolneDex.Bubble.Play
         private Vector3 m_DefaultPos;
         private RectTransform m_rectTransform;
 
-        public override UIBaseBooster HighlightItem(GameItem.Type type, bool hightLight)
+        public override UIBaseBooster HighlightItem(GameItem.Type type, bool highlight)
         {
-            if (hightLight)
+            if (highlight)
             {
                 if (m_curHighlightBooster != null)
                 {
@@ -302,7 +302,7 @@ namespace SolneDex.Bubble.Play
                     return null;
                 }
 
-                m_curHighlightBooster = m_bootserList.FirstOrDefault((item) => { return item.m_type == type; });
+                m_curHighlightBooster = m_boosterList.FirstOrDefault((item) => { return item.m_type == type; });
                 var numComponent = m_curHighlightBooster.GetComponentInChildren<UIBooster>();
                 var curRect = numComponent.GetComponent<RectTransform>();
                 RectTransform cloneTrans = m_curHighlightBooster.GetComponent<RectTransform>();

@@ -130,8 +130,8 @@ namespace SolneDex.Bubble.Play
                 }
             });
 
-            var verticaGroup = m_containerTransform.GetComponent<VerticalLayoutGroup>();
-            preferHeight += verticaGroup.padding.vertical;
+            var verticalGroup = m_containerTransform.GetComponent<VerticalLayoutGroup>();
+            preferHeight += verticalGroup.padding.vertical;
     
             var size = m_containerTransform.sizeDelta;
             size.y = preferHeight;

@@ -109,7 +109,7 @@ namespace SolneDex.Bubble.Play
             HideCombo();
         }
 
-        void UpdateCombNumSprite(int comboCount)
+        void UpdateComboNumSprite(int comboCount)
         {
             comboNumSpriteRenders[0].gameObject.SetActive(false);
             comboNumSpriteRenders[1].gameObject.SetActive(false);
@@ -146,7 +146,7 @@ namespace SolneDex.Bubble.Play
         {
             if (comboNumSpriteRenders.Length > 0)
             {
-                UpdateCombNumSprite(combo);
+                UpdateComboNumSprite(combo);
             }
         }
 
@@ -163,7 +163,7 @@ namespace SolneDex.Bubble.Play
 
             if (comboNumSpriteRenders.Length > 0)
             {
-                UpdateCombNumSprite(comboCount);
+                UpdateComboNumSprite(comboCount);
             }
 
             if (_animation != null)

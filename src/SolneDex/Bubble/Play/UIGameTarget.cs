@@ -31,18 +31,18 @@ namespace SolneDex.Bubble.Play
             GameEvent.m_onGameTargetSetupEvent -= OnGameTargetSetup;
         }
 
-        bool isEventRegiest;
+        bool isEventRegistered;
 
         void OnGameTargetSetup(BaseGameTarget gameTarget)
         {
             SetupIcon(gameTarget);
 
-            if (isEventRegiest)
+            if (isEventRegistered)
             {
                 return;
             }
 
-            isEventRegiest = true;
+            isEventRegistered = true;
             gameTarget.m_onCurCollectionCountChangeEvent += OnCurCollectionCountChange;
             gameTarget.m_onMaxCollectionCountChangeEvent += OnMaxCollectionCountChange;
         }

@@ -141,7 +141,7 @@ namespace SolneDex.Bubble.Play
             return level;
         }
 
-        Audio.SfxSoundType GetPraseAudioByMatchedCount(int matchedCount)
+        Audio.SfxSoundType GetPraiseAudioByMatchedCount(int matchedCount)
         {
             SfxSoundType praiseAudio = SfxSoundType.End;
             if (matchedCount >= 12)
@@ -166,7 +166,7 @@ namespace SolneDex.Bubble.Play
 
         public void StartPraise(int matchedCount)
         {
-            SfxSoundType praiseAudio = GetPraseAudioByMatchedCount(matchedCount);
+            SfxSoundType praiseAudio = GetPraiseAudioByMatchedCount(matchedCount);
             int idx = GetPraseLevelByMatchedCount(matchedCount);
 
             ShowPraise(idx,pariseVisibleTime,false);

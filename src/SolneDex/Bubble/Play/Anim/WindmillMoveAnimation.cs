@@ -31,7 +31,7 @@ namespace SolneDex.Bubble.Play.Anim
                 if (CachedMonoBehavior<BubbleFinder>.Instance.IsValidPoint(windmill.m_gridSpace.m_hexPoint + dir))
                     windmill.m_chainPoint.Add(windmill.m_gridSpace.m_hexPoint + dir);
             StartCoroutine(RotateWindmillCoroutine(windmill));
-            StartCoroutine(RotateWindmillNeigborCoroutine(windmill));
+            StartCoroutine(RotateWindmillNeighborCoroutine(windmill));
         }
 
         private void RotationWindMill(BubbleEntity windmill, float angle)
@@ -98,7 +98,7 @@ namespace SolneDex.Bubble.Play.Anim
             }
         }
 
-        private IEnumerator RotateWindmillNeigborCoroutine(BubbleEntity windmill)
+        private IEnumerator RotateWindmillNeighborCoroutine(BubbleEntity windmill)
         {
             List<HexPoint> chainPoint = new List<HexPoint>();
             chainPoint.AddRange(windmill.m_chainPoint);

@@ -9,11 +9,11 @@ namespace SolneDex.Bubble.Play.BubbleCtrl
 		
 		void Start () {
 			m_bubbleCtrl = GetComponent<BubbleController>();
-			m_bubbleCtrl.m_ctlPlayIdleAnimationEvent += PlayIdelAnimation;
+			m_bubbleCtrl.m_ctlPlayIdleAnimationEvent += PlayIdleAnimation;
 			m_bubbleCtrl.m_ctlStopIdleAnimationEvent += StopIdleAnimation;
 		}
 
-		void PlayIdelAnimation ( BubbleEntity bubble ) {
+		void PlayIdleAnimation ( BubbleEntity bubble ) {
 			bubble.m_bubbleGraphic.m_animator.speed = m_speed;
 			bubble.m_bubbleGraphic.m_animator.enabled = true;
 		}

@@ -19,7 +19,7 @@ namespace SolneDex.Bubble.Play.Handler
             Handle(bubbleToHandle);
         }
 
-        private void DestoryBubbleList(LinkedList<BubbleEntity> bubbleList)
+        private void DestroyBubbleList(LinkedList<BubbleEntity> bubbleList)
         {
             var temp = ListPool<BubbleEntity>.Get();
             temp.AddRange(bubbleList);
@@ -42,7 +42,7 @@ namespace SolneDex.Bubble.Play.Handler
             var bubbleList = bubbleTracker.GetBubbleListByType(new BubbleTypeColor(BubbleType.Type.RegularBubble, starTargetColor));
             if(bubbleList != null && bubbleList.Count > 0)
             {
-                DestoryBubbleList(bubbleList);
+                DestroyBubbleList(bubbleList);
             }
 
             starBubble.OnBubbleHang();

@@ -26,7 +26,7 @@ namespace SolneDex.Bubble.Play.Logic
 			m_gameMode = CachedMonoBehavior<GameMode>.Instance;
 		}
 
-		IEnumerator AwardCorountine(int count)
+		IEnumerator AwardCoroutine(int count)
 		{
 			Award10BubbleVisualEffect effect = CachedMonoBehavior<GameFactory>.Instance.CreateEntity<Award10BubbleVisualEffect>(PrefabName.VisualEffect_Award10);
 			effect.transform.SetParent(m_playScene.m_gameEnv.m_effectRootTr, false);
@@ -167,13 +167,13 @@ namespace SolneDex.Bubble.Play.Logic
 			while(playSettings.HasPreGameBooster(GameItem.Type.Award10)){
 				int count = playSettings.GetTypeCount(GameItem.Type.Award10);
 				playSettings.RemovePreGameBooster(GameItem.Type.Award10);
-				yield return StartCoroutine(AwardCorountine(10 * count));
+				yield return StartCoroutine(AwardCoroutine(10 * count));
 			}
 			
 			while(playSettings.HasPreGameBooster(GameItem.Type.Award8)){
 				int count = playSettings.GetTypeCount(GameItem.Type.Award8);
 				playSettings.RemovePreGameBooster(GameItem.Type.Award8);
-				yield return StartCoroutine(AwardCorountine(8 * count));
+				yield return StartCoroutine(AwardCoroutine(8 * count));
 			}
 			
 			// Check Aiming boosters

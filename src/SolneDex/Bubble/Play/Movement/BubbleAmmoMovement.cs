@@ -21,7 +21,7 @@ namespace SolneDex.Bubble.Play.Movement
 		public bool				m_isInOffscreenPosition { get; protected set; }
 		public bool				m_isCancel { get; protected set; }
 		public Vector2			m_velocity { get; protected set; }
-		internal HexPoint		m_curHextPoint;
+		internal HexPoint		m_curHexPoint;
 		internal HexPoint		m_lastHexPoint;
 		internal HexPoint		m_perfectPoint;
 		protected Vector2		m_lastVelocity;
@@ -34,7 +34,7 @@ namespace SolneDex.Bubble.Play.Movement
 		protected GameLevel			m_gameLevel;
 		protected GameMode			m_gameMode;
 		protected GamePlayUIManager m_guiManager;
-		protected int				m_collisonCount;
+		protected int				m_collisionCount;
 		protected Vector2			m_direction;
 		protected float				m_initialMagnitude;
 		protected LayerMask			m_mask;
@@ -62,7 +62,7 @@ namespace SolneDex.Bubble.Play.Movement
 			m_isHitTopWithSpecialBubble = false;
 			m_hitWall = null;
 			m_hitBubble = null;
-			m_collisonCount = 0;
+			m_collisionCount = 0;
 		}
 
 		public virtual void Shoot(Vector2 dir, float magnitude)
@@ -92,8 +92,8 @@ namespace SolneDex.Bubble.Play.Movement
 
 		protected virtual void OnStartShoot()
 		{
-			m_curHextPoint = m_gameLevel.WorldPositionToCubic(m_targetTransform.position);
-			m_lastHexPoint = m_curHextPoint;
+			m_curHexPoint = m_gameLevel.WorldPositionToCubic(m_targetTransform.position);
+			m_lastHexPoint = m_curHexPoint;
 			m_radius = this.FindObjectOfTypeInCache<GameLevel>().m_bubbleCellRadius;
 			m_innerRadius = m_radius * 0.5f - 0.001f;
 		}
@@ -103,7 +103,7 @@ namespace SolneDex.Bubble.Play.Movement
 			if (m_isInOffscreenPosition) {
 				m_perfectPoint = m_lastHexPoint;
 			} else {
-				m_perfectPoint = m_curHextPoint;
+				m_perfectPoint = m_curHexPoint;
 			}
 			m_bubbleEntity.OnShootFinish();
 		}
@@ -146,9 +146,9 @@ namespace SolneDex.Bubble.Play.Movement
 		{
 			Vector3 worldPos = m_targetTransform.position;
 			HexPoint hexPos = m_gameLevel.WorldPositionToCubic(worldPos);
-			if (hexPos != m_curHextPoint) {
-				m_lastHexPoint = m_curHextPoint;
-				m_curHextPoint = hexPos;
+			if (hexPos != m_curHexPoint) {
+				m_lastHexPoint = m_curHexPoint;
+				m_curHexPoint = hexPos;
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace SolneDex.Bubble.Play.Movement
 		{
 			m_hitWall = null;
 			m_hitBubble = null;
-			m_collisonCount = 0;
+			m_collisionCount = 0;
 			m_hitBubbleList.Clear();
 		}
 
@@ -192,7 +192,7 @@ namespace SolneDex.Bubble.Play.Movement
 
 			float hitD = PD.magnitude;
 			m_outerRadius = m_radius + hitD;
-			m_collisonCount = Physics2D.CircleCastNonAlloc(curPos, m_innerRadius, m_direction, m_tmpHitBuffer, m_outerRadius, m_mask.value);
+			m_collisionCount = Physics2D.CircleCastNonAlloc(curPos, m_innerRadius, m_direction, m_tmpHitBuffer, m_outerRadius, m_mask.value);
 			UpdateCollisionTarget();
 
 			float hitDis = 0.0f;
@@ -206,7 +206,7 @@ namespace SolneDex.Bubble.Play.Movement
 
 		protected virtual void UpdateCollisionTarget()
 		{
-			for (int i = 0; i < m_collisonCount; ++i) {
+			for (int i = 0; i < m_collisionCount; ++i) {
 				RaycastHit2D raycast = m_tmpHitBuffer[i];
 				int layer = raycast.collider.gameObject.layer;
 
@@ -275,7 +275,7 @@ namespace SolneDex.Bubble.Play.Movement
 				return false;
 			}
 			
-			if (m_curHextPoint.Y > m_gridSpaceUIVisibilityManager.m_curTopVisibleHeight) {
+			if (m_curHexPoint.Y > m_gridSpaceUIVisibilityManager.m_curTopVisibleHeight) {
 				OnSpecialBubbleTopRow();
 				return true;
 			}

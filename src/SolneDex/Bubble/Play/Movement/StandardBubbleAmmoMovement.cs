@@ -25,7 +25,7 @@ namespace SolneDex.Bubble.Play.Movement
 			}
 
 			int visibleTopIndex = m_gridSpaceUIVisibilityManager.m_curTopVisibleHeight;
-			if (m_curHextPoint.Y < visibleTopIndex) {
+			if (m_curHexPoint.Y < visibleTopIndex) {
 				return false;
 			}
 			
@@ -35,7 +35,7 @@ namespace SolneDex.Bubble.Play.Movement
 				return true;
 			}
 			
-			GridSpaceDef gridSpaceDef2 = m_gameLevel.m_levelData.GetItem(m_curHextPoint);
+			GridSpaceDef gridSpaceDef2 = m_gameLevel.m_levelData.GetItem(m_curHexPoint);
 			if (gridSpaceDef2 != null) {
 				OnBubbleFoundValidPosition(m_lastHexPoint);
 				return true;
