@@ -105,10 +105,10 @@ namespace SolneDex.Bubble.Play
                 if (BubbleLayer.IsAttachedLayer(collider2d.gameObject.layer) ||
                     collider2d.gameObject.layer == BubbleLayer.HangLayerIndex)
                 {
-                    var ba = collider2d.GetComponentInParent<BubbleGraphic>();
-                    if (ba == null) continue;
-                    if (ba.m_bubbleEntity.m_gridSpaceUI == null) continue;
-                    Vector2 curPos = (Vector2)ba.m_cachedTr.position;
+                    var graphic = collider2d.GetComponentInParent<BubbleGraphic>();
+                    if (graphic == null) continue;
+                    if (graphic.m_bubbleEntity.m_gridSpaceUI == null) continue;
+                    Vector2 curPos = (Vector2)graphic.m_cachedTr.position;
                     var dir = (curPos - center).normalized;
                     float ratio = 1f;
 
@@ -122,23 +122,23 @@ namespace SolneDex.Bubble.Play
                     }
 
                     var distance = Vector2.Distance(curPos, center);
-                    var distanceSqurt = distance * distance;
+                    var distanceSqr = distance * distance;
                     //防止division by zero
-                    distanceSqurt = Mathf.Clamp(distanceSqurt, 1f, float.MaxValue);
-                    Vector2 force = dir * _forceMagnitude / distanceSqurt * ratio;
-                    ba.m_bubbleEntity.m_gridSpaceUI.m_bubbleAnchor.m_force += force;
+                    distanceSqr = Mathf.Clamp(distanceSqr, 1f, float.MaxValue);
+                    Vector2 force = dir * _forceMagnitude / distanceSqr * ratio;
+                    graphic.m_bubbleEntity.m_gridSpaceUI.m_bubbleAnchor.m_force += force;
                 }
             }
         }
 
         private void FixedUpdate()
         {
-            int num = Physics2D.OverlapCircleNonAlloc((Vector2)cachedTransform.position,
+            int hitCount = Physics2D.OverlapCircleNonAlloc((Vector2)cachedTransform.position,
                 _radius, _bufferCollider, m_mask);
-            if (num != 0)
+            if (hitCount != 0)
             {
-                _maxBufferUsed = Mathf.Max(_maxBufferUsed, num);
-                ApplyForceToCollider(_bufferCollider, num);
+                _maxBufferUsed = Mathf.Max(_maxBufferUsed, hitCount);
+                ApplyForceToCollider(_bufferCollider, hitCount);
             }
         }
     }

@@ -143,7 +143,7 @@ namespace SolneDex.Bubble.Play
         //npc出现在同一直线前进就容易遮挡 , 把所有的 位置更新 ,然后重新排序z
         Vector3 ReorderZAxisByPos(Vector3 newPos)
         {
-            Vector3 spanwEntityPos=new Vector3(newPos.x, newPos.y, newPos.z);
+            Vector3 spawnEntityPos=new Vector3(newPos.x, newPos.y, newPos.z);
             List<Vector3> entityPosList = new List<Vector3>();
 
             //先把新的位置加进来
@@ -166,10 +166,10 @@ namespace SolneDex.Bubble.Play
                 var newZOrder = baseZOrder - i;
 
                 //首先判断pos是不是spawnEntity
-                if (spanwEntityPos.x == pos.x && spanwEntityPos.y == pos.y)
+                if (spawnEntityPos.x == pos.x && spawnEntityPos.y == pos.y)
                 {
                     //C#是传值而不是传地址
-                    spanwEntityPos =new Vector3(spanwEntityPos.x, spanwEntityPos.y, newZOrder);
+                    spawnEntityPos =new Vector3(spawnEntityPos.x, spawnEntityPos.y, newZOrder);
                 }
                 else {
                     //修改List 里面的值
@@ -194,7 +194,7 @@ namespace SolneDex.Bubble.Play
                 }
             }
 
-            return spanwEntityPos;
+            return spawnEntityPos;
         }
 
 
@@ -249,17 +249,17 @@ namespace SolneDex.Bubble.Play
                 return;
             }
             int randomIndex = Rand.Instance.NextInt(m_entityList.Count);
-            var e = m_entityList[randomIndex];
+            var gadget = m_entityList[randomIndex];
             m_entityList.RemoveAt(randomIndex);
 
             Vector2 exitWorldPosition = GetRandomPosition();
-            Vector3 spawnPos=this.transform.TransformPoint(e.m_spawnLocalPosition);
+            Vector3 spawnPos=this.transform.TransformPoint(gadget.m_spawnLocalPosition);
 
             //将魔法阵的位置重新加进去
             m_spawnPositionList.Add(spawnPos);
 
             Vector2 exitLocalPosition = this.transform.InverseTransformPoint(exitWorldPosition);
-            e.GadgetExit(exitLocalPosition, speed);
+            gadget.GadgetExit(exitLocalPosition, speed);
         }
 
         void OnDrawGizmos()

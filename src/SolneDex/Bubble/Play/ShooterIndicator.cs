@@ -122,11 +122,11 @@ namespace SolneDex.Bubble.Play
 
                     float _dis = Vector2.Distance(_toPoint, _fromPoint);
                     Dest.Math.Line2 _dirLine = Dest.Math.Line2.CreateFromTwoPoints(_fromPoint, _toPoint);
-                    Dest.Math.Line2 _leftPoint = Dest.Math.Line2.CreateParallelToGivenLineAtGivenDistance(_dirLine, _halfRadius);
-                    Dest.Math.Line2 _rightPoint = Dest.Math.Line2.CreateParallelToGivenLineAtGivenDistance(_dirLine, -_halfRadius);
+                    Dest.Math.Line2 _leftLine = Dest.Math.Line2.CreateParallelToGivenLineAtGivenDistance(_dirLine, _halfRadius);
+                    Dest.Math.Line2 _rightLine = Dest.Math.Line2.CreateParallelToGivenLineAtGivenDistance(_dirLine, -_halfRadius);
 
-                    Gizmos.DrawLine(_leftPoint.Eval(0), _leftPoint.Eval(_dis));
-                    Gizmos.DrawLine(_rightPoint.Eval(0), _rightPoint.Eval(_dis));
+                    Gizmos.DrawLine(_leftLine.Eval(0), _leftLine.Eval(_dis));
+                    Gizmos.DrawLine(_rightLine.Eval(0), _rightLine.Eval(_dis));
 
                     _fromPoint = _toPoint;
                 }
@@ -184,8 +184,8 @@ namespace SolneDex.Bubble.Play
             float _castLength = bubbleRadius * 20f * 2f; // longer ray to make sure that we can detect out the side 
             while (true)
             {
-                int num = Physics2D.CircleCastNonAlloc(_castStartPoint, _halfRadius, _shootDir, tmpRays, _castLength, m_layerMask);
-                if (num == 0)
+                int hitCount = Physics2D.CircleCastNonAlloc(_castStartPoint, _halfRadius, _shootDir, tmpRays, _castLength, m_layerMask);
+                if (hitCount == 0)
                 {
                     // No thing hit, move to far end screen so that when debug is easilyer to recognize                    
                     keyPoint.Add(_castStartPoint + _shootDir * _castLength);
@@ -193,7 +193,7 @@ namespace SolneDex.Bubble.Play
                 }
 
                 int rayPos = 0;
-                for (rayPos = 0; rayPos < num; rayPos++)
+                for (rayPos = 0; rayPos < hitCount; rayPos++)
                 {
                     if (tmpRays[rayPos].collider == lastCollider)
                     {
@@ -205,7 +205,7 @@ namespace SolneDex.Bubble.Play
                     break;
                 }
 
-                if (rayPos >= num)
+                if (rayPos >= hitCount)
                 {
                     /* can not find any ray, for example can't find any difference ray */
                     break;

@@ -19,9 +19,9 @@ namespace SolneDex.Bubble.Play
 
         public void Update()
         {
-            var pro = _animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+            var progress = _animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
 
-            if (pro > 1)
+            if (progress > 1)
             {
                 this.Despawn();
             }

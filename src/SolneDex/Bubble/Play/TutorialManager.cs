@@ -39,8 +39,8 @@ namespace SolneDex.Bubble.Play
 
         private BaseTutorial LoadTutorialByType(TutorialType type)
         {
-            GameObject obj = Resources.Load<GameObject>(string.Format("GamePlay/Tutorials/{0}", type.ToString()));
-            m_curTutorial = Instantiate(obj).GetComponent<BaseTutorial>();
+            GameObject prefab = Resources.Load<GameObject>(string.Format("GamePlay/Tutorials/{0}", type.ToString()));
+            m_curTutorial = Instantiate(prefab).GetComponent<BaseTutorial>();
             m_curTutorial.Initialize();
             m_curTutorial.transform.SetParent(m_rootTr, false);
             m_curTutorial.m_onCompleteEvent += delegate()

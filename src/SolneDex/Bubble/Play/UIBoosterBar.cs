@@ -79,8 +79,8 @@ namespace SolneDex.Bubble.Play
 
             if (useAfterBuy)
             {
-                int numItem = m_player.m_inventory.GetItemCount(type);
-                if (numItem > 0)
+                int itemCount = m_player.m_inventory.GetItemCount(type);
+                if (itemCount > 0)
                 {
                     OnBoosterClick(GetUIBoosterByGameItemType(type));
                 }

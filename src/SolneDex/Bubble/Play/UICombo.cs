@@ -63,9 +63,9 @@ namespace SolneDex.Bubble.Play
         {
             Camera gamePlayCamera = this.FindObjectOfTypeInCache<GamePlayUIManager>().m_gameCamera;
             float screenWidth = gamePlayCamera.orthographicSize * gamePlayCamera.aspect;
-            Vector3 update = m_uiRoot.localPosition;
-            m_hideLocalPosition = new Vector3(screenWidth + comboSpriteRender.sprite.bounds.size.x / 2.0f, update.y, update.z);
-            m_defaultLocalPosition = new Vector3(screenWidth - comboSpriteRender.sprite.bounds.size.x / 2.0f, update.y, update.z);
+            Vector3 rootPos = m_uiRoot.localPosition;
+            m_hideLocalPosition = new Vector3(screenWidth + comboSpriteRender.sprite.bounds.size.x / 2.0f, rootPos.y, rootPos.z);
+            m_defaultLocalPosition = new Vector3(screenWidth - comboSpriteRender.sprite.bounds.size.x / 2.0f, rootPos.y, rootPos.z);
             m_uiRoot.localPosition = m_hideLocalPosition;
         }
 
@@ -121,19 +121,19 @@ namespace SolneDex.Bubble.Play
             }
             else if (comboCount >= 10 && comboCount < 100)
             {
-                int h = comboCount % 10;
-                int t = comboCount / 10;
-                comboNumSpriteRenders[1].sprite = m_numSprites[h];
-                comboNumSpriteRenders[0].sprite = m_numSprites[t];
+                int ones = comboCount % 10;
+                int tens = comboCount / 10;
+                comboNumSpriteRenders[1].sprite = m_numSprites[ones];
+                comboNumSpriteRenders[0].sprite = m_numSprites[tens];
 
-                var LocalPos = comboNumSpriteRenders[0].transform.localPosition;
-                var LocalPos2 = comboNumSpriteRenders[1].transform.localPosition;
+                var leftLocalPos = comboNumSpriteRenders[0].transform.localPosition;
+                var rightLocalPos = comboNumSpriteRenders[1].transform.localPosition;
 
                 float offsetLeft = comboNumSpriteRenders[0].bounds.size.x / 2;
                 float offsetRight = comboNumSpriteRenders[1].bounds.size.x / 2;
-                float newPositionX = LocalPos.x + (offsetLeft + offsetRight);
+                float newPositionX = leftLocalPos.x + (offsetLeft + offsetRight);
 
-                Vector3 newPosition = new Vector3(newPositionX, LocalPos2.y, LocalPos2.z);
+                Vector3 newPosition = new Vector3(newPositionX, rightLocalPos.y, rightLocalPos.z);
                 comboNumSpriteRenders[1].transform.localPosition = newPosition;
 
                 comboNumSpriteRenders[0].gameObject.SetActive(true);

@@ -72,9 +72,9 @@ namespace SolneDex.Bubble.Play
         {
             Camera gamePlayCamera = this.FindObjectOfTypeInCache<GamePlayUIManager>().m_gameCamera;
             m_screenWidth = gamePlayCamera.orthographicSize * gamePlayCamera.aspect;
-            Vector3 update = m_uiRoot.localPosition;
-            m_hideLocalPosition = new Vector3(-m_screenWidth - pariseSpriteRender.bounds.size.x / 2.0f, update.y, update.z);
-            m_defaultLocalPosition = new Vector3(-m_screenWidth + pariseSpriteRender.sprite.bounds.size.x * 0.5f, update.y, update.z);
+            Vector3 rootPos = m_uiRoot.localPosition;
+            m_hideLocalPosition = new Vector3(-m_screenWidth - pariseSpriteRender.bounds.size.x / 2.0f, rootPos.y, rootPos.z);
+            m_defaultLocalPosition = new Vector3(-m_screenWidth + pariseSpriteRender.sprite.bounds.size.x * 0.5f, rootPos.y, rootPos.z);
             m_uiRoot.localPosition = m_hideLocalPosition;
         }
 
@@ -97,12 +97,12 @@ namespace SolneDex.Bubble.Play
 
         void OnMatchBubble(BubbleEntity startBubble, List<BubbleEntity> effectedBubbleList)
         {
-            int mathcedCount = effectedBubbleList.Count;
+            int matchedCount = effectedBubbleList.Count;
             if(m_isShowing)
             {
                 return;
             }
-            StartPraise(mathcedCount);
+            StartPraise(matchedCount);
         }
 
         IEnumerator Timer()

@@ -60,10 +60,10 @@ namespace SolneDex.Bubble.Play
 
         void UpdateSpeed()
         {
-            int max = _score - _curDisplayScore;
+            int scoreDiff = _score - _curDisplayScore;
 
             //当前分差
-            int currentScoreDiff = Mathf.Abs(max);
+            int currentScoreDiff = Mathf.Abs(scoreDiff);
 
             //由于采用固定时间，最低设置分差数据（防止速度过快错乱）
             currentScoreDiff = Mathf.Max(currentScoreDiff, 100);
@@ -95,15 +95,15 @@ namespace SolneDex.Bubble.Play
                     continue;
                 }
 
-                int max = _score - _curDisplayScore;
+                int scoreDiff = _score - _curDisplayScore;
 
                 //当前速度的偏移
-                int offset = (int)(_curSpeed * Time.deltaTime * Mathf.Sign(max));
+                int offset = (int)(_curSpeed * Time.deltaTime * Mathf.Sign(scoreDiff));
                 
                 //接近目标的时候使用目标
-                if (Mathf.Abs(max) <= Mathf.Abs(offset) || offset == 0)
+                if (Mathf.Abs(scoreDiff) <= Mathf.Abs(offset) || offset == 0)
                 {
-                    offset = max;
+                    offset = scoreDiff;
                 }
 
                 _curDisplayScore += offset;
