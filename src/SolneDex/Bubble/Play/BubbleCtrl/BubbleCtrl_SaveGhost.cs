@@ -20,10 +20,10 @@ namespace SolneDex.Bubble.Play.BubbleCtrl
 
         private void OnRemoveNeighborBubble(BubbleEntity bubble, BubbleEntity nbBubble)
         {
-            bool flag = this.FindObjectOfTypeInCache<BubbleFinder>().HasNeighborItem(bubble, needRender: false,
+            bool hasNeighbor = this.FindObjectOfTypeInCache<BubbleFinder>().HasNeighborItem(bubble, needRender: false,
                 needAlive: true);
 
-            if (!flag && !bubble.m_isPendingDestroy)
+            if (!hasNeighbor && !bubble.m_isPendingDestroy)
             {
                 bubble.m_isPendingDestroy = true;
                 this.FindObjectOfTypeInCache<LogicManager>().m_shootLogic.Block(ShootLogic.BlockReasonType.GhostWin);

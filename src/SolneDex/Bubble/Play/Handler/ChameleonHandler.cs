@@ -18,8 +18,8 @@ namespace SolneDex.Bubble.Play.Handler
                     return;
             }
 
-            var gm = m_bubbleFactory.GetBubbleControllerByBubbleType(BubbleType.Type.ChameleonBubble);
-            var bubbleList = gm.m_visibleBubbleList;
+            var controller = m_bubbleFactory.GetBubbleControllerByBubbleType(BubbleType.Type.ChameleonBubble);
+            var bubbleList = controller.m_visibleBubbleList;
             if(bubbleList == null || bubbleList.Count == 0)
                 return;
 

@@ -52,7 +52,7 @@ namespace SolneDex.Bubble.Play.Handler
             float distance = scanRow * m_gamelevel.m_cellRowHeight;
 
             // Number of ray from any angle
-            int angelCount = 10;
+            int angleCount = 10;
             var rayResults = new RaycastHit2D[scanRow];
             var explosionList = ListPool<BubbleEntity>.Get();
             var foundList = ListPool<BubbleEntity>.Get();
@@ -63,9 +63,9 @@ namespace SolneDex.Bubble.Play.Handler
                 bombBubble.OnPlayerBubbleAttachFinish();
             }
 
-            for(int i = 0; i < angelCount; ++i)
+            for(int i = 0; i < angleCount; ++i)
             {
-                float angle = ((float)i / angelCount) * 360 * Mathf.Deg2Rad;
+                float angle = ((float)i / angleCount) * 360 * Mathf.Deg2Rad;
                 Vector2 direction = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));
                 Vector2 endPoint = hitPoint + distance * direction;
 

@@ -50,7 +50,7 @@ namespace SolneDex.Bubble.Play.Handler
             }
 
             // 아이스에 3개 이상 붙는 일이 발생하지 않는게 더 좋다. 그래서 아이스좌표에 근접한 블럭에만 디파짓을 해본다.
-            var dimensionBubbleList = ListPool<BubbleEntity>.Get();
+            var frozenBubbleList = ListPool<BubbleEntity>.Get();
             foreach(var ice in iceBubbleList)
             {
                 if(!ice.m_bubbleGraphic)
@@ -61,7 +61,7 @@ namespace SolneDex.Bubble.Play.Handler
 
                 if(ice.HasAttr(BubbleAttrFlagType.Ice))
                 {
-                    dimensionBubbleList.Add(ice);
+                    frozenBubbleList.Add(ice);
                 }
             }
 
@@ -70,11 +70,11 @@ namespace SolneDex.Bubble.Play.Handler
             try
             {
                 var rand = Dest.Math.Rand.Instance;
-                while(dimensionBubbleList.Count > 0)
+                while(frozenBubbleList.Count > 0)
                 {
-                    int pickIndex = rand.NextInt(dimensionBubbleList.Count);
-                    var pick = dimensionBubbleList[pickIndex];
-                    dimensionBubbleList.RemoveAt(pickIndex);
+                    int pickIndex = rand.NextInt(frozenBubbleList.Count);
+                    var pick = frozenBubbleList[pickIndex];
+                    frozenBubbleList.RemoveAt(pickIndex);
 
                     neighborTmpStorage.Clear();
                     m_bubbleFinder.GetNeighborItem(pick, neighborTmpStorage, false);
@@ -106,8 +106,8 @@ namespace SolneDex.Bubble.Play.Handler
                 nearCandidate.Clear();
                 ListPool<BubbleEntity>.Release(nearCandidate);
 
-                dimensionBubbleList.Clear();
-                ListPool<BubbleEntity>.Release(dimensionBubbleList);
+                frozenBubbleList.Clear();
+                ListPool<BubbleEntity>.Release(frozenBubbleList);
             }
         }
     }

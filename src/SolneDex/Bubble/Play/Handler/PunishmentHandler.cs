@@ -52,11 +52,11 @@ namespace SolneDex.Bubble.Play.Handler
             }
         }
 
-        private IEnumerator StartPunishmentBubble(int pubCount)
+        private IEnumerator StartPunishmentBubble(int punishmentCount)
         {
             Vector2 shootDirection = Vector2.up;
             var bubbleShooterManager = this.FindObjectOfTypeInCache<BubbleShooterManager>();
-            while (pubCount-- > 0)
+            while (punishmentCount-- > 0)
             {
                 var bubble = bubbleShooterManager.InstanceTopAmmoInQueue();
                 if (bubble != null)
