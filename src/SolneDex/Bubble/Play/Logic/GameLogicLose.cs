@@ -142,7 +142,7 @@ namespace SolneDex.Bubble.Play.Logic
 				yield return null;
 			}
 		
-			AdvertisementManager advMsg = Singleton<AdvertisementManager>.Instance;
+			AdvertisementManager adManager = Singleton<AdvertisementManager>.Instance;
 			Player player = Singleton<Player>.Instance;
 
 			// whether show replenishment dialog
@@ -153,14 +153,14 @@ namespace SolneDex.Bubble.Play.Logic
 			PlaySceneSettings playSceneSettings = this.FindObjectOfTypeInCache<PlaySceneSettings>();
 
 			// Add combat History
-			CombatHistory ch = player.m_combatHistory;
-			ch.AddCombatInfo(
+			CombatHistory combatHistory = player.m_combatHistory;
+			combatHistory.AddCombatInfo(
 				playSceneSettings.m_levelName, 
 				CombatHistory.ResultType.Lose, 
 				(int)((Time.time - playScene.m_gameMode.m_startTime) * 1000));
-			ch.WriteToFile();
+			combatHistory.WriteToFile();
 
-			bool adAvailable = advMsg.IsVideoAdAvailable();
+			bool adAvailable = adManager.IsVideoAdAvailable();
 			bool has2Lose = player.m_combatHistory.HasContinueResult(CombatHistory.ResultType.Lose, 2, 
 				CombatHistory.ResultType.Surrent);
 
@@ -194,8 +194,8 @@ namespace SolneDex.Bubble.Play.Logic
 				yield break;
 			}
 				
-			GameAnalyticsManager analMsg = CachedMonoBehavior<GameAnalyticsManager> .Instance;
-			analMsg.FailLevel (CachedMonoBehavior<PlaySceneSettings> .Instance.m_levelName);
+			GameAnalyticsManager analytics = CachedMonoBehavior<GameAnalyticsManager> .Instance;
+			analytics.FailLevel (CachedMonoBehavior<PlaySceneSettings> .Instance.m_levelName);
 
 			// Update level status
 			LevelManager levelManager = Singleton<LevelManager>.Instance;
@@ -219,13 +219,13 @@ namespace SolneDex.Bubble.Play.Logic
 				Debug.Log("has3Lose = " + has3Lose);
 				
 				int lastCounter = Singleton<GameDataManager>.Instance.GetInt(GameDataManager.Keys.LastShowAdPlayCount, 0);
-				int curLevel = player.GetPlayCount();
-				Debug.LogFormat ("last count={0}, cur count={1}", lastCounter, curLevel);
+				int curPlayCount = player.GetPlayCount();
+				Debug.LogFormat ("last count={0}, cur count={1}", lastCounter, curPlayCount);
 				
 				Debug.Log("Show Ad");
-				advMsg.ShowGameAd(0, AdvertisementManager.NgsType.FAIL);
+				adManager.ShowGameAd(0, AdvertisementManager.NgsType.FAIL);
 				
-				Singleton<GameDataManager>.Instance.SetInt(GameDataManager.Keys.LastShowAdPlayCount, curLevel);
+				Singleton<GameDataManager>.Instance.SetInt(GameDataManager.Keys.LastShowAdPlayCount, curPlayCount);
 			}
 
 			_quitLevel = false;
@@ -234,7 +234,7 @@ namespace SolneDex.Bubble.Play.Logic
 			// Native Ad
 			Camera camera = GamePlayScene.Instance.mainCamera;
 			if (! forcedNoAd) {
-				isSimpleDialog = advMsg.NeedShowNativeAd(AdvertisementManager.NgsType.FAIL, isOverTimes);
+				isSimpleDialog = adManager.NeedShowNativeAd(AdvertisementManager.NgsType.FAIL, isOverTimes);
 			}
 			
 			bool isDoubleReward = playSceneSettings.HasPreGameBooster(GameItem.Type.DoubleCoins);
@@ -262,7 +262,7 @@ namespace SolneDex.Bubble.Play.Logic
 
 			if (! noAd) { 
 				yield return new WaitForSeconds(0.5f);
-                advMsg.ShowGameAd(1, AdvertisementManager.NgsType.FAIL);
+                adManager.ShowGameAd(1, AdvertisementManager.NgsType.FAIL);
 			}
 
 			while (losePopup.gameObject.activeSelf) {

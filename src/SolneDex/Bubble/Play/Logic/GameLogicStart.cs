@@ -84,10 +84,10 @@ namespace SolneDex.Bubble.Play.Logic
 			GameEvent.GameBackgroundDim(true);
 			
 			AlphaPlane fsPlane = playScene.m_prefabFactory.CreateEntity<AlphaPlane>(PrefabName.AlphaPlane);
-			Vector3 localPosition = fsPlane.transform.position;
+			Vector3 position = fsPlane.transform.position;
 			fsPlane.transform.SetParent(roleTr, true);
 			fsPlane.Init(this.FindObjectOfTypeInCache<GamePlayUIManager>().m_gameCamera);
-			fsPlane.transform.position = new Vector3(localPosition.x, localPosition.y , 1f);
+			fsPlane.transform.position = new Vector3(position.x, position.y , 1f);
 			fsPlane.PlayShowAnim(1f);
 
 			m_alphaPlane = fsPlane;
@@ -210,8 +210,8 @@ namespace SolneDex.Bubble.Play.Logic
 		{			
 			List<object> tmpList = new List<object>();
 			
-			int num1 = 3;
-			for(int i = 0; i < num1; ++ i){
+			int listCount = 3;
+			for(int i = 0; i < listCount; ++ i){
 				tmpList.Add(ListPool<BubbleEntity>.Get());
 			}
 			for(int i =0 ; i < tmpList.Count; ++ i){
@@ -221,7 +221,7 @@ namespace SolneDex.Bubble.Play.Logic
 			tmpList.Clear();
 			
 			
-			for(int i = 0; i < num1; ++ i){
+			for(int i = 0; i < listCount; ++ i){
 				tmpList.Add(ListPool<GridSpaceDef>.Get());
 			}
 			for(int i =0 ; i < tmpList.Count; ++ i){
@@ -231,8 +231,8 @@ namespace SolneDex.Bubble.Play.Logic
 			tmpList.Clear();
 			
 			
-			int num2 = 2;
-			for(int i = 0; i < num2; ++ i){
+			int hitResultListCount = 2;
+			for(int i = 0; i < hitResultListCount; ++ i){
 				tmpList.Add(ListPool<BubbleHitResult>.Get());
 			}
 			for(int i =0 ; i < tmpList.Count; ++ i){

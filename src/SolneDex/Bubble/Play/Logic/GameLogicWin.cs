@@ -49,9 +49,9 @@ namespace SolneDex.Bubble.Play.Logic
             effect.transform.SetParent(m_playScene.m_gameEnv.m_effectRootTr, false);
             effect.transform.localPosition = Vector3.zero;
 
-            Vector3 orignPos = new Vector3(0, m_playScene.m_gameLevel.RoofBubbleHeightWorld, 0);
+            Vector3 originPos = new Vector3(0, m_playScene.m_gameLevel.RoofBubbleHeightWorld, 0);
 
-            effect.m_originatorPosition = orignPos;
+            effect.m_originatorPosition = originPos;
             effect.TriggerEffect();
             LinkedListNode<BubbleEntity> bubbleNode = bubbleArray.First;
             while (bubbleNode != null)
@@ -152,7 +152,7 @@ namespace SolneDex.Bubble.Play.Logic
             LevelManager levelManager = Singleton<LevelManager>.Instance;
             PlaySceneSettings settings = this.FindObjectOfTypeInCache<PlaySceneSettings>();
             Player player = Singleton<Player>.Instance;
-            CombatHistory ch = player.m_combatHistory;
+            CombatHistory combatHistory = player.m_combatHistory;
             int curLevel = levelManager.m_lastUnlockLevelName;
 
             if (settings.m_levelName >= levelManager.m_lastUnlockLevelName && settings.m_isFromLevelScene)
@@ -161,8 +161,8 @@ namespace SolneDex.Bubble.Play.Logic
             }
 
             AdvertisementManager.Instance.SendSpecialLevelEvent(curLevel);
-            ch.AddCombatInfo(settings.m_levelName, CombatHistory.ResultType.Victory, (int)((Time.time - m_playScene.m_gameMode.m_startTime) * 1000));
-            ch.WriteToFile();
+            combatHistory.AddCombatInfo(settings.m_levelName, CombatHistory.ResultType.Victory, (int)((Time.time - m_playScene.m_gameMode.m_startTime) * 1000));
+            combatHistory.WriteToFile();
 
             bool needShowRatePopup = player.IsNeedShowRatePopupLevel(settings.m_levelName);
 
@@ -170,7 +170,7 @@ namespace SolneDex.Bubble.Play.Logic
             bool forcedNoAd = noAd;
             bool isOverTimes = false;
             bool isSimpleDialog = false;
-            AdvertisementManager advMsg = AdvertisementManager.Instance;
+            AdvertisementManager adManager = AdvertisementManager.Instance;
             if (!noAd)
             {
                 bool has3Win = player.m_combatHistory.
@@ -184,14 +184,14 @@ namespace SolneDex.Bubble.Play.Logic
                 Debug.Log("Show Ad");
                 int pos = 0;
 
-                advMsg.ShowGameAd(pos, AdvertisementManager.NgsType.SUCCESS);
+                adManager.ShowGameAd(pos, AdvertisementManager.NgsType.SUCCESS);
                 GameDataManager.Instance.SetInt(GameDataManager.Keys.LastShowAdPlayCount, curPlayCount);
             }
 
             Camera camera = GamePlayScene.Instance.mainCamera;
             if (!forcedNoAd)
             {
-                isSimpleDialog = advMsg.NeedShowNativeAd(AdvertisementManager.NgsType.SUCCESS, isOverTimes);
+                isSimpleDialog = adManager.NeedShowNativeAd(AdvertisementManager.NgsType.SUCCESS, isOverTimes);
             }
 
             bool isDoubleReward = settings.HasPreGameBooster(GameItem.Type.DoubleCoins);
@@ -226,7 +226,7 @@ namespace SolneDex.Bubble.Play.Logic
                     {
                         UIManager.Instance.HidePopup(UIPopupNameType.HaveFun);
                         Singleton<Player>.Instance.RecordUserRatedLevel(settings.m_levelName);
-                        advMsg.SetResumeAdOffNextTime();
+                        adManager.SetResumeAdOffNextTime();
                         HtRating.ShowRating();
                     };
                 }
@@ -238,7 +238,7 @@ namespace SolneDex.Bubble.Play.Logic
             if (!noAd)
             {
                 yield return new WaitForSeconds(0.5f);
-                advMsg.ShowGameAd(1, AdvertisementManager.NgsType.SUCCESS);
+                adManager.ShowGameAd(1, AdvertisementManager.NgsType.SUCCESS);
             }
 
             // stop music            
@@ -260,8 +260,8 @@ namespace SolneDex.Bubble.Play.Logic
 
             m_playScene.m_gameLevel.DestroyAllBubbles();
 
-            GameAnalyticsManager analMsg = Singleton<GameAnalyticsManager>.Instance;
-            analMsg.PassLevel(settings.m_levelName);
+            GameAnalyticsManager analytics = Singleton<GameAnalyticsManager>.Instance;
+            analytics.PassLevel(settings.m_levelName);
 
             // load level scene
             LevelSceneSettings levelSceneSettings = new LevelSceneSettings();

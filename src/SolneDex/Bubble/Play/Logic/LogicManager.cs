@@ -27,8 +27,8 @@ namespace SolneDex.Bubble.Play.Logic
         {
             get
             {
-                BaseGameLogic l = m_cutSceneList.FirstOrDefault(p => p.IsRunning);
-                return l != null;
+                BaseGameLogic runningLogic = m_cutSceneList.FirstOrDefault(p => p.IsRunning);
+                return runningLogic != null;
             }
         }
         
