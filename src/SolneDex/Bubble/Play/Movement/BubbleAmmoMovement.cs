@@ -188,10 +188,10 @@ namespace SolneDex.Bubble.Play.Movement
 		{
 			Vector3 curPos = m_targetTransform.position;
 			m_direction = m_velocity.normalized;
-			Vector2 PD = m_velocity * dt;
+			Vector2 moveDelta = m_velocity * dt;
 
-			float hitD = PD.magnitude;
-			m_outerRadius = m_radius + hitD;
+			float moveDistance = moveDelta.magnitude;
+			m_outerRadius = m_radius + moveDistance;
 			m_collisionCount = Physics2D.CircleCastNonAlloc(curPos, m_innerRadius, m_direction, m_tmpHitBuffer, m_outerRadius, m_mask.value);
 			UpdateCollisionTarget();
 
@@ -199,9 +199,9 @@ namespace SolneDex.Bubble.Play.Movement
 			if ((m_hitWall != null || m_hitBubble != null) && ShouldClampMoveOnCollision()) {
 				hitDis = Vector2.Distance(curPos, m_hitRay.point);
 				float dis = hitDis - m_radius;
-				PD = PD.normalized * dis;
+				moveDelta = moveDelta.normalized * dis;
 			}
-			m_targetTransform.localPosition += new Vector3(PD.x, PD.y);
+			m_targetTransform.localPosition += new Vector3(moveDelta.x, moveDelta.y);
 		}
 
 		protected virtual void UpdateCollisionTarget()

@@ -29,14 +29,14 @@ namespace SolneDex.Bubble.Play.Movement
 				return false;
 			}
 			
-			GridSpaceDef gridSpaceDef1 = m_gameLevel.m_levelData.GetItem(m_lastHexPoint);
-			if (gridSpaceDef1 != null) {
+			GridSpaceDef lastSpace = m_gameLevel.m_levelData.GetItem(m_lastHexPoint);
+			if (lastSpace != null) {
 				OnBubbleInInvalidPosition();
 				return true;
 			}
 			
-			GridSpaceDef gridSpaceDef2 = m_gameLevel.m_levelData.GetItem(m_curHexPoint);
-			if (gridSpaceDef2 != null) {
+			GridSpaceDef curSpace = m_gameLevel.m_levelData.GetItem(m_curHexPoint);
+			if (curSpace != null) {
 				OnBubbleFoundValidPosition(m_lastHexPoint);
 				return true;
 			}
