@@ -16,7 +16,7 @@ namespace SolneDex.Bubble.Play
 
         Vector3 m_defaultLocalPosition;
         Vector3 m_hideLocalPosition;
-        bool IsShowingCombo;
+        bool IsShowingPraise;
 
         [SerializeField]
         float pariseVisibleTime = 1f;
@@ -51,7 +51,7 @@ namespace SolneDex.Bubble.Play
         void Start()
         {
             m_delay = 0f;
-            IsShowingCombo = false;
+            IsShowingPraise = false;
 
             if (m_uiRoot == null)
             {
@@ -176,7 +176,7 @@ namespace SolneDex.Bubble.Play
 
         void OnTimeout()
         {
-            HideCombo();
+            HidePraise();
         }
 
         void ShowPraise(int level,float time,bool animWith=true)
@@ -191,12 +191,12 @@ namespace SolneDex.Bubble.Play
             m_delay += time;
             m_delay = Mathf.Clamp(m_delay, 0f, pariseVisibleTime);
 
-            if (IsShowingCombo)
+            if (IsShowingPraise)
             {
                 return;
             }
 
-            IsShowingCombo = true;
+            IsShowingPraise = true;
             pariseSpriteRender.sprite = m_praiseImg[level];
             m_uiRoot.gameObject.SetActive(true);
             m_uiRoot.DOKill();
@@ -208,14 +208,14 @@ namespace SolneDex.Bubble.Play
             StartCoroutine(Timer());
         }
 
-        void HideCombo()
+        void HidePraise()
         {
-            if (!IsShowingCombo)
+            if (!IsShowingPraise)
             {
                 return;
             }
 
-            IsShowingCombo = false;
+            IsShowingPraise = false;
             m_uiRoot.DOKill();
 
             m_uiRoot.DOLocalMove(m_hideLocalPosition, hideSpeed).SetSpeedBased().OnComplete(
