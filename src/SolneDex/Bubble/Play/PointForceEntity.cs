@@ -108,7 +108,7 @@ namespace SolneDex.Bubble.Play
                     var graphic = collider2d.GetComponentInParent<BubbleGraphic>();
                     if (graphic == null) continue;
                     if (graphic.m_bubbleEntity.m_gridSpaceUI == null) continue;
-                    Vector2 curPos = (Vector2)graphic.m_cachedTr.position;
+                    Vector2 curPos = graphic.m_cachedTr.position;
                     var dir = (curPos - center).normalized;
                     float ratio = 1f;
 

@@ -248,7 +248,7 @@ namespace SolneDex.Bubble.Play
                     }
 
                     // Get the in->out of the line
-                    _shootDir = Vector3.Reflect(dir, (Vector3)d.normal);
+                    _shootDir = Vector3.Reflect(dir, d.normal);
 
                     _castStartPoint = hitPoint;
 

@@ -52,8 +52,7 @@ namespace SolneDex.Bubble.Play
 
             m_rootTr.gameObject.SetActive(true);
 
-            int levelName = CachedMonoBehavior<PlaySceneSettings>.Instance.m_levelName;
-            m_curTutorial.m_levelIndex = levelName;
+            m_curTutorial.m_levelIndex = CachedMonoBehavior<PlaySceneSettings>.Instance.m_levelName;
             m_curTutorial.gameObject.SetActive(false);
 
             return m_curTutorial;

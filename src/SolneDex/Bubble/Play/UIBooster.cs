@@ -92,8 +92,7 @@ namespace SolneDex.Bubble.Play
             UpdateImage();
             var inventory = Player.Instance.m_inventory;
 
-            bool locked = false;
-            locked = !Player.Instance.IsItemUnlocked(m_type);
+            bool locked = !Player.Instance.IsItemUnlocked(m_type);
             if (locked)
             {
                 SetLock(true);

@@ -61,8 +61,7 @@ namespace SolneDex.Bubble.Play
 
             m_count.text = count.ToString();
 
-            Sprite sp = ResourceManager.Instance.getInventoryImage(m_itemType);
-            m_image.sprite = sp;
+            m_image.sprite = ResourceManager.Instance.getInventoryImage(m_itemType);
         }
     }
 }

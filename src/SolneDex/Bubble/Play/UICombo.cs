@@ -78,8 +78,7 @@ namespace SolneDex.Bubble.Play
             }
             else
             {
-                int comboId = newCombo;
-                comboId = Mathf.Clamp(comboId, 1, 5) - 1;
+                int comboId = Mathf.Clamp(newCombo, 1, 5) - 1;
 
                 int score = (int)Mathf.Pow(2, comboId) * 100;
 

@@ -44,7 +44,7 @@ namespace SolneDex.Bubble.Play.Handler
                     for(int i = 0; i < maxSpawnCount; ++i)
                     {
                         var point = foundList[i];
-                        var newBubble = m_bubbleManager.SpawnVisibleBubbleAtGrid(
+                        m_bubbleManager.SpawnVisibleBubbleAtGrid(
                                                     point,
                                                     BubbleType.Type.RegularBubble,
                                                     colorList[UnityEngine.Random.Range(0, colorList.Count)]);

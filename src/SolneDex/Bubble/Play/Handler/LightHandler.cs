@@ -39,12 +39,11 @@ namespace SolneDex.Bubble.Play.Handler
         {
             var targetPoint = lightBubble.m_gridSpace.m_hexPoint;
             int rowIndex    = targetPoint.Y;
-            var rowData     = m_gamelevel.m_levelData.gridList.GetRowAt(rowIndex);
-            if(rowData == null)
+            var bubbleRow   = m_gamelevel.m_levelData.gridList.GetRowAt(rowIndex);
+            if(bubbleRow == null)
             {
                 return;
             }
-            var bubbleRow   = rowData;
             int startIndex  = bubbleRow.GetRangeX(lightBubble.m_gridSpace.m_offsetPoint.x);
 
             var explosionList  = new List<BubbleEntity>();

@@ -130,8 +130,7 @@ namespace SolneDex.Bubble.Play.Movement
 
 		protected bool IsHitGround()
 		{
-			Vector2 v = m_velocity;
-			float dot = Vector2.Dot(v, Vector2.up);
+			float dot = Vector2.Dot(m_velocity, Vector2.up);
 			if (dot > 0.0f) {
 				return false;
 			}
@@ -257,7 +256,7 @@ namespace SolneDex.Bubble.Play.Movement
 			if (raycastIndex != -1) {
 				RaycastHit2D hitResult = m_tmpHitBuffer[raycastIndex];
 				curPos = hitResult.centroid;
-				m_direction = (Vector2)Vector3.Reflect(m_direction, hitResult.normal);
+				m_direction = Vector3.Reflect(m_direction, hitResult.normal);
 				m_velocity = m_direction * m_velocity.magnitude;
 				return true;
 			}
