@@ -39,8 +39,8 @@ namespace SolneDex.Bubble.Play
 
         private BaseTutorial LoadTutorialByType(TutorialType type)
         {
-            GameObject obj = Resources.Load<GameObject>(string.Format("GamePlay/Tutorials/{0}", type.ToString()));
-            m_curTutorial = Instantiate(obj).GetComponent<BaseTutorial>();
+            GameObject prefab = Resources.Load<GameObject>(string.Format("GamePlay/Tutorials/{0}", type.ToString()));
+            m_curTutorial = Instantiate(prefab).GetComponent<BaseTutorial>();
             m_curTutorial.Initialize();
             m_curTutorial.transform.SetParent(m_rootTr, false);
             m_curTutorial.m_onCompleteEvent += delegate()
@@ -52,8 +52,7 @@ namespace SolneDex.Bubble.Play
 
             m_rootTr.gameObject.SetActive(true);
 
-            int levelName = CachedMonoBehavior<PlaySceneSettings>.Instance.m_levelName;
-            m_curTutorial.m_levelIndex = levelName;
+            m_curTutorial.m_levelIndex = CachedMonoBehavior<PlaySceneSettings>.Instance.m_levelName;
             m_curTutorial.gameObject.SetActive(false);
 
             return m_curTutorial;

@@ -16,7 +16,7 @@ namespace SolneDex.Bubble.Play
 
         Vector3 m_defaultLocalPosition;
         Vector3 m_hideLocalPosition;
-        bool IsShowingCombo;
+        bool IsShowingPraise;
 
         [SerializeField]
         float pariseVisibleTime = 1f;
@@ -51,7 +51,7 @@ namespace SolneDex.Bubble.Play
         void Start()
         {
             m_delay = 0f;
-            IsShowingCombo = false;
+            IsShowingPraise = false;
 
             if (m_uiRoot == null)
             {
@@ -72,9 +72,9 @@ namespace SolneDex.Bubble.Play
         {
             Camera gamePlayCamera = this.FindObjectOfTypeInCache<GamePlayUIManager>().m_gameCamera;
             m_screenWidth = gamePlayCamera.orthographicSize * gamePlayCamera.aspect;
-            Vector3 update = m_uiRoot.localPosition;
-            m_hideLocalPosition = new Vector3(-m_screenWidth - pariseSpriteRender.bounds.size.x / 2.0f, update.y, update.z);
-            m_defaultLocalPosition = new Vector3(-m_screenWidth + pariseSpriteRender.sprite.bounds.size.x * 0.5f, update.y, update.z);
+            Vector3 rootPos = m_uiRoot.localPosition;
+            m_hideLocalPosition = new Vector3(-m_screenWidth - pariseSpriteRender.bounds.size.x / 2.0f, rootPos.y, rootPos.z);
+            m_defaultLocalPosition = new Vector3(-m_screenWidth + pariseSpriteRender.sprite.bounds.size.x * 0.5f, rootPos.y, rootPos.z);
             m_uiRoot.localPosition = m_hideLocalPosition;
         }
 
@@ -97,12 +97,12 @@ namespace SolneDex.Bubble.Play
 
         void OnMatchBubble(BubbleEntity startBubble, List<BubbleEntity> effectedBubbleList)
         {
-            int mathcedCount = effectedBubbleList.Count;
+            int matchedCount = effectedBubbleList.Count;
             if(m_isShowing)
             {
                 return;
             }
-            StartPraise(mathcedCount);
+            StartPraise(matchedCount);
         }
 
         IEnumerator Timer()
@@ -141,7 +141,7 @@ namespace SolneDex.Bubble.Play
             return level;
         }
 
-        Audio.SfxSoundType GetPraseAudioByMatchedCount(int matchedCount)
+        Audio.SfxSoundType GetPraiseAudioByMatchedCount(int matchedCount)
         {
             SfxSoundType praiseAudio = SfxSoundType.End;
             if (matchedCount >= 12)
@@ -166,7 +166,7 @@ namespace SolneDex.Bubble.Play
 
         public void StartPraise(int matchedCount)
         {
-            SfxSoundType praiseAudio = GetPraseAudioByMatchedCount(matchedCount);
+            SfxSoundType praiseAudio = GetPraiseAudioByMatchedCount(matchedCount);
             int idx = GetPraseLevelByMatchedCount(matchedCount);
 
             ShowPraise(idx,pariseVisibleTime,false);
@@ -176,7 +176,7 @@ namespace SolneDex.Bubble.Play
 
         void OnTimeout()
         {
-            HideCombo();
+            HidePraise();
         }
 
         void ShowPraise(int level,float time,bool animWith=true)
@@ -191,12 +191,12 @@ namespace SolneDex.Bubble.Play
             m_delay += time;
             m_delay = Mathf.Clamp(m_delay, 0f, pariseVisibleTime);
 
-            if (IsShowingCombo)
+            if (IsShowingPraise)
             {
                 return;
             }
 
-            IsShowingCombo = true;
+            IsShowingPraise = true;
             pariseSpriteRender.sprite = m_praiseImg[level];
             m_uiRoot.gameObject.SetActive(true);
             m_uiRoot.DOKill();
@@ -208,14 +208,14 @@ namespace SolneDex.Bubble.Play
             StartCoroutine(Timer());
         }
 
-        void HideCombo()
+        void HidePraise()
         {
-            if (!IsShowingCombo)
+            if (!IsShowingPraise)
             {
                 return;
             }
 
-            IsShowingCombo = false;
+            IsShowingPraise = false;
             m_uiRoot.DOKill();
 
             m_uiRoot.DOLocalMove(m_hideLocalPosition, hideSpeed).SetSpeedBased().OnComplete(

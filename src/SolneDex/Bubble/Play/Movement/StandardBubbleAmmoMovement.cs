@@ -25,18 +25,18 @@ namespace SolneDex.Bubble.Play.Movement
 			}
 
 			int visibleTopIndex = m_gridSpaceUIVisibilityManager.m_curTopVisibleHeight;
-			if (m_curHextPoint.Y < visibleTopIndex) {
+			if (m_curHexPoint.Y < visibleTopIndex) {
 				return false;
 			}
 			
-			GridSpaceDef gridSpaceDef1 = m_gameLevel.m_levelData.GetItem(m_lastHexPoint);
-			if (gridSpaceDef1 != null) {
+			GridSpaceDef lastSpace = m_gameLevel.m_levelData.GetItem(m_lastHexPoint);
+			if (lastSpace != null) {
 				OnBubbleInInvalidPosition();
 				return true;
 			}
 			
-			GridSpaceDef gridSpaceDef2 = m_gameLevel.m_levelData.GetItem(m_curHextPoint);
-			if (gridSpaceDef2 != null) {
+			GridSpaceDef curSpace = m_gameLevel.m_levelData.GetItem(m_curHexPoint);
+			if (curSpace != null) {
 				OnBubbleFoundValidPosition(m_lastHexPoint);
 				return true;
 			}
