@@ -71,15 +71,15 @@ namespace SolneDex.Bubble
 
 		private static Sprite GetSpriteByColor(Color c)
 		{
-			string str = ColorToSpriteName(c);
-			var sp = Resources.Load<Sprite>("Sprites/" + str);
-			return sp;
+			string spriteName = ColorToSpriteName(c);
+			var sprite = Resources.Load<Sprite>("Sprites/" + spriteName);
+			return sprite;
 		}
 
 		public void SetColor(Color c)
 		{
-			Sprite st = GetSpriteByColor(c);
-			_spriteRender.sprite = st;
+			Sprite sprite = GetSpriteByColor(c);
+			_spriteRender.sprite = sprite;
 		}
 
 		private void FixedUpdate()

@@ -12,8 +12,8 @@ namespace SolneDex.Bubble
         {
             base.OnSpawn();
             textMesh.transform.localPosition = Vector3.zero;
-            var temp = textMesh.color;
-            textMesh.color = new Color(temp.r, temp.g, temp.b, 1);
+            var color = textMesh.color;
+            textMesh.color = new Color(color.r, color.g, color.b, 1);
         }
 
         public int Score

@@ -32,9 +32,9 @@ namespace SolneDex.Bubble
 
 		internal static int ToID256(BubbleType.Type type, BubbleColor.Color color)
 		{
-			UInt16 r = (UInt16)type;
-			UInt16 g = (UInt16)color;
-			int id = r + (g * BubbleType.MAX_BUBBLE_TYPE);
+			UInt16 typeId = (UInt16)type;
+			UInt16 colorId = (UInt16)color;
+			int id = typeId + (colorId * BubbleType.MAX_BUBBLE_TYPE);
 			return id;
 		}
 

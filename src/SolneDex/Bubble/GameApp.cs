@@ -174,14 +174,14 @@ namespace SolneDex.Bubble
 
             episodeCount = levelResult.m_definition.m_episodeName;
 
-            for (int e = 1; e <= episodeCount; e++)
+            for (int episodeName = 1; episodeName <= episodeCount; episodeName++)
             {
-                mgr.UnLockEpisode(e, 0, 0);
+                mgr.UnLockEpisode(episodeName, 0, 0);
             }
 
-            for (int l = 1; l <= levelCount; l++)
+            for (int levelName = 1; levelName <= levelCount; levelName++)
             {
-                mgr.UnLockLevel(l, 0);
+                mgr.UnLockLevel(levelName, 0);
             }
 
         }
@@ -199,8 +199,8 @@ namespace SolneDex.Bubble
             while (n-- > 0)
             {
 
-                GridListRow<GridSpaceDef> o = pool.Get();
-                rowList.Add(o);
+                GridListRow<GridSpaceDef> row = pool.Get();
+                rowList.Add(row);
             }
 
             while (rowList.Count > 0)
@@ -213,12 +213,12 @@ namespace SolneDex.Bubble
 
         void DetachScene()
         {
-            var s = UnityEngine.SceneManagement.SceneManager.GetSceneByName(Definition.KernelSceneName);
-            var gameObjList = s.GetRootGameObjects();
+            var kernelScene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(Definition.KernelSceneName);
+            var gameObjList = kernelScene.GetRootGameObjects();
 
-            foreach (var g in gameObjList)
+            foreach (var rootObject in gameObjList)
             {
-                GameObject.DontDestroyOnLoad(g);
+                GameObject.DontDestroyOnLoad(rootObject);
             }
 
             if (UnityEngine.SceneManagement.SceneManager.sceneCount > 1)

@@ -77,13 +77,13 @@ namespace SolneDex.Bubble
 
         string GetBackgrondTextPath(string fileName)
         {
-            string littleBall_path = Path.Combine(Application.streamingAssetsPath,"MainMenu");
-            littleBall_path = Path.Combine(littleBall_path,fileName);
+            string path = Path.Combine(Application.streamingAssetsPath,"MainMenu");
+            path = Path.Combine(path,fileName);
             if (Application.platform != RuntimePlatform.Android)
             {
-                littleBall_path = "file://" + littleBall_path;
+                path = "file://" + path;
             }
-            return littleBall_path;
+            return path;
         }
 
         IEnumerator _OpenScene()
@@ -111,8 +111,8 @@ namespace SolneDex.Bubble
         public void OnPlayBtnClicked()
         {
             CachedMonoBehavior<AudioManager>.Instance.PlaySound(SfxSoundType.Sfx_Generic_Button_1);
-            SceneManager guiManager  = CachedMonoBehavior<SceneManager>.Instance;
-            if (guiManager.IsInSceneTransition)
+            SceneManager sceneManager  = CachedMonoBehavior<SceneManager>.Instance;
+            if (sceneManager.IsInSceneTransition)
             {
                 // 多次点击是 返回
                 return;

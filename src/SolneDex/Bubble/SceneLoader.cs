@@ -34,27 +34,27 @@ namespace SolneDex.Bubble
 
             for (int i = 0; i < services.Count; ++i)
             {
-                BaseGameService s = services[i];
-                s.Init(scene.KernelEventDispatcher);
+                BaseGameService service = services[i];
+                service.Init(scene.KernelEventDispatcher);
             }
 
             LinkedList<BaseGameService> waitList = new LinkedList<BaseGameService>();
-            int lastP = 0;
+            int lastPriority = 0;
             if (services.Count > 0)
             {
-                lastP = services[0].InitPriority;
+                lastPriority = services[0].InitPriority;
             }
 
             for (int i = 0; i <= services.Count; ++i)
             {
-                BaseGameService s = null;
-                int p = 0;
+                BaseGameService service = null;
+                int priority = 0;
                 if (i < services.Count)
                 {
-                    s = services[i];
-                    p = s.InitPriority;
+                    service = services[i];
+                    priority = service.InitPriority;
                 }
-                if (null == s || (p != lastP))
+                if (null == service || (priority != lastPriority))
                 {
                     while (waitList.Count > 0)
                     {
@@ -63,8 +63,8 @@ namespace SolneDex.Bubble
                         {
                             var node = nextNode;
                             nextNode = node.Next;
-                            BaseGameService eachS = node.Value;
-                            if (eachS.SetupIsComplete)
+                            BaseGameService waitingService = node.Value;
+                            if (waitingService.SetupIsComplete)
                             {
                                 waitList.Remove(node);
                             }
@@ -75,16 +75,16 @@ namespace SolneDex.Bubble
                         }
                     }
 
-                    if (null == s)
+                    if (null == service)
                     {
                         //we are done
                         break;
                     }
-                    lastP = p;
+                    lastPriority = priority;
                 }
 
-                waitList.AddLast(s);
-                scene.StartCoroutine(s.SetupAsync());
+                waitList.AddLast(service);
+                scene.StartCoroutine(service.SetupAsync());
             }
         }
     }

@@ -29,10 +29,10 @@ namespace SolneDex.Bubble
 
             //create mapping
             SceneLoader = new Dictionary<SceneInfo.Type, SceneLoader>();
-            var sps = loaderHolder.GetComponents<SceneLoader>();
-            foreach (var sp in sps)
+            var loaders = loaderHolder.GetComponents<SceneLoader>();
+            foreach (var loader in loaders)
             {
-                SceneLoader.Add(sp.type, sp);
+                SceneLoader.Add(loader.type, loader);
             }
 
             OnEvent<OnSceneLoadedEvent>().Subscribe(OnSceneLoaded);
@@ -44,13 +44,13 @@ namespace SolneDex.Bubble
         public bool IsInSceneTransition { get { return m_loadingSceneType != SceneInfo.Type.None; } }
 
         public void LoadScene(
-                SceneInfo.Type n,
+                SceneInfo.Type sceneType,
                 SceneSettings settings = null,
                 float fadeInDuration = 0.25f)
         {
             if (fadeInDuration != 0.0f)
                 Singleton<LoadingUIManager>.Instance.ShowLoading(fadeInDuration, false);
-            StartCoroutine(LoadSceneAsync(n, settings, fadeInDuration));
+            StartCoroutine(LoadSceneAsync(sceneType, settings, fadeInDuration));
         }
 
         IEnumerator LoadSceneAsync(SceneInfo.Type sceneType, SceneSettings settings = null, float delay = 0.25f)

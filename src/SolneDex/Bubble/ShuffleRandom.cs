@@ -69,9 +69,9 @@ namespace SolneDex.Bubble
         }
         public bool HasUserItem(T userItem)
         {
-            RandomInfo d = m_probabilites.FirstOrDefault(p => p.userItem.Equals(userItem));
+            RandomInfo info = m_probabilites.FirstOrDefault(p => p.userItem.Equals(userItem));
 
-            return d != null;
+            return info != null;
         }
 
 
