@@ -12,8 +12,8 @@ namespace SolneDex.Bubble.GameUI
 
         void Start()
         {
-            UIPopup mPopup = this.GetComponent<UIPopup>();
-            mPopup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutCompoletedAnimationComplete);
+            UIPopup popup = this.GetComponent<UIPopup>();
+            popup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutCompoletedAnimationComplete);
         }
 
         public void UpdateUI(int coins)

@@ -72,8 +72,8 @@ namespace SolneDex.Bubble.GameUI
             _coinCount = infoObj.m_coin * infoObj.m_count;
             _buyCount = infoObj.m_count;
 
-            var coinCount = Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin);
-            m_buyButton.interactable = coinCount >= _coinCount;
+            var playerCoins = Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin);
+            m_buyButton.interactable = playerCoins >= _coinCount;
         }
 
         private void OnBuyPropClick()

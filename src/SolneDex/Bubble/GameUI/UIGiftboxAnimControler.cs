@@ -44,9 +44,9 @@ namespace SolneDex.Bubble.GameUI
             }
         }
 
-        public void PlayInitAnim(bool isLocked, bool isFistUnlock)
+        public void PlayInitAnim(bool isLocked, bool isFirstUnlock)
         {
-            string nameAni = m_entryLuckAnimationName;
+            string animationName = m_entryLuckAnimationName;
             bool isLooping = false;
             
             if (m_giftboxBtn != null)
@@ -58,13 +58,13 @@ namespace SolneDex.Bubble.GameUI
 
             if (!isLocked)
             {
-                if (isFistUnlock)
+                if (isFirstUnlock)
                 {
-                    nameAni = m_startUnLuckAnimationName;
+                    animationName = m_startUnLuckAnimationName;
                 }
                 else
                 {
-                    nameAni = m_idleAnimationName;
+                    animationName = m_idleAnimationName;
                     isLooping = true;
                     if (m_giftboxBtn != null)
                     {
@@ -82,7 +82,7 @@ namespace SolneDex.Bubble.GameUI
                 m_noAds.SetActive(!isActive);
             }
             gameObject.SetActive(isActive);
-            m_animation.AnimationState.SetAnimation(0, nameAni, isLooping).Complete += OnAnimationComplete;
+            m_animation.AnimationState.SetAnimation(0, animationName, isLooping).Complete += OnAnimationComplete;
         }
 
         public void PlayOpenAnim(Action onCompleted = null)

@@ -54,12 +54,12 @@ namespace SolneDex.Bubble.GameUI
 
         void Start()
         {
-            bool isNoAdBooster = Player.Instance.IsNoAdMode();
+            bool isNoAdMode = Player.Instance.IsNoAdMode();
             var adManager = AdvertisementManager.Instance;
-            bool isGiftboxAvailabled = adManager.IsGiftboxAvailabled() && !isNoAdBooster;
-            m_playButton.gameObject.SetActive(!isGiftboxAvailabled);
-            m_getItButton.gameObject.SetActive(isGiftboxAvailabled);
-            m_giftboxAnimCtr.gameObject.SetActive(isGiftboxAvailabled);
+            bool isGiftboxAvailable = adManager.IsGiftboxAvailabled() && !isNoAdMode;
+            m_playButton.gameObject.SetActive(!isGiftboxAvailable);
+            m_getItButton.gameObject.SetActive(isGiftboxAvailable);
+            m_giftboxAnimCtr.gameObject.SetActive(isGiftboxAvailable);
         }
 
         public void Init(int levelName)
@@ -281,10 +281,10 @@ namespace SolneDex.Bubble.GameUI
 
         void UpdateGiftboxBtnAvailabled()
         {
-            bool isNoAdBooster = Player.Instance.IsNoAdMode();
+            bool isNoAdMode = Player.Instance.IsNoAdMode();
             var adManager = AdvertisementManager.Instance;
-            bool isGiftboxAvailabled = adManager.IsGiftboxAvailabled() && !isNoAdBooster;
-            bool show = isGiftboxAvailabled && m_shopProps != null && m_shopProps.Length > 0;
+            bool isGiftboxAvailable = adManager.IsGiftboxAvailabled() && !isNoAdMode;
+            bool show = isGiftboxAvailable && m_shopProps != null && m_shopProps.Length > 0;
             bool isFirstShow = show && Player.Instance.IsFirstOpenGiftbox();
             m_getItButton.gameObject.SetActive(show);
             m_playButton.gameObject.SetActive(!show);

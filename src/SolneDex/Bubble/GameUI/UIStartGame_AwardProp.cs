@@ -41,17 +41,17 @@ namespace SolneDex.Bubble.GameUI
             itemList.AddRange(gameItems);
             Dest.Math.Util.Shuffle(itemList);
 
-            int coutn = 1;
+            int count = 1;
 
             int prob = UnityEngine.Random.Range(1, 101);
             if (prob <= 15)
             {
-                coutn = 2;
+                count = 2;
             }
 
-            coutn = Mathf.Min(coutn, itemList.Count);
+            count = Mathf.Min(count, itemList.Count);
 
-            for (int i = 0; i < coutn; i++)
+            for (int i = 0; i < count; i++)
             {
                 GameItem.Type itemType = itemList[i];
                 m_propItems[i].SetItemType(itemType);
@@ -59,7 +59,7 @@ namespace SolneDex.Bubble.GameUI
                 DisableNoBuyedUIProps(itemType);
             }
 
-            return coutn;
+            return count;
         }
 
         private void DisableNoBuyedUIProps(GameItem.Type type)
@@ -82,8 +82,8 @@ namespace SolneDex.Bubble.GameUI
 
         public void ShowPropAnim(UIStartGame_Item[] gameItems)
         {
-            GameItem.Type[] filteGameItems = FilteBuyedPreGameProps(gameItems);
-            int count = RandUI(filteGameItems);
+            GameItem.Type[] filteredGameItems = FilteBuyedPreGameProps(gameItems);
+            int count = RandUI(filteredGameItems);
             if (count == 0) return;
             
             OpenParticle();

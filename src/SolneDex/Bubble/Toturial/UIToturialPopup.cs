@@ -8,8 +8,8 @@ namespace SolneDex.Bubble.Toturial
     {
         void Start()
         {
-            UIPopup mPopup = this.GetComponent<UIPopup>();
-            mPopup.m_mainAnimation.GetAnimationSet(UIAnimationType.In).m_onAnimtionCompleteEvent.AddListener(OnInAnimationComplete);
+            UIPopup popup = this.GetComponent<UIPopup>();
+            popup.m_mainAnimation.GetAnimationSet(UIAnimationType.In).m_onAnimtionCompleteEvent.AddListener(OnInAnimationComplete);
         }
 
         void OnEnable()
@@ -20,8 +20,8 @@ namespace SolneDex.Bubble.Toturial
 
         public void OnTouchPanelCLK()
         {
-            UIPopup mPopup = this.GetComponent<UIPopup>();
-            mPopup.Hide();
+            UIPopup popup = this.GetComponent<UIPopup>();
+            popup.Hide();
         }
 
         private void OnInAnimationComplete(UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
