@@ -57,7 +57,7 @@ namespace SolneDex.Bubble
 
         IEnumerator LoadBackground()
         {
-            string path = GetBackgrondTextPath("menu_scene.jpg");
+            string path = GetBackgroundTexturePath("menu_scene.jpg");
             WWW www = new  WWW(path);
             
             while (!www.isDone)
@@ -75,7 +75,7 @@ namespace SolneDex.Bubble
 
         }
 
-        string GetBackgrondTextPath(string fileName)
+        string GetBackgroundTexturePath(string fileName)
         {
             string path = Path.Combine(Application.streamingAssetsPath,"MainMenu");
             path = Path.Combine(path,fileName);

@@ -13,7 +13,7 @@ namespace SolneDex.Bubble.GameUI
         void Start()
         {
             UIPopup popup = this.GetComponent<UIPopup>();
-            popup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutCompoletedAnimationComplete);
+            popup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutAnimationComplete);
         }
 
         public void UpdateUI(int coins)
@@ -26,7 +26,7 @@ namespace SolneDex.Bubble.GameUI
             m_rewardCoinsTxt.SetText(coins.ToString());
         }
 
-        private void OnOutCompoletedAnimationComplete(UI.InOut.UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
+        private void OnOutAnimationComplete(UI.InOut.UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
         {
             if(MenuScene.Instance)
             {

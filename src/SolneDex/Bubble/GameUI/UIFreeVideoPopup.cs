@@ -18,7 +18,7 @@ namespace SolneDex.Bubble.GameUI
         [SerializeField]
         private TMPro.TextMeshProUGUI   m_coinText;
         private float m_totalTime;
-        private bool  m_isCountdownning;
+        private bool  m_isCountingDown;
 
         // event
         public event Action m_onButtonFreeClickEvent;
@@ -45,7 +45,7 @@ namespace SolneDex.Bubble.GameUI
         private void Init()
         {
             m_totalTime         = m_delayTime;
-            m_isCountdownning   = true;
+            m_isCountingDown   = true;
 
             m_buttonCoin.interactable = false;
 
@@ -71,7 +71,7 @@ namespace SolneDex.Bubble.GameUI
 
         void OnButtonCoinClick()
         {
-            m_isCountdownning   = false;
+            m_isCountingDown   = false;
             m_totalTime         = m_delayTime;
 
             AudioManager.Instance.PlaySound(Audio.SfxSoundType.Sfx_Generic_Button_1);
@@ -83,7 +83,7 @@ namespace SolneDex.Bubble.GameUI
 
         void OnButtonFreeClick()
         {
-            m_isCountdownning   = false;
+            m_isCountingDown   = false;
             m_totalTime         = m_delayTime;
 
             AudioManager.Instance.PlaySound(Audio.SfxSoundType.Sfx_Generic_Button_1);
@@ -95,14 +95,14 @@ namespace SolneDex.Bubble.GameUI
 
         void Update()
         {
-            if (!m_isCountdownning)
+            if (!m_isCountingDown)
                 return;
 
             m_totalTime -= Time.unscaledDeltaTime;
             m_processBar.ProgressValue = Mathf.Max((int)m_totalTime, 0);
             if (m_totalTime <= 0)
             {
-                m_isCountdownning = false;
+                m_isCountingDown = false;
                 m_totalTime = m_delayTime;
                 UI.UIManager.Instance.HidePopup(UI.UIPopupNameType.FreeVideoSupplement);
             }

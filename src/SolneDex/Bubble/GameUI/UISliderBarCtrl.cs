@@ -86,11 +86,11 @@ namespace SolneDex.Bubble.GameUI
             {
                 m_moverTransform
                     .DOAnchorPosX(0, m_animDuration)
-                    .OnComplete(OnSliderOpenned);
+                    .OnComplete(OnSliderOpened);
             }
             else
             {
-                OnSliderOpenned();
+                OnSliderOpened();
             }
         }
         public void CloseSlider(bool withAnim)
@@ -110,7 +110,7 @@ namespace SolneDex.Bubble.GameUI
             }
         }
 
-        private void OnSliderOpenned()
+        private void OnSliderOpened()
         {
             m_state = PanelState.Openned;
             m_canvasGroup.blocksRaycasts = true;

@@ -217,7 +217,7 @@ namespace SolneDex.Bubble.GameUI
         private void OnInAnimationComplete(UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
         {
             if (m_isLoadedRes) {
-                UpdateGiftboxBtnAvailabled();    
+                UpdateGiftboxButtonAvailable();    
                 m_handledInitedGiftbox = true;
             }
             
@@ -279,7 +279,7 @@ namespace SolneDex.Bubble.GameUI
             }
         }
 
-        void UpdateGiftboxBtnAvailabled()
+        void UpdateGiftboxButtonAvailable()
         {
             bool isNoAdMode = Player.Instance.IsNoAdMode();
             var adManager = AdvertisementManager.Instance;
@@ -330,7 +330,7 @@ namespace SolneDex.Bubble.GameUI
             m_isLoadedRes = true;
             
             if (m_showAnimCompleted == true && !m_handledInitedGiftbox) {
-                UpdateGiftboxBtnAvailabled();
+                UpdateGiftboxButtonAvailable();
             }
 
             m_explainButton.interactable = true;

@@ -82,7 +82,7 @@ namespace SolneDex.Bubble.GameUI
 
         public void ShowPropAnim(UIStartGame_Item[] gameItems)
         {
-            GameItem.Type[] filteredGameItems = FilteBuyedPreGameProps(gameItems);
+            GameItem.Type[] filteredGameItems = FilterBoughtPreGameProps(gameItems);
             int count = RandUI(filteredGameItems);
             if (count == 0) return;
             
@@ -118,7 +118,7 @@ namespace SolneDex.Bubble.GameUI
             tweener.Play();
         }
 
-        private GameItem.Type[] FilteBuyedPreGameProps(UIStartGame_Item[] uiItems)
+        private GameItem.Type[] FilterBoughtPreGameProps(UIStartGame_Item[] uiItems)
         {
             m_noBuyedPreGameProps.Clear();
 

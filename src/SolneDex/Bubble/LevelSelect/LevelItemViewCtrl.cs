@@ -162,7 +162,7 @@ namespace SolneDex.Bubble.LevelSelect
             m_panelState = PanelState.Closed;
         }
 
-        void OnOpenned()
+        void OnOpened()
         {
             m_canvasGroup.blocksRaycasts = true;
 
@@ -226,7 +226,7 @@ namespace SolneDex.Bubble.LevelSelect
             {
                 m_canvasGroup.alpha = 0.5f;
                 m_canvasGroup.blocksRaycasts = false;
-                m_canvasGroup.DOFade(1f, 0.25f).OnComplete(() => OnOpenned());
+                m_canvasGroup.DOFade(1f, 0.25f).OnComplete(() => OnOpened());
 
                 m_rectTransform.anchoredPosition = m_defaultPos + new Vector2(0, 1000);
 
@@ -240,7 +240,7 @@ namespace SolneDex.Bubble.LevelSelect
             {
                 m_rectTransform.anchoredPosition = m_defaultPos;
 
-                OnOpenned();
+                OnOpened();
             }
         }
 
