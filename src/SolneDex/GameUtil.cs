@@ -104,7 +104,7 @@ namespace SolneDex
         public static int IsNightByLevelName(int levelName)
         {
             var levelManager = SolneDex.Bubble.Level.LevelManager.Instance;
-            var levelInfo = levelManager != null ? levelManager.GetlevelInfo(levelName) : null;
+            var levelInfo = levelManager != null ? levelManager.GetLevelInfo(levelName) : null;
             if (levelInfo == null || levelInfo.m_definition == null)
             {
                 return 0;

@@ -170,7 +170,7 @@ namespace SolneDex.Bubble
             int levelCount = mgr.m_levelItemInfoList.Length;
 
 
-            var levelResult = mgr.GetlevelInfo(levelCount);
+            var levelResult = mgr.GetLevelInfo(levelCount);
 
             episodeCount = levelResult.m_definition.m_episodeName;
 

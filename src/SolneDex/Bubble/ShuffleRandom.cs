@@ -21,22 +21,22 @@ namespace SolneDex.Bubble
             public float scale; // The scale of base on start index with 1
         }
 
-        public List<RandomInfo> m_probabilites { get; private set; }
+        public List<RandomInfo> m_probabilities { get; private set; }
 
         int m_cursor;
 
         public ShuffleRandom()
         {
-            m_probabilites = new List<RandomInfo>();  
+            m_probabilities = new List<RandomInfo>();  
         }
 
         internal RandomInfo AddItem(T userItem, float probability)
         {
-            RandomInfo info = m_probabilites.FirstOrDefault(p => p.userItem.Equals(userItem));
+            RandomInfo info = m_probabilities.FirstOrDefault(p => p.userItem.Equals(userItem));
             if (info == null)
             {
                 info = new RandomInfo();
-                m_probabilites.Add(info);
+                m_probabilities.Add(info);
             }
             info.probability = probability;
             info.userItem = userItem;
@@ -46,10 +46,10 @@ namespace SolneDex.Bubble
         }
         public bool RemoveItem(T userItem)
         {
-            RandomInfo info = m_probabilites.FirstOrDefault(p => p.userItem.Equals(userItem));
+            RandomInfo info = m_probabilities.FirstOrDefault(p => p.userItem.Equals(userItem));
             if (info != null)
             {
-                return m_probabilites.Remove(info);
+                return m_probabilities.Remove(info);
             }
             return false;
         }
@@ -61,15 +61,15 @@ namespace SolneDex.Bubble
 
         public T NextItem()
         {
-            float r = UnityEngine.Random.Range(0f, m_probabilites.Sum(p => p.probability));
+            float r = UnityEngine.Random.Range(0f, m_probabilities.Sum(p => p.probability));
 
-            RandomInfo info = m_probabilites.FirstOrDefault(p => (r -= p.probability) < 0) ?? m_probabilites[m_probabilites.Count - 1];
+            RandomInfo info = m_probabilities.FirstOrDefault(p => (r -= p.probability) < 0) ?? m_probabilities[m_probabilities.Count - 1];
 
             return info.userItem;
         }
         public bool HasUserItem(T userItem)
         {
-            RandomInfo info = m_probabilites.FirstOrDefault(p => p.userItem.Equals(userItem));
+            RandomInfo info = m_probabilities.FirstOrDefault(p => p.userItem.Equals(userItem));
 
             return info != null;
         }

@@ -185,7 +185,7 @@ namespace SolneDex.Bubble.Level
         {
             for (int i = 1; i <= m_lastUnlockLevelName; i++)
             {
-                LevelItemInfo levelInfo = GetlevelInfo(i);
+                LevelItemInfo levelInfo = GetLevelInfo(i);
                 if (!levelInfo.m_status.m_isUnlocked)
                 {
                     levelInfo.m_status.m_isUnlocked = true;
@@ -203,7 +203,7 @@ namespace SolneDex.Bubble.Level
             }
 
             // check last unlock level because it can be pass
-            LevelItemInfo lastUnlockLevelInfo = GetlevelInfo(m_lastUnlockLevelName);
+            LevelItemInfo lastUnlockLevelInfo = GetLevelInfo(m_lastUnlockLevelName);
             if (lastUnlockLevelInfo.m_status.m_winCount > 0)
             {
                 int nextLevelName = m_lastUnlockLevelName + 1;
@@ -328,7 +328,7 @@ namespace SolneDex.Bubble.Level
 
         public bool UnLockLevel(int levelName, int coinToUnlock = 0)
         {
-            LevelItemInfo levelInfo = GetlevelInfo(levelName);
+            LevelItemInfo levelInfo = GetLevelInfo(levelName);
             if (levelInfo == null)
             {
                 return false;
@@ -442,7 +442,7 @@ namespace SolneDex.Bubble.Level
 
         #region Level status and info utility
 
-        public LevelItemInfo GetlevelInfo(int levelName)
+        public LevelItemInfo GetLevelInfo(int levelName)
         {
             int i = levelName - 1; // index start with 0 so that index = levelName - 1
 
@@ -460,7 +460,7 @@ namespace SolneDex.Bubble.Level
         }
         public LevelItemStatus GetLevelStatus(int levelName)
         {
-            LevelItemInfo info = GetlevelInfo(levelName);
+            LevelItemInfo info = GetLevelInfo(levelName);
             if (info == null)
             {
                 return null;
@@ -476,7 +476,7 @@ namespace SolneDex.Bubble.Level
 
         public void UpdateLevelStatus(int levelName, GameResultType resultType, int score, int stars)
         {
-            LevelItemInfo info = GetlevelInfo(levelName);
+            LevelItemInfo info = GetLevelInfo(levelName);
             if (info == null)
             {
                 return;

@@ -256,7 +256,7 @@ namespace SolneDex.Bubble.LevelSelect
                 int nextLevelName = lastPlayLevel + 1;
                 nextLevelName = Mathf.Clamp(nextLevelName, 0, lm.GetLastLevelName());
 
-                LevelItemInfo nextLevelInfo = lm.GetlevelInfo(nextLevelName);
+                LevelItemInfo nextLevelInfo = lm.GetLevelInfo(nextLevelName);
                 if (nextLevelInfo != null && !nextLevelInfo.m_status.m_isUnlocked)
                 {
                     levelToUnlock = nextLevelName;
@@ -304,7 +304,7 @@ namespace SolneDex.Bubble.LevelSelect
                     }
                 }
 
-                LevelItemInfo lvlInfo = lm.GetlevelInfo(levelToUnlock);
+                LevelItemInfo lvlInfo = lm.GetLevelInfo(levelToUnlock);
                 var episodeInfo2 = lm.GetEpisodeInfo(lvlInfo.m_definition.m_episodeName);
                 if (episodeInfo2.m_episodeStatus.m_isUnlock)
                 {
@@ -323,7 +323,7 @@ namespace SolneDex.Bubble.LevelSelect
             bool playFocusLevel = false;
             if (focusedLevelName != -1)
             {
-                LevelItemInfo lvlInfo = lm.GetlevelInfo(focusedLevelName);
+                LevelItemInfo lvlInfo = lm.GetLevelInfo(focusedLevelName);
 
                 focusedLevelName = -1;
 

@@ -279,7 +279,7 @@ namespace SolneDex.Bubble.LevelSelect
             {
                 int nextLevelAfterLastPlay = lastPlayLevel + 1;
                 nextLevelAfterLastPlay = Mathf.Clamp( nextLevelAfterLastPlay, 0, lm.GetLastLevelName() );
-                Level.LevelItemInfo nextLevelInfo = lm.GetlevelInfo( nextLevelAfterLastPlay );
+                Level.LevelItemInfo nextLevelInfo = lm.GetLevelInfo( nextLevelAfterLastPlay );
 
                 if(nextLevelInfo != null && !nextLevelInfo.m_status.m_isUnlocked)
                 {
@@ -334,7 +334,7 @@ namespace SolneDex.Bubble.LevelSelect
                     }
                 }
 
-                Level.LevelItemInfo li = lm.GetlevelInfo(levelToUnlock);
+                Level.LevelItemInfo li = lm.GetLevelInfo(levelToUnlock);
                 Level.EpisodeInfo ei = lm.GetEpisodeInfo(li.m_definition.m_episodeName);
                 if (ei.m_episodeStatus.m_isUnlock)
                 {
@@ -366,7 +366,7 @@ namespace SolneDex.Bubble.LevelSelect
             {
 
 
-                Level.LevelItemInfo li = lm.GetlevelInfo( focusedLevelName );
+                Level.LevelItemInfo li = lm.GetLevelInfo( focusedLevelName );
                 focusedLevelName = -1;
                 if ( li != null && li.m_status.m_isUnlocked)
                 {

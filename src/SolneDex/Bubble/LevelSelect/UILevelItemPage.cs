@@ -76,7 +76,7 @@ namespace SolneDex.Bubble.LevelSelect {
                     levelItem.m_rootRectTransform.gameObject.SetActive(false);
                     continue;
                 }
-                var levelInfo = levelMgr.GetlevelInfo(levelName);
+                var levelInfo = levelMgr.GetLevelInfo(levelName);
                 levelItem.m_rootRectTransform.gameObject.SetActive(true);
                 levelItem.SetLocked(!levelInfo.m_status.m_isUnlocked);
                 levelItem.SetStar(levelInfo.m_status.m_highestStars);

@@ -116,7 +116,7 @@ namespace SolneDex.Bubble.LevelSelect.Map
                 for (int j = 0; j < me.m_levelItems.Count; j++)
                 {
                     MapLevelItem mli = me.m_levelItems[j];
-                    mli.m_levelItemInfo = lm.GetlevelInfo(mli.m_levelName);
+                    mli.m_levelItemInfo = lm.GetLevelInfo(mli.m_levelName);
                     mli.m_mapEpisode = me;
                 }
             }
@@ -205,7 +205,7 @@ namespace SolneDex.Bubble.LevelSelect.Map
 
         public MapLevelItem GetMapLevelItem(int levelName)
         {
-            Level.LevelItemDefinition levelDef = Level.LevelManager.Instance.GetlevelInfo( levelName ).m_definition;
+            Level.LevelItemDefinition levelDef = Level.LevelManager.Instance.GetLevelInfo( levelName ).m_definition;
             int episodeName = levelDef.m_episodeName;
             Level.EpisodeInfo ei = Level.LevelManager.Instance.GetEpisodeInfo( episodeName );
             MapEpisode episode = m_mapEpisodes[episodeName - 1];
