@@ -365,8 +365,8 @@ namespace SolneDex.Bubble.LevelSelect
             }
 
             {
-                var etr = GameItemUtil.GetLockedItemListByLevel(LevelManager.Instance.m_lastUnlockLevelName);
-                foreach (var item in etr)
+                var lockedItems = GameItemUtil.GetLockedItemListByLevel(LevelManager.Instance.m_lastUnlockLevelName);
+                foreach (var item in lockedItems)
                 {
                     Player.Instance.UnlockItem(item.m_name);
 

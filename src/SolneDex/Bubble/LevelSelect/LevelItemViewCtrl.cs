@@ -79,8 +79,8 @@ namespace SolneDex.Bubble.LevelSelect
             {
                 while (m_paginationRectTransform.childCount < 5)
                 {
-                    GameObject obj = Instantiate(m_paginationRectTransform.GetChild(0).gameObject);
-                    obj.transform.SetParent(m_paginationRectTransform, false);
+                    GameObject paginationItem = Instantiate(m_paginationRectTransform.GetChild(0).gameObject);
+                    paginationItem.transform.SetParent(m_paginationRectTransform, false);
                 }
             }
 
@@ -104,8 +104,8 @@ namespace SolneDex.Bubble.LevelSelect
 
             while (m_pageScroll.content.childCount > pageCount)
             {
-                Transform to = m_pageScroll.content.transform.GetChild(m_pageScroll.content.transform.childCount - 1);
-                to.gameObject.Despawn();
+                Transform lastPage = m_pageScroll.content.transform.GetChild(m_pageScroll.content.transform.childCount - 1);
+                lastPage.gameObject.Despawn();
             }
 
             for (int i = 0; i < pageCount; ++i)
@@ -203,11 +203,11 @@ namespace SolneDex.Bubble.LevelSelect
                 m_pageScroll.UpdatePageList();
                 if (focusLevelName != -1)
                 {
-                    EpisodeDefinition ed = m_levelManager.GetEpisodeInfo(episodeName).m_episodeDefinition;
-                    if (focusLevelName < ed.m_levelNameStart)
-                        focusLevelName = ed.m_levelNameStart;
-                    else if (focusLevelName >= ed.m_levelNameEnd)
-                        focusLevelName = ed.m_levelNameEnd - 1;
+                    EpisodeDefinition episodeDefinition = m_levelManager.GetEpisodeInfo(episodeName).m_episodeDefinition;
+                    if (focusLevelName < episodeDefinition.m_levelNameStart)
+                        focusLevelName = episodeDefinition.m_levelNameStart;
+                    else if (focusLevelName >= episodeDefinition.m_levelNameEnd)
+                        focusLevelName = episodeDefinition.m_levelNameEnd - 1;
 
                     Debug.Log("focusLevelName = " + focusLevelName);
 
@@ -252,8 +252,8 @@ namespace SolneDex.Bubble.LevelSelect
             {
                 while (m_paginationRectTransform.childCount < pageCount)
                 {
-                    GameObject obj = Instantiate(m_paginationRectTransform.GetChild(0).gameObject);
-                    obj.transform.SetParent(m_paginationRectTransform, false);
+                    GameObject paginationItem = Instantiate(m_paginationRectTransform.GetChild(0).gameObject);
+                    paginationItem.transform.SetParent(m_paginationRectTransform, false);
                 }
 
                 for (int i = 0; i < m_paginationRectTransform.childCount; ++i)
@@ -265,9 +265,9 @@ namespace SolneDex.Bubble.LevelSelect
             }
         }
 
-        void OnCurrentLevelItemPageChanged(PageViewItem curretPage)
+        void OnCurrentLevelItemPageChanged(PageViewItem currentPage)
         {
-            if (curretPage == null || (m_paginationRectTransform != null && m_paginationRectTransform.childCount <= curretPage.m_pageIndex))
+            if (currentPage == null || (m_paginationRectTransform != null && m_paginationRectTransform.childCount <= currentPage.m_pageIndex))
                 return;
 
             if (m_paginationRectTransform != null)
@@ -278,11 +278,11 @@ namespace SolneDex.Bubble.LevelSelect
                     child.GetComponentInChildren<Toggle>(true).isOn = false;
                 }
 
-                m_paginationRectTransform.GetChild(curretPage.m_pageIndex).GetComponent<Toggle>().isOn = true;
+                m_paginationRectTransform.GetChild(currentPage.m_pageIndex).GetComponent<Toggle>().isOn = true;
             }
             else if (m_paginationInfoText != null)
             {
-                m_paginationInfoText.text = string.Format("{0}/{1}", curretPage.m_pageIndex + 1, m_pageScroll.m_pageViewItemList.Count);
+                m_paginationInfoText.text = string.Format("{0}/{1}", currentPage.m_pageIndex + 1, m_pageScroll.m_pageViewItemList.Count);
             }
         }
     }

@@ -55,9 +55,9 @@ namespace SolneDex.Bubble.LevelSelect
 
         private void OnBackKeyPressed()
         {
-            bool uiStacHandled = UI.UIManager.Instance.BackKeyPressed();
+            bool isHandled = UI.UIManager.Instance.BackKeyPressed();
 
-            if ( uiStacHandled )
+            if ( isHandled )
                 return;
 
             if ( m_sliderBarCtrl != null &&
@@ -114,15 +114,15 @@ namespace SolneDex.Bubble.LevelSelect
         void SetupBackground()
         {
             var bgSprite = m_backgroundSpriteRenderer.sprite;
-            var b = bgSprite.bounds;
+            var bounds = bgSprite.bounds;
 
             var zPos = m_backgroundSpriteRenderer.gameObject.transform.localPosition.z;
             Vector3 newPos = new Vector3(0, 0, zPos);
             var uiCamera = UI.UIManager.Instance.m_UICamera;
-            float newScreenWidh = uiCamera.orthographicSize * uiCamera.aspect * 2;
+            float screenWidth = uiCamera.orthographicSize * uiCamera.aspect * 2;
 
-            float scaleWidthToFit = newScreenWidh / b.size.x;
-            float scaleHeightToFit = uiCamera.orthographicSize * 2 / b.size.y;
+            float scaleWidthToFit = screenWidth / bounds.size.x;
+            float scaleHeightToFit = uiCamera.orthographicSize * 2 / bounds.size.y;
 
             float scaleToFit = Mathf.Max( scaleWidthToFit, scaleHeightToFit );
 
@@ -334,15 +334,15 @@ namespace SolneDex.Bubble.LevelSelect
                     }
                 }
 
-                Level.LevelItemInfo li = lm.GetLevelInfo(levelToUnlock);
-                Level.EpisodeInfo ei = lm.GetEpisodeInfo(li.m_definition.m_episodeName);
-                if (ei.m_episodeStatus.m_isUnlock)
+                Level.LevelItemInfo levelInfo = lm.GetLevelInfo(levelToUnlock);
+                Level.EpisodeInfo levelEpisodeInfo = lm.GetEpisodeInfo(levelInfo.m_definition.m_episodeName);
+                if (levelEpisodeInfo.m_episodeStatus.m_isUnlock)
                 {
                     lm.UnLockLevel(levelToUnlock);
 
                     Leaderboard.LeaderboardsProxy.pushTotalLevel(levelToUnlock);
-                    Analytics.GameAnalyticsManager analMsg = Analytics.GameAnalyticsManager.Instance;
-                    analMsg.SetPlayerMaxLevel(levelToUnlock);
+                    Analytics.GameAnalyticsManager analyticsManager = Analytics.GameAnalyticsManager.Instance;
+                    analyticsManager.SetPlayerMaxLevel(levelToUnlock);
 
                     m_mapCharacter.MoveCharacterToLevel( levelToUnlock, false );
 
@@ -366,16 +366,16 @@ namespace SolneDex.Bubble.LevelSelect
             {
 
 
-                Level.LevelItemInfo li = lm.GetLevelInfo( focusedLevelName );
+                Level.LevelItemInfo levelInfo = lm.GetLevelInfo( focusedLevelName );
                 focusedLevelName = -1;
-                if ( li != null && li.m_status.m_isUnlocked)
+                if ( levelInfo != null && levelInfo.m_status.m_isUnlocked)
                 {
-                    int ei = li.m_definition.m_episodeName;
-                    Level.EpisodeInfo ep = lm.GetEpisodeInfo(ei);
-                    if (ep.m_episodeStatus.m_isUnlock)
+                    int episodeName = levelInfo.m_definition.m_episodeName;
+                    Level.EpisodeInfo episodeInfo = lm.GetEpisodeInfo(episodeName);
+                    if (episodeInfo.m_episodeStatus.m_isUnlock)
                     {
-                        focusedLevelName = li.m_levelName;
-                        if(li.m_status.m_winCount == 0 && m_levelGame.m_sceneSetting != null && m_levelGame.m_sceneSetting.m_isFromGamePlay
+                        focusedLevelName = levelInfo.m_levelName;
+                        if(levelInfo.m_status.m_winCount == 0 && m_levelGame.m_sceneSetting != null && m_levelGame.m_sceneSetting.m_isFromGamePlay
                             && !m_levelGame.m_sceneSetting.m_isQuitFromMenu)
                         {
                             playFocusLevel = true;
@@ -397,8 +397,8 @@ namespace SolneDex.Bubble.LevelSelect
             
 
             {
-                var itrs = GameItemUtil.GetLockedItemListByLevel( Level.LevelManager.Instance.m_lastUnlockLevelName );
-                foreach ( var itemDef in itrs )
+                var lockedItems = GameItemUtil.GetLockedItemListByLevel( Level.LevelManager.Instance.m_lastUnlockLevelName );
+                foreach ( var itemDef in lockedItems )
                 {
                     Player.Instance.UnlockItem( itemDef.m_name );
                 }

@@ -106,18 +106,18 @@ namespace SolneDex.Bubble.LevelSelect.Map
         {
             m_levelIconPrefabPool = FastPoolManager.CreatePool( m_levelIconPrefab.gameObject );
 
-            Level.LevelManager lm = Level.LevelManager.Instance;
+            Level.LevelManager levelManager = Level.LevelManager.Instance;
             for (int i = 0; i < m_mapEpisodes.Count; i++)
             {
-                MapEpisode me = m_mapEpisodes[i];
+                MapEpisode mapEpisode = m_mapEpisodes[i];
 
-                me.m_episodeInfo = lm.GetEpisodeInfo(me.m_episodeName);
+                mapEpisode.m_episodeInfo = levelManager.GetEpisodeInfo(mapEpisode.m_episodeName);
 
-                for (int j = 0; j < me.m_levelItems.Count; j++)
+                for (int j = 0; j < mapEpisode.m_levelItems.Count; j++)
                 {
-                    MapLevelItem mli = me.m_levelItems[j];
-                    mli.m_levelItemInfo = lm.GetLevelInfo(mli.m_levelName);
-                    mli.m_mapEpisode = me;
+                    MapLevelItem mapLevelItem = mapEpisode.m_levelItems[j];
+                    mapLevelItem.m_levelItemInfo = levelManager.GetLevelInfo(mapLevelItem.m_levelName);
+                    mapLevelItem.m_mapEpisode = mapEpisode;
                 }
             }
         }
@@ -127,27 +127,27 @@ namespace SolneDex.Bubble.LevelSelect.Map
             Level.LevelManager lm = Level.LevelManager.Instance;
             for (int i = 0; i < m_mapEpisodes.Count; i++)
             {
-                MapEpisode me = m_mapEpisodes[i];
+                MapEpisode mapEpisode = m_mapEpisodes[i];
 
-                for (int j = 0; j < me.m_levelItems.Count; j++)
+                for (int j = 0; j < mapEpisode.m_levelItems.Count; j++)
                 {
-                    MapLevelItem mli = me.m_levelItems[j];
+                    MapLevelItem mapLevelItem = mapEpisode.m_levelItems[j];
 
-                    CreateUIForLevel(mli);
+                    CreateUIForLevel(mapLevelItem);
                 }
             }
         }
 
         public void UpdateUIForLevel(int levelName)
         {
-            MapLevelItem mli = GetMapLevelItem( levelName );
-            if(mli.m_ui == null)
+            MapLevelItem mapLevelItem = GetMapLevelItem( levelName );
+            if(mapLevelItem.m_ui == null)
             {
-                CreateUIForLevel( mli );
+                CreateUIForLevel( mapLevelItem );
             }
             else
             {
-                LevelItemIconHelper.SetupUI( mli.m_ui );
+                LevelItemIconHelper.SetupUI( mapLevelItem.m_ui );
             }
         }
 
@@ -207,9 +207,9 @@ namespace SolneDex.Bubble.LevelSelect.Map
         {
             Level.LevelItemDefinition levelDef = Level.LevelManager.Instance.GetLevelInfo( levelName ).m_definition;
             int episodeName = levelDef.m_episodeName;
-            Level.EpisodeInfo ei = Level.LevelManager.Instance.GetEpisodeInfo( episodeName );
+            Level.EpisodeInfo episodeInfo = Level.LevelManager.Instance.GetEpisodeInfo( episodeName );
             MapEpisode episode = m_mapEpisodes[episodeName - 1];
-            int episodeLocalIndex = levelName - ei.m_episodeDefinition.m_levelNameStart;
+            int episodeLocalIndex = levelName - episodeInfo.m_episodeDefinition.m_levelNameStart;
             MapLevelItem mapLevelItem = episode.m_levelItems[episodeLocalIndex];
             return mapLevelItem;
         }
