@@ -254,9 +254,9 @@ namespace SolneDex.Bubble.Level
 
         private LevelItemStatus CreateDefaultLevelItemStatus(int levelName)
         {
-            LevelItemStatus s = new LevelItemStatus();
-            s.m_levelName = levelName;
-            return s;
+            LevelItemStatus status = new LevelItemStatus();
+            status.m_levelName = levelName;
+            return status;
         }
 
         LevelItemStatus GetLevelItemStatusFromDisk(int levelName)
@@ -285,9 +285,9 @@ namespace SolneDex.Bubble.Level
 
         private EpisodeStatus CreateDefaultEpisodeStatus(int episodeName)
         {
-            EpisodeStatus s = new EpisodeStatus();
-            s.m_episodeName = episodeName;
-            return s;
+            EpisodeStatus status = new EpisodeStatus();
+            status.m_episodeName = episodeName;
+            return status;
         }
 
         private EpisodeStatus GetEpisodeStatusFromDisk(int episodeName)
@@ -482,33 +482,33 @@ namespace SolneDex.Bubble.Level
                 return;
             }
 
-            var s = info.m_status;
+            var status = info.m_status;
 
-            s.m_lastPlayResult = resultType;
+            status.m_lastPlayResult = resultType;
             int newStar = 0;
             bool firstPass = false;
             if (resultType == GameResultType.Win)
             {
-                newStar = stars - s.m_highestStars;
-                s.m_highestScore = Mathf.Max(s.m_highestScore, score);
-                s.m_highestStars = Mathf.Max(s.m_highestStars, stars);
-                if (s.m_winCount == 0)
+                newStar = stars - status.m_highestStars;
+                status.m_highestScore = Mathf.Max(status.m_highestScore, score);
+                status.m_highestStars = Mathf.Max(status.m_highestStars, stars);
+                if (status.m_winCount == 0)
                 {
                     firstPass = true;
                 }
-                s.m_winCount++;
+                status.m_winCount++;
 
                 if (newStar > 0 || firstPass)
                 {
-                    EpisodeStatus e = GetEpisodeInfo(info.m_definition.m_episodeName).m_episodeStatus;
+                    EpisodeStatus episodeStatus = GetEpisodeInfo(info.m_definition.m_episodeName).m_episodeStatus;
                     if (newStar > 0)
                     {
-                        e.m_starCount += newStar;
+                        episodeStatus.m_starCount += newStar;
                     }
 
                     if (firstPass)
                     {
-                        e.m_passLevelCount++;
+                        episodeStatus.m_passLevelCount++;
                     }
                     
                 }
@@ -516,17 +516,17 @@ namespace SolneDex.Bubble.Level
             }
             else
             {
-                s.m_loseCount++;
+                status.m_loseCount++;
 
             }
 
-            s.m_lastStars = stars;
-            s.m_lastScore = score;
+            status.m_lastStars = stars;
+            status.m_lastScore = score;
             
 
 
 
-            SaveLevelItemStatus(s);
+            SaveLevelItemStatus(status);
         }
         #endregion
     }

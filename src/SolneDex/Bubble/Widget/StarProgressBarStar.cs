@@ -25,9 +25,9 @@ namespace SolneDex.Bubble.Widget
 			imageToggle.isOn = isOn;
 		}
 
-		public void SetReached(bool r)
+		public void SetReached(bool reached)
 		{
-			m_isReached = r;
+			m_isReached = reached;
 		}
 
 		public bool IsImageOn

@@ -81,8 +81,8 @@ namespace SolneDex.Bubble.Widget
         public override void SetLayoutVertical()
         {
             var maskTransform = _mask.GetComponent<RectTransform>();
-            var v = new Vector3[4];
-            maskTransform.GetLocalCorners(v);
+            var corners = new Vector3[4];
+            maskTransform.GetLocalCorners(corners);
 
             float centerPosY = 7f;
             for (int i = 0; i < _starsList.Count; i++)
@@ -161,16 +161,16 @@ namespace SolneDex.Bubble.Widget
 
         public int GetNumStarReached()
         {
-            int num = 0;
+            int reachedCount = 0;
             for (int i = 0; i < _starsList.Count; i++)
             {
                 var item = _starsList[i];
                 if (item.m_isReached)
                 {
-                    num++;
+                    reachedCount++;
                 }
             }
-            return num;
+            return reachedCount;
         }
 
         public void RequestUpdate()
