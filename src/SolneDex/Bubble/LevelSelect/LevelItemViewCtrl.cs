@@ -95,7 +95,7 @@ namespace SolneDex.Bubble.LevelSelect
             Debug.Log("SetupLevelItemPageForEpisode levelCount = " + levelCount);
 
             int levelCountInPage = m_levelPagePrefab.m_rowCount * m_levelPagePrefab.m_columnCount;
-            int pageCount = Mathf.CeilToInt((float)levelCount / (float)levelCountInPage);
+            int pageCount = Mathf.CeilToInt((float)levelCount / levelCountInPage);
 
             while (m_pageScroll.content.childCount < pageCount)
             {

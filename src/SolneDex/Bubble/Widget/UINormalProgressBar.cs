@@ -78,7 +78,7 @@ namespace SolneDex.Bubble.Widget
                 _value = value;
 				if (OnProgressValueChangedEvent != null)
 				{
-					OnProgressValueChangedEvent((float)value);
+					OnProgressValueChangedEvent(value);
 				}
             }
         }

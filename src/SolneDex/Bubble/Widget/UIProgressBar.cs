@@ -108,7 +108,7 @@ namespace SolneDex.Bubble.Widget
                 }
 
                 int maxValue = m_maxValue;
-                float percentValue = (float)value / (float)maxValue;
+                float percentValue = (float)value / maxValue;
                 percentValue = Mathf.Clamp01(percentValue);
                 _mask.Value = percentValue;
                 _value = value;
@@ -127,7 +127,7 @@ namespace SolneDex.Bubble.Widget
             item.value = value;
 
             int maxValue = m_maxValue;
-            float percentValue = (float)value / (float)maxValue;
+            float percentValue = (float)value / maxValue;
             percentValue = Mathf.Clamp01(percentValue);
             item.position = percentValue;
         }
