@@ -97,7 +97,7 @@ namespace SolneDex.Bubble.LevelSelect {
                 yield return new WaitForSeconds(m_animDelay);
             }
 
-            float duration = 0.6f;
+            float duration = m_animDurationPerItem;
             float endTime = 0;
 
             for (int i=0, imax = m_itemList.Count; i<imax; i++) {
