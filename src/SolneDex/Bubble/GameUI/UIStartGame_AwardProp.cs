@@ -11,12 +11,12 @@ namespace SolneDex.Bubble.GameUI
     {
         public UIStartGame_Item[] m_propItems;
         [SerializeField] ParticleSystem m_giftboxEffect;
-        private List<UIStartGame_Item> m_noBuyedPreGameProps;
+        private List<UIStartGame_Item> m_notBoughtPreGameProps;
        
         void Awake()
         {
             m_giftboxEffect.gameObject.SetActive(false);
-            m_noBuyedPreGameProps = new List<UIStartGame_Item>();
+            m_notBoughtPreGameProps = new List<UIStartGame_Item>();
         }
 
         public void Init() {
@@ -56,15 +56,15 @@ namespace SolneDex.Bubble.GameUI
                 GameItem.Type itemType = itemList[i];
                 m_propItems[i].SetItemType(itemType);
                 m_propItems[i].gameObject.SetActive(true);
-                DisableNoBuyedUIProps(itemType);
+                DisableNotBoughtUIProps(itemType);
             }
 
             return count;
         }
 
-        private void DisableNoBuyedUIProps(GameItem.Type type)
+        private void DisableNotBoughtUIProps(GameItem.Type type)
         {
-            foreach (var item in m_noBuyedPreGameProps)
+            foreach (var item in m_notBoughtPreGameProps)
             {
                 if (item.m_itemType == type)
                 {
@@ -120,7 +120,7 @@ namespace SolneDex.Bubble.GameUI
 
         private GameItem.Type[] FilterBoughtPreGameProps(UIStartGame_Item[] uiItems)
         {
-            m_noBuyedPreGameProps.Clear();
+            m_notBoughtPreGameProps.Clear();
 
             List<GameItem.Type> res = new List<GameItem.Type>();
             foreach (var uiItem in uiItems)
@@ -133,7 +133,7 @@ namespace SolneDex.Bubble.GameUI
 
                 var saleItemInfo = ResourceManager.Instance.m_saleItemInfo;
                 SaleItemInfo.Item saleItem = saleItemInfo.GetItemByGameItemType(itemType, SaleItemInfo.SaleAt.PreGame);
-                bool isBuyed = uiItem.m_selectedImg.gameObject.activeSelf;
+                bool isBought = uiItem.m_selectedImg.gameObject.activeSelf;
                 bool isPreBooster = true;
                 
                 if (saleItem.m_name != GameItem.Type.None)
@@ -145,13 +145,13 @@ namespace SolneDex.Bubble.GameUI
                 
                 if (isPreBooster)
                 {
-                    if (isBuyed)
+                    if (isBought)
                     {
                         continue;
                     }
                     else
                     {
-                        m_noBuyedPreGameProps.Add(uiItem);
+                        m_notBoughtPreGameProps.Add(uiItem);
                     }
                 }
                 

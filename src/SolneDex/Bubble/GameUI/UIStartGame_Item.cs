@@ -47,7 +47,7 @@ namespace SolneDex.Bubble.GameUI
         }
 
         public void CancelObtainItem() {
-            bool isBuyed = m_selectedImg.gameObject.activeSelf;
+            bool isBought = m_selectedImg.gameObject.activeSelf;
             SaleItemInfo.Item saleItem = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(m_itemType, SaleItemInfo.SaleAt.PreGame);
 
             if (saleItem == null)
@@ -56,7 +56,7 @@ namespace SolneDex.Bubble.GameUI
                 return;
             }
             var cost = saleItem.m_coin * saleItem.m_count;
-            if(isBuyed == true && m_getButton.interactable)
+            if(isBought == true && m_getButton.interactable)
             {
                 Player.Instance.m_inventory.AddItem(GameItem.Type.Coin, cost);
                 m_selectedImg.gameObject.SetActive(false);  
@@ -67,19 +67,19 @@ namespace SolneDex.Bubble.GameUI
         private void OnGetButtonClick()
         {
             var saleItemInfoMgr = ResourceManager.Instance.m_saleItemInfo;
-            bool isBuyed = m_selectedImg.gameObject.activeSelf;
+            bool isBought = m_selectedImg.gameObject.activeSelf;
             SaleItemInfo.Item saleItem = saleItemInfoMgr.GetItemByGameItemType(m_itemType, SaleItemInfo.SaleAt.PreGame);
             var cost = saleItem.m_coin * saleItem.m_count;
-            if (isBuyed == true)
+            if (isBought == true)
             {
-                m_selectedImg.gameObject.SetActive(!isBuyed);
+                m_selectedImg.gameObject.SetActive(!isBought);
                 Player.Instance.m_inventory.AddItem(GameItem.Type.Coin, cost);
             }
             else
             {
                 if (cost <= Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin))
                 {
-                    m_selectedImg.gameObject.SetActive(!isBuyed);
+                    m_selectedImg.gameObject.SetActive(!isBought);
                     Player.Instance.m_inventory.ConsumeItem(GameItem.Type.Coin, cost);
                 }
             }
@@ -131,8 +131,8 @@ namespace SolneDex.Bubble.GameUI
             var cost = saleItem.m_coin * saleItem.m_count;
             m_coinCountText.text = cost.ToString();
             m_getButton.gameObject.SetActive(true);
-            bool isBuyed = m_selectedImg.gameObject.activeSelf;
-            if (cost <= Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin) && !isBuyed)
+            bool isBought = m_selectedImg.gameObject.activeSelf;
+            if (cost <= Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin) && !isBought)
             {
                 m_getButton.interactable = true;
             }
