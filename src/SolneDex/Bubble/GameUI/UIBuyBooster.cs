@@ -54,23 +54,23 @@ namespace SolneDex.Bubble.GameUI
 
         public void UpdateUI(GameItem.Type type)
         {
-            var infoObj = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(type, Data.SaleItemInfo.SaleAt.InGame);
-            if (infoObj == null)
+            var saleItem = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(type, Data.SaleItemInfo.SaleAt.InGame);
+            if (saleItem == null)
             {
                 Debug.LogError("UIMoreBubbles: Can't found Game Item type info ! type is " + GameItem.ToName(type));
                 return;
             }
 
-            m_descPropImg.overrideSprite = infoObj.m_icon;
-            m_propImg.overrideSprite     = infoObj.m_icon;
-            m_titleText.text             = infoObj.m_title;
-            m_descText.text              = infoObj.m_desc;
-            m_coinText.text              = (infoObj.m_coin * infoObj.m_count).ToString();
-            m_propCount.text             = string.Format("X{0}", infoObj.m_count);
-            m_propCount.gameObject.SetActive(infoObj.m_count > 1);
+            m_descPropImg.overrideSprite = saleItem.m_icon;
+            m_propImg.overrideSprite     = saleItem.m_icon;
+            m_titleText.text             = saleItem.m_title;
+            m_descText.text              = saleItem.m_desc;
+            m_coinText.text              = (saleItem.m_coin * saleItem.m_count).ToString();
+            m_propCount.text             = string.Format("X{0}", saleItem.m_count);
+            m_propCount.gameObject.SetActive(saleItem.m_count > 1);
 
-            _coinCount = infoObj.m_coin * infoObj.m_count;
-            _buyCount = infoObj.m_count;
+            _coinCount = saleItem.m_coin * saleItem.m_count;
+            _buyCount = saleItem.m_count;
 
             var playerCoins = Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin);
             m_buyButton.interactable = playerCoins >= _coinCount;

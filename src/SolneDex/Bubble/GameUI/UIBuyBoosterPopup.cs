@@ -46,8 +46,8 @@ namespace SolneDex.Bubble.GameUI
 
         void OnBuyButtonClick()
         {
-            var infoObj = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(m_itemType, Data.SaleItemInfo.SaleAt.InGame);
-            var coinValue = infoObj.m_coin;
+            var saleItem = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(m_itemType, Data.SaleItemInfo.SaleAt.InGame);
+            var coinValue = saleItem.m_coin;
             if (coinValue > Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin))
             {
                 this.UpdateUI();
@@ -87,10 +87,10 @@ namespace SolneDex.Bubble.GameUI
 
         void UpdateUI()
         {
-            var infoObj = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(m_itemType, Data.SaleItemInfo.SaleAt.InGame);
-            m_descText.text = infoObj.m_desc;
-            m_image.sprite = infoObj.m_icon;
-            var coinValue = infoObj.m_coin;
+            var saleItem = ResourceManager.Instance.m_saleItemInfo.GetItemByGameItemType(m_itemType, Data.SaleItemInfo.SaleAt.InGame);
+            m_descText.text = saleItem.m_desc;
+            m_image.sprite = saleItem.m_icon;
+            var coinValue = saleItem.m_coin;
             m_coinText.text = coinValue.ToString();
 
             m_buyButton.interactable = coinValue <= Player.Instance.m_inventory.GetItemCount(GameItem.Type.Coin);

@@ -59,10 +59,10 @@ namespace SolneDex.Bubble.GameUI
             m_lastPlayTimesOneDay = playCountInOneDay;
             var timeInterval      = (int)curDateTime.Subtract(lastDateTime).TotalSeconds;
             var hasVideo          = AdvertisementManager.Instance.IsVideoAdAvailable();
-            var isRight           = playCountInOneDay < 2 && timeInterval >= FREE_BUTTON_INTERVAL && hasVideo;
+            var canShow           = playCountInOneDay < 2 && timeInterval >= FREE_BUTTON_INTERVAL && hasVideo;
 
-            ShowFreeVideoBtn(isRight);
-            if (!isRight)
+            ShowFreeVideoBtn(canShow);
+            if (!canShow)
             {
                 CheckFreeVideoVisibility();
             }
