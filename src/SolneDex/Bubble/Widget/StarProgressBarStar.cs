@@ -34,8 +34,7 @@ namespace SolneDex.Bubble.Widget
 		{
 			get
 			{
-				bool ON = true;
-				return imageToggle.isOn == ON;
+				return imageToggle.isOn;
 			}
 		}
 	}
