@@ -13,7 +13,7 @@ namespace SolneDex.Bubble
         }
         public static SceneManager Instance { get { return CachedMonoBehavior<SceneManager>.Instance; } }
 
-        Dictionary<SceneInfo.Type, SceneLoader> SceneLoader { get; set; }
+        Dictionary<SceneInfo.Type, SceneLoader> SceneLoaders { get; set; }
 
         [SerializeField]
         private GameObject loaderHolder;
@@ -28,11 +28,11 @@ namespace SolneDex.Bubble
             m_loadingSceneType = SceneInfo.Type.None;
 
             //create mapping
-            SceneLoader = new Dictionary<SceneInfo.Type, SceneLoader>();
+            SceneLoaders = new Dictionary<SceneInfo.Type, SceneLoader>();
             var loaders = loaderHolder.GetComponents<SceneLoader>();
             foreach (var loader in loaders)
             {
-                SceneLoader.Add(loader.type, loader);
+                SceneLoaders.Add(loader.type, loader);
             }
 
             OnEvent<OnSceneLoadedEvent>().Subscribe(OnSceneLoaded);
@@ -81,7 +81,7 @@ namespace SolneDex.Bubble
             SceneLoader curLoader = null;
             if (null != m_currentScene)
             {
-                curLoader = SceneLoader[m_currentScene.SceneType];
+                curLoader = SceneLoaders[m_currentScene.SceneType];
 
                 yield return StartCoroutine(curLoader.OnUnLoadScene(m_currentScene));
                 m_currentScene = null;
@@ -113,7 +113,7 @@ namespace SolneDex.Bubble
 
             SceneSettings settings = m_loadingSceneSettings;
             m_currentScene = scene;
-            SceneLoader curLoader = SceneLoader[m_loadingSceneType];
+            SceneLoader curLoader = SceneLoaders[m_loadingSceneType];
             curLoader.Reset();
             m_loadingSceneType = SceneInfo.Type.None;
             m_loadingSceneSettings = null;
