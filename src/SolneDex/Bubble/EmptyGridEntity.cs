@@ -23,9 +23,9 @@ namespace SolneDex.Bubble
         internal void UpdateRadius(float gridRadius)
         {
             Bounds bound = spriteRender.sprite.bounds;
-            float radius = gridRadius * 2;
-            float scaleX = radius / bound.size.x;
-            float scaleY = radius / bound.size.y;
+            float diameter = gridRadius * 2;
+            float scaleX = diameter / bound.size.x;
+            float scaleY = diameter / bound.size.y;
             var scale = Mathf.Min(scaleX, scaleY);
             transform.localScale = new Vector3(scale, scale, transform.localScale.z);
         }

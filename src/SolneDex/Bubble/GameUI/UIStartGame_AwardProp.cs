@@ -101,8 +101,8 @@ namespace SolneDex.Bubble.GameUI
         IEnumerator DelayShowAds()
         {
             yield return new WaitForSeconds(.1f);
-            var mAdv = AdvertisementManager.Instance;
-            mAdv.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
+            var adManager = AdvertisementManager.Instance;
+            adManager.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
         }
 
         private void StartAnim(RectTransform rectForm, int dir, bool isLast = false)
@@ -111,8 +111,8 @@ namespace SolneDex.Bubble.GameUI
             tweener.OnComplete(() => {
                 if(isLast == true)
                 {
-                    var mAdv = AdvertisementManager.Instance;
-                    mAdv.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
+                    var adManager = AdvertisementManager.Instance;
+                    adManager.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
                 }
             });
             tweener.Play();
