@@ -12,8 +12,8 @@ namespace SolneDex.Bubble.GameUI
 
         void Start()
         {
-            UIPopup mPopup = this.GetComponent<UIPopup>();
-            mPopup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutCompoletedAnimationComplete);
+            UIPopup popup = this.GetComponent<UIPopup>();
+            popup.m_mainAnimation.GetAnimationSet(UI.InOut.UIAnimationType.Out).m_onAnimtionCompleteEvent.AddListener(OnOutAnimationComplete);
         }
 
         public void UpdateUI(int coins)
@@ -26,7 +26,7 @@ namespace SolneDex.Bubble.GameUI
             m_rewardCoinsTxt.SetText(coins.ToString());
         }
 
-        private void OnOutCompoletedAnimationComplete(UI.InOut.UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
+        private void OnOutAnimationComplete(UI.InOut.UIInOutAnimation.InOutAnimationSetInfo animSet, bool instant)
         {
             if(MenuScene.Instance)
             {

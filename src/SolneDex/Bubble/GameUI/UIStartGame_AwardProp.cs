@@ -11,12 +11,12 @@ namespace SolneDex.Bubble.GameUI
     {
         public UIStartGame_Item[] m_propItems;
         [SerializeField] ParticleSystem m_giftboxEffect;
-        private List<UIStartGame_Item> m_noBuyedPreGameProps;
+        private List<UIStartGame_Item> m_notBoughtPreGameProps;
        
         void Awake()
         {
             m_giftboxEffect.gameObject.SetActive(false);
-            m_noBuyedPreGameProps = new List<UIStartGame_Item>();
+            m_notBoughtPreGameProps = new List<UIStartGame_Item>();
         }
 
         public void Init() {
@@ -41,30 +41,30 @@ namespace SolneDex.Bubble.GameUI
             itemList.AddRange(gameItems);
             Dest.Math.Util.Shuffle(itemList);
 
-            int coutn = 1;
+            int count = 1;
 
             int prob = UnityEngine.Random.Range(1, 101);
             if (prob <= 15)
             {
-                coutn = 2;
+                count = 2;
             }
 
-            coutn = Mathf.Min(coutn, itemList.Count);
+            count = Mathf.Min(count, itemList.Count);
 
-            for (int i = 0; i < coutn; i++)
+            for (int i = 0; i < count; i++)
             {
                 GameItem.Type itemType = itemList[i];
                 m_propItems[i].SetItemType(itemType);
                 m_propItems[i].gameObject.SetActive(true);
-                DisableNoBuyedUIProps(itemType);
+                DisableNotBoughtUIProps(itemType);
             }
 
-            return coutn;
+            return count;
         }
 
-        private void DisableNoBuyedUIProps(GameItem.Type type)
+        private void DisableNotBoughtUIProps(GameItem.Type type)
         {
-            foreach (var item in m_noBuyedPreGameProps)
+            foreach (var item in m_notBoughtPreGameProps)
             {
                 if (item.m_itemType == type)
                 {
@@ -82,8 +82,8 @@ namespace SolneDex.Bubble.GameUI
 
         public void ShowPropAnim(UIStartGame_Item[] gameItems)
         {
-            GameItem.Type[] filteGameItems = FilteBuyedPreGameProps(gameItems);
-            int count = RandUI(filteGameItems);
+            GameItem.Type[] filteredGameItems = FilterBoughtPreGameProps(gameItems);
+            int count = RandUI(filteredGameItems);
             if (count == 0) return;
             
             OpenParticle();
@@ -101,8 +101,8 @@ namespace SolneDex.Bubble.GameUI
         IEnumerator DelayShowAds()
         {
             yield return new WaitForSeconds(.1f);
-            var mAdv = AdvertisementManager.Instance;
-            mAdv.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
+            var adManager = AdvertisementManager.Instance;
+            adManager.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
         }
 
         private void StartAnim(RectTransform rectForm, int dir, bool isLast = false)
@@ -111,16 +111,16 @@ namespace SolneDex.Bubble.GameUI
             tweener.OnComplete(() => {
                 if(isLast == true)
                 {
-                    var mAdv = AdvertisementManager.Instance;
-                    mAdv.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
+                    var adManager = AdvertisementManager.Instance;
+                    adManager.ShowGameAd(-1,AdvertisementManager.NgsType.GIFT);
                 }
             });
             tweener.Play();
         }
 
-        private GameItem.Type[] FilteBuyedPreGameProps(UIStartGame_Item[] uiItems)
+        private GameItem.Type[] FilterBoughtPreGameProps(UIStartGame_Item[] uiItems)
         {
-            m_noBuyedPreGameProps.Clear();
+            m_notBoughtPreGameProps.Clear();
 
             List<GameItem.Type> res = new List<GameItem.Type>();
             foreach (var uiItem in uiItems)
@@ -133,7 +133,7 @@ namespace SolneDex.Bubble.GameUI
 
                 var saleItemInfo = ResourceManager.Instance.m_saleItemInfo;
                 SaleItemInfo.Item saleItem = saleItemInfo.GetItemByGameItemType(itemType, SaleItemInfo.SaleAt.PreGame);
-                bool isBuyed = uiItem.m_selectedImg.gameObject.activeSelf;
+                bool isBought = uiItem.m_selectedImg.gameObject.activeSelf;
                 bool isPreBooster = true;
                 
                 if (saleItem.m_name != GameItem.Type.None)
@@ -145,13 +145,13 @@ namespace SolneDex.Bubble.GameUI
                 
                 if (isPreBooster)
                 {
-                    if (isBuyed)
+                    if (isBought)
                     {
                         continue;
                     }
                     else
                     {
-                        m_noBuyedPreGameProps.Add(uiItem);
+                        m_notBoughtPreGameProps.Add(uiItem);
                     }
                 }
                 

@@ -185,7 +185,7 @@ namespace SolneDex.Bubble.Level
         {
             for (int i = 1; i <= m_lastUnlockLevelName; i++)
             {
-                LevelItemInfo levelInfo = GetlevelInfo(i);
+                LevelItemInfo levelInfo = GetLevelInfo(i);
                 if (!levelInfo.m_status.m_isUnlocked)
                 {
                     levelInfo.m_status.m_isUnlocked = true;
@@ -203,7 +203,7 @@ namespace SolneDex.Bubble.Level
             }
 
             // check last unlock level because it can be pass
-            LevelItemInfo lastUnlockLevelInfo = GetlevelInfo(m_lastUnlockLevelName);
+            LevelItemInfo lastUnlockLevelInfo = GetLevelInfo(m_lastUnlockLevelName);
             if (lastUnlockLevelInfo.m_status.m_winCount > 0)
             {
                 int nextLevelName = m_lastUnlockLevelName + 1;
@@ -254,9 +254,9 @@ namespace SolneDex.Bubble.Level
 
         private LevelItemStatus CreateDefaultLevelItemStatus(int levelName)
         {
-            LevelItemStatus s = new LevelItemStatus();
-            s.m_levelName = levelName;
-            return s;
+            LevelItemStatus status = new LevelItemStatus();
+            status.m_levelName = levelName;
+            return status;
         }
 
         LevelItemStatus GetLevelItemStatusFromDisk(int levelName)
@@ -285,9 +285,9 @@ namespace SolneDex.Bubble.Level
 
         private EpisodeStatus CreateDefaultEpisodeStatus(int episodeName)
         {
-            EpisodeStatus s = new EpisodeStatus();
-            s.m_episodeName = episodeName;
-            return s;
+            EpisodeStatus status = new EpisodeStatus();
+            status.m_episodeName = episodeName;
+            return status;
         }
 
         private EpisodeStatus GetEpisodeStatusFromDisk(int episodeName)
@@ -328,7 +328,7 @@ namespace SolneDex.Bubble.Level
 
         public bool UnLockLevel(int levelName, int coinToUnlock = 0)
         {
-            LevelItemInfo levelInfo = GetlevelInfo(levelName);
+            LevelItemInfo levelInfo = GetLevelInfo(levelName);
             if (levelInfo == null)
             {
                 return false;
@@ -442,7 +442,7 @@ namespace SolneDex.Bubble.Level
 
         #region Level status and info utility
 
-        public LevelItemInfo GetlevelInfo(int levelName)
+        public LevelItemInfo GetLevelInfo(int levelName)
         {
             int i = levelName - 1; // index start with 0 so that index = levelName - 1
 
@@ -460,7 +460,7 @@ namespace SolneDex.Bubble.Level
         }
         public LevelItemStatus GetLevelStatus(int levelName)
         {
-            LevelItemInfo info = GetlevelInfo(levelName);
+            LevelItemInfo info = GetLevelInfo(levelName);
             if (info == null)
             {
                 return null;
@@ -476,39 +476,39 @@ namespace SolneDex.Bubble.Level
 
         public void UpdateLevelStatus(int levelName, GameResultType resultType, int score, int stars)
         {
-            LevelItemInfo info = GetlevelInfo(levelName);
+            LevelItemInfo info = GetLevelInfo(levelName);
             if (info == null)
             {
                 return;
             }
 
-            var s = info.m_status;
+            var status = info.m_status;
 
-            s.m_lastPlayResult = resultType;
+            status.m_lastPlayResult = resultType;
             int newStar = 0;
             bool firstPass = false;
             if (resultType == GameResultType.Win)
             {
-                newStar = stars - s.m_highestStars;
-                s.m_highestScore = Mathf.Max(s.m_highestScore, score);
-                s.m_highestStars = Mathf.Max(s.m_highestStars, stars);
-                if (s.m_winCount == 0)
+                newStar = stars - status.m_highestStars;
+                status.m_highestScore = Mathf.Max(status.m_highestScore, score);
+                status.m_highestStars = Mathf.Max(status.m_highestStars, stars);
+                if (status.m_winCount == 0)
                 {
                     firstPass = true;
                 }
-                s.m_winCount++;
+                status.m_winCount++;
 
                 if (newStar > 0 || firstPass)
                 {
-                    EpisodeStatus e = GetEpisodeInfo(info.m_definition.m_episodeName).m_episodeStatus;
+                    EpisodeStatus episodeStatus = GetEpisodeInfo(info.m_definition.m_episodeName).m_episodeStatus;
                     if (newStar > 0)
                     {
-                        e.m_starCount += newStar;
+                        episodeStatus.m_starCount += newStar;
                     }
 
                     if (firstPass)
                     {
-                        e.m_passLevelCount++;
+                        episodeStatus.m_passLevelCount++;
                     }
                     
                 }
@@ -516,17 +516,17 @@ namespace SolneDex.Bubble.Level
             }
             else
             {
-                s.m_loseCount++;
+                status.m_loseCount++;
 
             }
 
-            s.m_lastStars = stars;
-            s.m_lastScore = score;
+            status.m_lastStars = stars;
+            status.m_lastScore = score;
             
 
 
 
-            SaveLevelItemStatus(s);
+            SaveLevelItemStatus(status);
         }
         #endregion
     }

@@ -76,7 +76,7 @@ namespace SolneDex.Bubble.LevelSelect {
                     levelItem.m_rootRectTransform.gameObject.SetActive(false);
                     continue;
                 }
-                var levelInfo = levelMgr.GetlevelInfo(levelName);
+                var levelInfo = levelMgr.GetLevelInfo(levelName);
                 levelItem.m_rootRectTransform.gameObject.SetActive(true);
                 levelItem.SetLocked(!levelInfo.m_status.m_isUnlocked);
                 levelItem.SetStar(levelInfo.m_status.m_highestStars);
@@ -97,7 +97,7 @@ namespace SolneDex.Bubble.LevelSelect {
                 yield return new WaitForSeconds(m_animDelay);
             }
 
-            float duration = 0.6f;
+            float duration = m_animDurationPerItem;
             float endTime = 0;
 
             for (int i=0, imax = m_itemList.Count; i<imax; i++) {

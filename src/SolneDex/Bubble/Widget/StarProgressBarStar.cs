@@ -25,17 +25,16 @@ namespace SolneDex.Bubble.Widget
 			imageToggle.isOn = isOn;
 		}
 
-		public void SetReached(bool r)
+		public void SetReached(bool reached)
 		{
-			m_isReached = r;
+			m_isReached = reached;
 		}
 
 		public bool IsImageOn
 		{
 			get
 			{
-				bool ON = true;
-				return imageToggle.isOn == ON;
+				return imageToggle.isOn;
 			}
 		}
 	}
