@@ -29,7 +29,7 @@ public class GridList2<TCell>
         m_height = height;
     }
 
-    public int WrayHeight(int y)
+    public int WrapHeight(int y)
     {
         if (y >= 0)
             y = y % m_height;
@@ -42,7 +42,7 @@ public class GridList2<TCell>
     public bool SetCell(int x, int y, TCell cell)
     {
         if (x < 0 || x >= m_width) return false;
-        y = WrayHeight(y);
+        y = WrapHeight(y);
         TCell oldCell = m_cellArray[y][x];
         if (oldCell != null) return false;
         m_cellArray[y][x] = cell;
@@ -52,7 +52,7 @@ public class GridList2<TCell>
     public bool RemoveCell(int x, int y)
     {
         if (x < 0 || x >= m_width) return false;
-        y = WrayHeight(y);
+        y = WrapHeight(y);
         m_cellArray[y][x] = default(TCell);
         return true;
     }
@@ -60,14 +60,14 @@ public class GridList2<TCell>
     public TCell GetCell(int x, int y)
     {
         if (x < 0 || x >= m_width) return default(TCell);
-        y = WrayHeight(y);
+        y = WrapHeight(y);
         TCell ret = m_cellArray[y][x];
         return ret;
     }
 
     public TCell[] GetCellRow(int y)
     {
-        y = WrayHeight(y);
+        y = WrapHeight(y);
         TCell[] ret = m_cellArray[y];
         return ret;
     }
@@ -81,7 +81,7 @@ public class GridList2<TCell>
             Debug.LogError("error");
             return null;
         }
-        node.Value = m_cellArray[WrayHeight(y)];
+        node.Value = m_cellArray[WrapHeight(y)];
         m_cellLinkedList.AddLast(node);
         return node;
     }
@@ -95,7 +95,7 @@ public class GridList2<TCell>
             Debug.LogError("error");
             return null;
         }
-        node.Value = m_cellArray[WrayHeight(y)];
+        node.Value = m_cellArray[WrapHeight(y)];
         m_cellLinkedList.AddFirst(node);
         return node;
     }

@@ -92,7 +92,7 @@ namespace SolneDex
                 {
                     break;
                 }
-                m_buffer[WrayHeight(cells.Y)] = null;
+                m_buffer[WrapHeight(cells.Y)] = null;
                 m_cellRowsList.Remove(deleteNode);
                 cells.Reset();
                 m_rowPool.Release(cells);
@@ -112,7 +112,7 @@ namespace SolneDex
                 {
                     break;
                 }
-                m_buffer[WrayHeight(cells.Y)] = null;
+                m_buffer[WrapHeight(cells.Y)] = null;
                 m_cellRowsList.Remove(deleteNode);
                 cells.Reset();
                 m_rowPool.Release(cells);
@@ -125,7 +125,7 @@ namespace SolneDex
             if (_removeUnusedTailRow) EnsureUnusedTailRowDelete();
         }
 
-        private int WrayHeight(int y)
+        private int WrapHeight(int y)
         {
             if (y >= 0)
                 y = y % m_bufferHeight;
@@ -137,7 +137,7 @@ namespace SolneDex
 
         private LinkedListNode<GridListRow<TCell>> AppendLast(int y)
         {
-            int nyReal = WrayHeight(y);
+            int nyReal = WrapHeight(y);
             if (m_buffer[nyReal] != null)
             {
                 Debug.LogError("BUG");
@@ -159,7 +159,7 @@ namespace SolneDex
 
         private LinkedListNode<GridListRow<TCell>> AppendFirst(int y)
         {
-            int nyReal = WrayHeight(y);
+            int nyReal = WrapHeight(y);
             if (m_buffer[nyReal] != null)
             {
                 Debug.LogError("BUG");
@@ -232,7 +232,7 @@ namespace SolneDex
             if (cell == null)
                 return RemoveCell(x, y);
 
-            GridListRow<TCell> row = m_buffer[WrayHeight(y)];
+            GridListRow<TCell> row = m_buffer[WrapHeight(y)];
             if (row != null)
             {
                 return row.Replace(x, cell);
@@ -246,7 +246,7 @@ namespace SolneDex
         public bool SetCell(int x, int y, TCell cell)
         {
             EnsureIncludeHeight(y);
-            GridListRow<TCell> row = m_buffer[WrayHeight(y)];
+            GridListRow<TCell> row = m_buffer[WrapHeight(y)];
             if (row != null && row.Y == y)
             {
                 bool ret = row.Insert(x, cell);
@@ -259,7 +259,7 @@ namespace SolneDex
 
         public bool RemoveCell(int x, int y)
         {
-            GridListRow<TCell> cells = m_buffer[WrayHeight(y)];
+            GridListRow<TCell> cells = m_buffer[WrapHeight(y)];
             if (cells != null)
             {
                 bool ret = cells.Remove(x);
@@ -271,7 +271,7 @@ namespace SolneDex
 
         public GridListRow<TCell> GetRowAt(int y)
         {
-            int ny = WrayHeight(y);
+            int ny = WrapHeight(y);
             if (ny >= m_bufferHeight || ny < 0)
                 return null;
             GridListRow<TCell> row = m_buffer[ny];
@@ -290,7 +290,7 @@ namespace SolneDex
 
         public bool Contain(int x, int y)
         {
-            GridListRow<TCell> row = m_buffer[WrayHeight(y)];
+            GridListRow<TCell> row = m_buffer[WrapHeight(y)];
             if (row != null)
             {
                 return row.Contain(x);
@@ -300,7 +300,7 @@ namespace SolneDex
 
         public bool ContainHeight(int y)
         {
-            GridListRow<TCell> row = m_buffer[WrayHeight(y)];
+            GridListRow<TCell> row = m_buffer[WrapHeight(y)];
             if (row != null)
             {
                 return true;
@@ -310,7 +310,7 @@ namespace SolneDex
 
         public int GetCellCount(int y)
         {
-            GridListRow<TCell> row = m_buffer[WrayHeight(y)];
+            GridListRow<TCell> row = m_buffer[WrapHeight(y)];
             if (row != null)
             {
                 return row.Count;
@@ -328,7 +328,7 @@ namespace SolneDex
                 node = node.Next;
 
                 GridListRow<TCell> cells = deleteNode.Value;
-                m_buffer[WrayHeight(cells.Y)] = null;
+                m_buffer[WrapHeight(cells.Y)] = null;
                 cells.Reset();
                 m_rowPool.Release(cells);
             }
