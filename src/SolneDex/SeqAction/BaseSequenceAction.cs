@@ -54,7 +54,7 @@ namespace SolneDex.SeqAction
 				m_eventOnComplete();
 		}
 
-		public IEnumerator RunWraper()
+		public IEnumerator RunWrapper()
 		{
 			OnStart();
 			while (!m_isComplete && !IsSkipRequest)

@@ -62,7 +62,7 @@ namespace SolneDex.SeqAction
 			{
 				RunningActionIndex = i;
 				var action = _actionList[i];
-				yield return StartCoroutine(action.RunWraper());
+				yield return StartCoroutine(action.RunWrapper());
 			}
 			if (m_eventOnComplete != null)
 			{

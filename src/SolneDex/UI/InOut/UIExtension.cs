@@ -107,7 +107,7 @@ namespace SolneDex.UI.InOut
         private CanvasGroup _canvasGroup;
         #endregion
 
-        #region Anumation Controll
+        #region Animation Control
 
         public ButtonAnimationSetInfo GetAnimationSet(UIButtonAnimType type)
         {
@@ -117,7 +117,7 @@ namespace SolneDex.UI.InOut
         private void Awake()
         {
             EnsureAnimationInfoIsValid();
-            SetupStartTransoform();
+            SetupStartTransform();
 			GetComponent<Button>().onClick.AddListener(OnClick);
         }
 
@@ -163,7 +163,7 @@ namespace SolneDex.UI.InOut
 			Debug.Log("Click");
         }
 
-        protected virtual void SetupStartTransoform()
+        protected virtual void SetupStartTransform()
         {
             m_initialData = new InitialData();
             m_initialData.startAnchoredPosition = m_rectTransform.anchoredPosition3D;
@@ -681,7 +681,7 @@ namespace SolneDex.UI.InOut
             }
         }
 
-        private float GetAnimtionTime(UIButtonAnimType type)
+        private float GetAnimationTime(UIButtonAnimType type)
         {
             ButtonAnimationSetInfo animSet = m_animationSetList[(int)type];
             float delay = 0.0f;

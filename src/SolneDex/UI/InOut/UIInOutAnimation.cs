@@ -93,7 +93,7 @@ namespace SolneDex.UI.InOut
 		void Awake()
 		{
 			EnsureAnimationInfoIsValid();
-			SetupStartTransoform();
+			SetupStartTransform();
 		}
 
 		void Start()
@@ -104,7 +104,7 @@ namespace SolneDex.UI.InOut
 			}
 		}
 
-		protected virtual void SetupStartTransoform()
+		protected virtual void SetupStartTransform()
 		{
 			m_initialData = new InitialData();
 			m_initialData.startAnchoredPosition = m_rectTransform.anchoredPosition3D;
