@@ -25,7 +25,7 @@ namespace SolneDex.Advertisement
 		public static class GameInterstitialAds { public const int Paused = 0; public const int PausedDelayed = 1; }
 		public event Action m_onBannerVisibleChanged;
 
-		private Action<int> m_onOfferAdRewardCompeted;
+		private Action<int> m_onOfferAdRewardCompleted;
 
 		private IAD m_adInstance;
 
@@ -200,7 +200,7 @@ namespace SolneDex.Advertisement
 		}
 		public void ShowOffer(OfferAdTaskType taskType, Action<int> rewardCallback)
 		{
-			m_onOfferAdRewardCompeted = rewardCallback;
+			m_onOfferAdRewardCompleted = rewardCallback;
 			GetAdInstance().ShowOffer((int)taskType);
 		}
 
@@ -215,9 +215,9 @@ namespace SolneDex.Advertisement
 			int coin = 0;
 			int.TryParse(msg, out coin);
 
-			if (m_onOfferAdRewardCompeted != null && coin > 0)
+			if (m_onOfferAdRewardCompleted != null && coin > 0)
 			{
-				m_onOfferAdRewardCompeted(coin);
+				m_onOfferAdRewardCompleted(coin);
 			}
 
 		}
@@ -242,8 +242,8 @@ namespace SolneDex.Advertisement
 				return;
 			}
 
-			bool haseSended = PlayerPrefs.GetInt(eventName, 0) == 1;
-			if (!haseSended)
+			bool hasSent = PlayerPrefs.GetInt(eventName, 0) == 1;
+			if (!hasSent)
 			{
 				SendAdjustEvent(eventName);
 				PlayerPrefs.SetInt(eventName, 1);

@@ -70,16 +70,16 @@ namespace SolneDex.Advertisement
 			return CallMethod<bool>("getVideoAdAvailable");
 		}
 
-		static Action onVideoPlayCompeted = null;
+		static Action onVideoPlayCompleted = null;
 		public void PlayVideo(Action cb)
 		{
-			onVideoPlayCompeted = cb;
+			onVideoPlayCompleted = cb;
 			CallMethod("playVideoAds");
 		}
 		public void OnVideoComplete(string msg)
 		{
-			if (onVideoPlayCompeted != null)
-				onVideoPlayCompeted();
+			if (onVideoPlayCompleted != null)
+				onVideoPlayCompleted();
 		}
 
 		public void SetBannerSize(bool isSmall)

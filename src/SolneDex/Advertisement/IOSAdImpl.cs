@@ -7,7 +7,7 @@ namespace SolneDex.Advertisement
 	public class IOSAdImpl : IAD
 	{
 
-		static Action onVideoPlayCompeted = null;
+		static Action onVideoPlayCompleted = null;
 		public bool CanShowMoreGame()
 		{
 			bool isCan = false;
@@ -68,19 +68,19 @@ namespace SolneDex.Advertisement
 		{
 			if (msg != "true")
 			{
-				onVideoPlayCompeted = null;
+				onVideoPlayCompleted = null;
 				return;
 			}
 
 
-			if (onVideoPlayCompeted != null)
-				onVideoPlayCompeted();
-			onVideoPlayCompeted = null;
+			if (onVideoPlayCompleted != null)
+				onVideoPlayCompleted();
+			onVideoPlayCompleted = null;
 		}
 
 		public void PlayVideo(Action cb)
 		{
-			onVideoPlayCompeted = cb;
+			onVideoPlayCompleted = cb;
 			MetaUnity.invokeMeta(7, "{\"page\":\"main\",\"entry\":\"\"}");
 		}
 

@@ -11,7 +11,7 @@ namespace SolneDex.Advertisement
         private readonly int MAX_MORE_COUNT = 1;
         private readonly int MAX_MORE_TIME = 60;
 
-        private bool m_isRunnig;
+        private bool m_isRunning;
 
         // Send TimeRemain every second callback
         private Action<float> m_timerUpdateCallback;
@@ -141,7 +141,7 @@ namespace SolneDex.Advertisement
             if (number < MAX_MORE_COUNT)
             {
                 m_remainTimeInSecond = MAX_MORE_TIME;
-                m_isRunnig = true;
+                m_isRunning = true;
             }
         }
 
@@ -156,7 +156,7 @@ namespace SolneDex.Advertisement
 
             if (number >= MAX_MORE_COUNT)
             {
-                m_isRunnig = false;
+                m_isRunning = false;
                 m_remainTimeInSecond = 0;
             }
         }
@@ -168,7 +168,7 @@ namespace SolneDex.Advertisement
                 return;
             }
 
-            m_isRunnig = false;
+            m_isRunning = false;
             m_remainTimeInSecond = 0;
         }
 
@@ -204,7 +204,7 @@ namespace SolneDex.Advertisement
 
             if (lastTime != -1)
             {
-                long currentTime = currentTimeMillis();
+                long currentTime = currentTimeSeconds();
                 long deltaTimeLong = currentTime - lastTime;
 
                 if (deltaTimeLong > 0)
@@ -235,7 +235,7 @@ namespace SolneDex.Advertisement
                     else
                     {
                         m_remainTimeInSecond = MAX_MORE_TIME - deltaTime;
-                        m_isRunnig = true;
+                        m_isRunning = true;
                         break;
                     }
 
@@ -248,7 +248,7 @@ namespace SolneDex.Advertisement
             else
             {
                 m_remainTimeInSecond -= deltaTime;
-                m_isRunnig = true;
+                m_isRunning = true;
             }
 
             if (createCount > 0)
@@ -268,7 +268,7 @@ namespace SolneDex.Advertisement
             if (m_remainTimeInSecond > 0)
             {
                 PlayerPrefs.SetFloat("RemainTimeForGameMore", m_remainTimeInSecond);
-                PlayerPrefs.SetString("CurrentSystemTimeGameMore", currentTimeMillis().ToString());
+                PlayerPrefs.SetString("CurrentSystemTimeGameMore", currentTimeSeconds().ToString());
             }
             else
             {
@@ -279,7 +279,7 @@ namespace SolneDex.Advertisement
 
         private void FixedUpdate()
         {
-            if (!m_isRunnig)
+            if (!m_isRunning)
             {
                 return;
             }
@@ -290,7 +290,7 @@ namespace SolneDex.Advertisement
             if (m_remainTimeInSecond <= 0)
             {
                 m_remainTimeInSecond = 0;
-                m_isRunnig = false;
+                m_isRunning = false;
 
                 AddMoreGameIsLimit(1);
             }
@@ -314,7 +314,7 @@ namespace SolneDex.Advertisement
 
 
 
-        long currentTimeMillis()
+        long currentTimeSeconds()
         {
             return (long)(DateTime.UtcNow - Jan1st1970).TotalSeconds;
         }
