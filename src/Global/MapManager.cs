@@ -29,8 +29,8 @@ public class MapManager : MonoBehaviour {
         float worldMapInPixel = m_mapContent.m_mapWidthInPixel;
         float mapWidthInWorld = worldMapInPixel / 100f;
         float screenAspect = (float)Screen.width / (float)Screen.height;
-        float worldViewPixelHeight = mapWidthInWorld / screenAspect;
-        m_worldCamera.orthographicSize = worldViewPixelHeight / 2;
+        float worldViewHeight = mapWidthInWorld / screenAspect;
+        m_worldCamera.orthographicSize = worldViewHeight / 2;
     }
 
 }

@@ -4,7 +4,7 @@ public class PlayerPropertyKey
 {
 
     public static readonly string MUSIC_MUTE_KEY = "MusicMuteKey";
-    public static readonly string SOUNED_EFFECT_MUTE_KEY = "SoundEffectMuteKey";
+    public static readonly string SOUND_EFFECT_MUTE_KEY = "SoundEffectMuteKey";
 	public static readonly string MAP_SCROLL_POS_KEY = "MapScrollPosKey";
 	public static readonly string GAME_STORY_LINE_KEY = "GameStoryLineKey";
 	////体力值倒计时
@@ -14,6 +14,6 @@ public class PlayerPropertyKey
 
 	public static readonly string DISCOUNT_INFO_OVERTIME_KEY = "DiscountInfoOverTimeKey";
 	public static readonly string DISCOUNT_INFO_COUNTDOWN_KEY = "DiscountInfoCountDownKey";
-	public static readonly string FROM_PUSH_LANCHER_KEY = "FromPushTypeKey";
+	public static readonly string FROM_PUSH_LAUNCHER_KEY = "FromPushTypeKey";
 
 }

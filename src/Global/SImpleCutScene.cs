@@ -90,8 +90,8 @@ public class SImpleCutScene : MonoBehaviour
 
     void MakeDialog01()
     {
-        var aactionManager = _actionManager;
-        aactionManager.AddAction( new DelayAction{ m_delay=2});
+        var actionManager = _actionManager;
+        actionManager.AddAction( new DelayAction{ m_delay=2});
 
         var dia = Dialogs[0];
         var action = new CanvasGroupFadeInAction();
@@ -102,12 +102,12 @@ public class SImpleCutScene : MonoBehaviour
             dia.Dialog.SetActive(true);
         };
         action.m_duration=1.0f;
-        aactionManager.AddAction( action);
+        actionManager.AddAction( action);
  
         var action2 = new TextTypeWriteEffectAction();
         action2.m_text = dia.text01;
         action2.m_content = dia.textStr01;
-        aactionManager.AddAction(action2);
+        actionManager.AddAction(action2);
 
 
         action = new CanvasGroupFadeInAction();
@@ -117,16 +117,16 @@ public class SImpleCutScene : MonoBehaviour
             dia.image02.enabled = true;
         };
         action.m_duration= 1.0f;
-        aactionManager.AddAction(action);
+        actionManager.AddAction(action);
 
         action2 = new TextTypeWriteEffectAction();
         action2.m_text = dia.text02;
         action2.m_content = dia.textStr02;
-        aactionManager.AddAction(action2);
+        actionManager.AddAction(action2);
 
-        var action3 = new WaitSkipAction();
-        aactionManager.AddAction(action3);
-        action3.m_eventOnComplete += () =>
+        var waitSkipAction = new WaitSkipAction();
+        actionManager.AddAction(waitSkipAction);
+        waitSkipAction.m_eventOnComplete += () =>
         {
             dia.Dialog.SetActive(false);
         };
@@ -135,7 +135,7 @@ public class SImpleCutScene : MonoBehaviour
 
     void MakeDialog02()
     {
-        var aactionManager = _actionManager;
+        var actionManager = _actionManager;
         var dia = Dialogs[1];
         var action = new CanvasGroupFadeInAction();
         action.m_canvasGroup = dia.image01.GetComponent<CanvasGroup>();
@@ -145,13 +145,13 @@ public class SImpleCutScene : MonoBehaviour
             dia.Dialog.SetActive(true);
         };
         action.m_duration = 1.0f;
-        aactionManager.AddAction(action);
+        actionManager.AddAction(action);
 
         // type write effect for text
         var action2 = new TextTypeWriteEffectAction();
         action2.m_text = dia.text01;
         action2.m_content = dia.textStr01;
-        aactionManager.AddAction(action2);
+        actionManager.AddAction(action2);
 
 
 
@@ -161,23 +161,23 @@ public class SImpleCutScene : MonoBehaviour
         {
             dia.image02.enabled = true;
         };
-        aactionManager.AddAction(action);
+        actionManager.AddAction(action);
         action.m_duration = 1.0f;
 
         action2 = new TextTypeWriteEffectAction();
         action2.m_text = dia.text02;
         action2.m_content = dia.textStr02;
-        aactionManager.AddAction(action2);
+        actionManager.AddAction(action2);
         // wait click event
 
-        var fadeAction = new WaitSkipAction();
-        aactionManager.AddAction(fadeAction);
-        fadeAction.m_eventOnComplete += () =>
+        var waitSkipAction = new WaitSkipAction();
+        actionManager.AddAction(waitSkipAction);
+        waitSkipAction.m_eventOnComplete += () =>
         {
              dia.Dialog.SetActive(false);
         };
 
-        aactionManager.m_eventOnComplete += () =>
+        actionManager.m_eventOnComplete += () =>
         {
             this.Finish();
         };

@@ -35,7 +35,7 @@ public class UIBubbleQueueCount:MonoBehaviour
 
     [SerializeField] int _warningRemainMoves = 10;
     [SerializeField] Color _warningColor = Color.red;
-    Color _defautColor = Color.white;
+    Color _defaultColor = Color.white;
 
     void UpdateMovesWarningStatus(int count)
     {
@@ -48,9 +48,9 @@ public class UIBubbleQueueCount:MonoBehaviour
 
         if(!isBelowWarninglimit)
         {
-            if(_queueCountText.color != _defautColor)
+            if(_queueCountText.color != _defaultColor)
             {
-                _queueCountText.color = _defautColor;
+                _queueCountText.color = _defaultColor;
             }
             return;
         }
@@ -69,7 +69,7 @@ public class UIBubbleQueueCount:MonoBehaviour
 
         if(_queueCountText != null)
         {
-            _defautColor = _queueCountText.color;
+            _defaultColor = _queueCountText.color;
         }
     }
 
