@@ -128,22 +128,22 @@ namespace SolneDex
 
             //all service is ready now  we just check is all is preSetup and done
             LinkedList<SystemService> waitList = new LinkedList<SystemService>();
-            int lastP = 0;
+            int lastPriority = 0;
             if (services.Count > 0)
             {
-                lastP = services[0].InitPriority;
+                lastPriority = services[0].InitPriority;
             }
 
             for (int i = 0; i <= services.Count; ++i)
             {
                 SystemService s = null;
-                int p = 0;
+                int priority = 0;
                 if (i < services.Count)
                 {
                     s = services[i];
-                    p = s.InitPriority;
+                    priority = s.InitPriority;
                 }
-                if (null == s || p != lastP)
+                if (null == s || priority != lastPriority)
                 {
                     while (waitList.Count > 0)
                     {
@@ -169,7 +169,7 @@ namespace SolneDex
                         //we are done
                         break;
                     }
-                    lastP = p;
+                    lastPriority = priority;
                 }
 
                 waitList.AddLast(s);
@@ -179,13 +179,13 @@ namespace SolneDex
             for (int i = 0; i <= services.Count; ++i)
             {
                 SystemService s = null;
-                int p = 0;
+                int priority = 0;
                 if (i < services.Count)
                 {
                     s = services[i];
-                    p = s.InitPriority;
+                    priority = s.InitPriority;
                 }
-                if (null == s || p != lastP)
+                if (null == s || priority != lastPriority)
                 {
                     while (waitList.Count > 0)
                     {
@@ -211,7 +211,7 @@ namespace SolneDex
                         //we are done
                         break;
                     }
-                    lastP = p;
+                    lastPriority = priority;
                 }
                 waitList.AddLast(s);
                 StartCoroutine(s.SetupAsync());
