@@ -21,6 +21,6 @@ public static class BubbleLayer
 	
 	public static int GetAttachedLayerMask()
 	{
-		return 33792;
+		return (1 << AttachedLayerIndex1) | (1 << AttachedLayerIndex2);
 	}
 }

@@ -162,7 +162,7 @@ public class MapScroller: MonoBehaviour, IInitializePotentialDragHandler, IBegin
         Vector3 worldIncrement = cursor - m_pointerStartLocalCursor;
         Vector3 startPos = m_contentStartPosition + worldIncrement;
 
-        Vector2 positionOffset = (Vector2)CalculateOffset(startPos - m_mapContent.m_cacheTr.localPosition);
+        Vector2 positionOffset = CalculateOffset(startPos - m_mapContent.m_cacheTr.localPosition);
         startPos.x += positionOffset.x;
         startPos.y += positionOffset.y;
 
@@ -349,7 +349,7 @@ public class MapScroller: MonoBehaviour, IInitializePotentialDragHandler, IBegin
         UpdateBounds();
 
         // 计算偏移
-        Vector2 offset = (Vector2)CalculateOffset(Vector2.zero);
+        Vector2 offset = CalculateOffset(Vector2.zero);
 
         if (!m_dragging && (offset != Vector2.zero || m_velocity != Vector2.zero)) {
             

@@ -147,7 +147,7 @@ namespace SolneDex.UI
 			popup.Hide(instant);
 			if (m_popupStack.Count > 0)
 			{
-				var end = m_popupStack.Last.Value as UIPopup;
+				var end = m_popupStack.Last.Value;
 				end.Show(instant, false);
 			}
 			return true;
