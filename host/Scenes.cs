@@ -163,8 +163,5 @@ namespace Host
             Set(menu, "backgroundSprite", background);
             BuildCutScene(canvas.transform);
         }
-
-        // ---- level select and play: built by their issues ----
-
     }
 }
