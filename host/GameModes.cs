@@ -106,7 +106,7 @@ namespace Host
             graphic.m_shieldSprite_yellow = Sprite("Bubble/Shield_Yellow");
             graphic.m_shieldSprite_green = Sprite("Bubble/Shield_Green");
             graphic.m_shieldSprite_purple = Sprite("Bubble/Shield_Purple");
-            return (BubbleGraphic)graphic;
+            return graphic;
         });
 
         /// <summary>The windmill handler goes with the per-move gimmicks, last before LastGame; the scene animations beside it.</summary>
@@ -158,7 +158,7 @@ namespace Host
                 Set(fly, "collisionAnimation", "collision");
                 Set(fly, "flyAnimation", "fly");
                 Set(fly, "idleAnimation", "idle");
-                return (GadgetEntity)fly;
+                return fly;
             });
             var manager = gadgets.AddComponent<GadgetManager>();
             manager.m_pool = dragonflyPool;
@@ -177,7 +177,7 @@ namespace Host
                 kitten.m_touchFloorAnimationName = "touch_floor";
                 kitten.m_sitdownIdleAnimationName = "sit_idle";
                 kitten.m_sitdownRandidleAnimationName = "sit_rand_idle";
-                return (GadgetEntity)kitten;
+                return kitten;
             });
             rescue.AddComponent<RescueEntityManager>().m_pool = kittenPool;
         }

@@ -518,7 +518,7 @@ namespace Host
             graphic.m_spriteRenderer_2 = cover;
             graphic.m_animator = sprite.gameObject.AddComponent<Animator>();
             go.AddComponent<CollectableBubble>();
-            return (BubbleGraphic)graphic;
+            return graphic;
         });
 
         static ParticleEntity ParticlePrefab(string name) => Engine.BuildAsset(() =>
