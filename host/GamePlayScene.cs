@@ -494,7 +494,7 @@ namespace Host
         static void BuildTaskHint(Transform parent)
         {
             var popup = Ui("TaskHintPopup", parent, 0, 0, 720, 1280).gameObject;
-            var anim = InOut(popup, MoveType.MiddleCenter);
+            InOut(popup, MoveType.MiddleCenter);
             popup.AddComponent<UIPopup>().m_popupName = UIPopupNameType.TaskHint;
             var background = Button("TaskHintBackground", popup.transform, "Play/TaskHint", 0, 0);
             ((RectTransform)background.transform).sizeDelta = new Vector2(720, 1280);
