@@ -30,8 +30,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float deltaTime = 1f / 60f;
-        public static float unscaledDeltaTime = 1f / 60f;
+        public static float deltaTime = Engine.FrameTime;
+        public static float unscaledDeltaTime = Engine.FrameTime;
         public static float fixedDeltaTime = 0.02f;
         public static float time;
         public static int frameCount;
