@@ -100,7 +100,7 @@ namespace SolneDex.Advertisement
 		{
 			return GetAdInstance().CanShowNativeWithInterstitial();
 		}
-		public bool IsGiftboxAvailabled()
+		public bool IsGiftboxAvailable()
 		{
 			return GetAdInstance().IsGiftboxAvailable();
 		}

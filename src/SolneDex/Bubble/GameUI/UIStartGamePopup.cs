@@ -56,7 +56,7 @@ namespace SolneDex.Bubble.GameUI
         {
             bool isNoAdMode = Player.Instance.IsNoAdMode();
             var adManager = AdvertisementManager.Instance;
-            bool isGiftboxAvailable = adManager.IsGiftboxAvailabled() && !isNoAdMode;
+            bool isGiftboxAvailable = adManager.IsGiftboxAvailable() && !isNoAdMode;
             m_playButton.gameObject.SetActive(!isGiftboxAvailable);
             m_getItButton.gameObject.SetActive(isGiftboxAvailable);
             m_giftboxAnimCtr.gameObject.SetActive(isGiftboxAvailable);
@@ -283,7 +283,7 @@ namespace SolneDex.Bubble.GameUI
         {
             bool isNoAdMode = Player.Instance.IsNoAdMode();
             var adManager = AdvertisementManager.Instance;
-            bool isGiftboxAvailable = adManager.IsGiftboxAvailabled() && !isNoAdMode;
+            bool isGiftboxAvailable = adManager.IsGiftboxAvailable() && !isNoAdMode;
             bool show = isGiftboxAvailable && m_shopProps != null && m_shopProps.Length > 0;
             bool isFirstShow = show && Player.Instance.IsFirstOpenGiftbox();
             m_getItButton.gameObject.SetActive(show);

@@ -246,7 +246,7 @@ namespace SolneDex.Bubble.Play
         public void ShowPlayingParseEffect(Vector3 pos, int matchedCount)
         {
             bool isInSuperMode = this.FindObjectOfTypeInCache<ComboTracker>().m_isSuperMode;
-            int praiseLevel = UIPraise.GetPraseLevelByMatchedCount(matchedCount);
+            int praiseLevel = UIPraise.GetPraiseLevelByMatchedCount(matchedCount);
             if (praiseLevel == 0 || isInSuperMode == false)
             {
                 return;

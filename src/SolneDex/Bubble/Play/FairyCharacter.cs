@@ -56,7 +56,7 @@ namespace SolneDex.Bubble.Play
         {
             if (oldCombo == 3 && newCombo == 3)
             {
-                this.PlayExcitedyAnim();
+                this.PlayExcitedAnim();
             }
         }
 
@@ -90,7 +90,7 @@ namespace SolneDex.Bubble.Play
             this.m_animation.state.SetAnimation(0, this.m_Lose2AnimationName, false).Complete += OnAnimationComplete;
         }
 
-        public void PlayExcitedyAnim()
+        public void PlayExcitedAnim()
         {
             this.m_animation.state.SetAnimation(0, this.m_happyAnimationName, false).Complete += OnAnimationComplete;
         }

@@ -164,7 +164,7 @@ namespace SolneDex.Bubble.Play
 
             m_gameContext.Init();
             m_randomColorManager.Init();
-            m_randomColorManager.SetupColorFromFromLevel(def);
+            m_randomColorManager.SetupColorFromLevel(def);
 
             m_roofPoint = HexPoint.Zero;
             m_levelData.gridList.Reset();

@@ -20,7 +20,7 @@ namespace SolneDex.Bubble.Play
             this.ResetColor();
         }
 
-        public void SetupColorFromFromLevel(LevelItemFullDefinition levelDef)
+        public void SetupColorFromLevel(LevelItemFullDefinition levelDef)
         {
             this.ResetColor();
             if (levelDef.usedColors != null && levelDef.usedColors.Length > 0)

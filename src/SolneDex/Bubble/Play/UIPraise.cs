@@ -115,7 +115,7 @@ namespace SolneDex.Bubble.Play
             OnTimeout();
         }
 
-        public static int GetPraseLevelByMatchedCount(int matchedCount)
+        public static int GetPraiseLevelByMatchedCount(int matchedCount)
         {
             int level = 0;
             if (matchedCount >= 12)
@@ -167,7 +167,7 @@ namespace SolneDex.Bubble.Play
         public void StartPraise(int matchedCount)
         {
             SfxSoundType praiseAudio = GetPraiseAudioByMatchedCount(matchedCount);
-            int idx = GetPraseLevelByMatchedCount(matchedCount);
+            int idx = GetPraiseLevelByMatchedCount(matchedCount);
 
             ShowPraise(idx,pariseVisibleTime,false);
 
